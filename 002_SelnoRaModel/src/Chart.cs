@@ -40,6 +40,7 @@ namespace SelnoRa.Model
             Deviation = 3,
             DeviationCumulative = 4,
             VMGToCourse = 5,
+            VMG = VMGToCourse,
             VMGToWind = 6,
             WindSpeed = 7,
             Custom1 = 8,

@@ -201,6 +201,31 @@ namespace SelnoRa.Model
             }
             return trkData;
         }
+
+        public TrackMetaData GetTrackMetaData()
+        {
+            var metaData = new TrackMetaData();
+            ReadGpsData(metaData, new List<LogRecord>());
+            return metaData;
+        }
+
+        public void ReadGpsData(TrackMetaData metaData, List<LogRecord> records)
+        {
+            records.Clear();
+            TrackData trkData = ConvertToTrackData(TrackSplitMode.NoSplit);
+            if (trkData == null)
+                return;
+            records.AddRange(trkData.Records);
+            metaData.Trackee = trkData.Trackee.ToString();
+            metaData.Count = records.Count;
+            foreach (LogRecord rec in records)
+                metaData.Bounds.AddLatLon(rec.lat, rec.lon);
+            if (records.Count > 0)
+            {
+                metaData.FirstTimeUtc = metaData.StartTimeUtc = records[0].utc;
+                metaData.LastTimeUtc = records[records.Count - 1].utc;
+            }
+        }
         #endregion
 
         #region IGpsExporter

@@ -18,7 +18,8 @@ namespace SelnoRa.Model
         SBP,
         TTX, TTZ, // SelnoRa file Xml or Zip compressed!
         TFR,    // TrackPoint - Replay File - ( Down Load)
-        TFZ    // TrackPoint - Zip compressed!
+        TFZ,    // TrackPoint - Zip compressed!
+        NONE = Invalid, Ttx = TTX,
     }
 
     /// <summary>
@@ -30,7 +31,9 @@ namespace SelnoRa.Model
         NoSplit,
         AutoSplit,
         SplitPerDay,
-        RawTrack
+        RawTrack,
+        None = NoSplit, Interpolate = NoSplit,
+        Standard = AutoSplit, Legs = AutoSplit, AtNewBoat = AutoSplit, Default = AutoSplit, SplitByGpsGap = AutoSplit,
     }
 
     /// <summary>

@@ -51,7 +51,7 @@ namespace SelnoRa.Model
         public double Lat { get { return _lat; } }
         public double Lon { get { return _lon; } }
         /// <summary>
-        /// The index is used directly. NewWithColorIx does not check it, so an index outside 0 to 7
+        /// The index is used directly. NewWithColorIx does not check it, so an index outside LandMarks.Colors
         /// throws here.
         /// </summary>
         public string Color { get { return LandMarks.Colors[_colorIx]; } }
@@ -77,7 +77,7 @@ namespace SelnoRa.Model
                     return;
                 }
             }
-            _colorIx = 0; // default black
+            _colorIx = 0; // default SteelBlue
         }
         public override string ToString()
         {
@@ -102,25 +102,5 @@ namespace SelnoRa.Model
             // Ordered by name only, using culture-sensitive string comparison. A null name throws.
             return _name.CompareTo(other.Name);
         }
-    }
-
-    /// <summary>
-    /// As a static class holding colors, LandMarks static constructor.
-    /// We have already defined the landmarks colors index to be 
-    /// 0=Black, 1=Red, 2=Lime, 3=Blue, 4=Yellow, 5=Aqua, 6=Fuschia, 7=Silver
-    /// </summary>
-    public static class LandMarks
-    {
-        public static string[] Colors { get { return _colors; } }
-
-        /// <summary>
-        /// Stored colour indices depend on this order, and index 0 is the fallback for unknown
-        /// names. Reordering the list or adding entries in the middle changes the colour of
-        /// existing marks.
-        /// </summary>
-        static string[] _colors = new string[]
-        {
-            "Black","Red","Lime","Blue","Yellow","Aqua","Fuchsia","Silver"
-        };
     }
 }

@@ -460,7 +460,7 @@ namespace SelnoRa.Model
             {
                 PlaceRank rank = (PlaceRank)r;
 
-                if (rank.Result.Code.Status() == ResultCode.Category.VALID)
+                if (rank.Result.Code.Status() == ResultStatus.Finished)
                 {
                     if (rank.LapScore == prevScore)
                     {
@@ -518,7 +518,7 @@ namespace SelnoRa.Model
                         placeAdjust += zfpPenalty;
                     }
 
-                    if (placeAdjust != 0 && rank.Result.Code.Status() == ResultCode.Category.VALID)
+                    if (placeAdjust != 0 && rank.Result.Code.Status() == ResultStatus.Finished)
                     {
                         rank.QualifiedPlace = Math.Max ( 1, Math.Min(rank.QualifiedPlace + placeAdjust, rankCount));
                     }

@@ -6,5 +6,6 @@ namespace SelnoRa.Model {
         Online,     // Race is displayed according to its visibility.
         Hidden,     // Racer is always hidden.
         Postponed,  // Racer is always hidden but to be published at scheduled time.
+        Public = Online, Published = Online, Unpublished = Hidden,
     }
 }

@@ -5,6 +5,7 @@ namespace SelnoRa.Model {
         Finished,
         Started,
         Out,
+        None = Finished,
     }
 
     /// <summary>

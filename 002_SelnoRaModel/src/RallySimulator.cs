@@ -89,7 +89,7 @@ namespace SelnoRa.Model
             AddMarkRecord(records, rindex++, boat, _tdList.EventData.Finish);
 
             TrackData td = new TrackData (TrackData.GpsSource.Simulation, "", records, TrackSplitMode.NoSplit);         // Accept defaults for most params.  _tdList will not be correctly set up.
-            td.Trackee = new Trackee (boat.BoatName, boat.SkipperName);
+            td.Trackee = new Trackee (boat.BoatName, boat.SkipperName, Trackee.RandomColor(boat.BoatName));
             td.Trackee.CraftType = Trackee.Craft.MotorBoat;
             _tdList.Add(td);
         }

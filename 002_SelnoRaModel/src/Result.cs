@@ -60,7 +60,7 @@ public class Result {
   public Result WithCode( ResultCode code ) {
     Result result = new Result( this, this._detectedCode, code );
     // A place adjustment is only kept for finished results; any other status clears it.
-    if ( code.Status() != ResultStatus.FINISHED && this.PlaceAdjustment != 0 ) {
+    if ( code.Status() != ResultStatus.Finished && this.PlaceAdjustment != 0 ) {
       result = new Result( result, result.FinishTime, 0 );
     }
     return result;

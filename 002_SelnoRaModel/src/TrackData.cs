@@ -14,6 +14,7 @@ namespace SelnoRa.Model
 			Cloud,			// From cloud location (which may result in a cached file)
 			LiveUpdate,		// From YB-Track cumulative record file
 			Simulation,		// From a GPS simulator
+			LogToXml = Import,
 		}
 
 		List<Track> _tracks = new List<Track>();
@@ -1358,7 +1359,7 @@ namespace SelnoRa.Model
 			Dictionary<string, DateTime> firstFinisherByFleet = new Dictionary<string, DateTime>();
 			foreach (TrackData trkData in boats)
 			{
-				if (trkData._currentTrackIndex != -1 && trkData._hasCourseFinish && trkData.ResultCode.Status() == ResultCode.None)
+				if (trkData._currentTrackIndex != -1 && trkData._hasCourseFinish && trkData.ResultCode == ResultCode.None)
 				{
 					string fleet = eventData.MatchFleet(trkData.Trackee.Fleet);
 					DateTime previous;

@@ -237,7 +237,8 @@ namespace SelnoRa.Model
         {
             NotStarted,
             Live,
-            Ended
+            Ended,
+            Not_Started = NotStarted, En_Route = Live, Active = Live,
         }
 
         public LiveStatus Status

@@ -934,7 +934,7 @@ namespace SelnoRa.Model
 		string	_country = "";
 		string	_orcRef = "";
 		
-		public static string[] CountryNames = Countries.CountryNames;
+		public static string[] CountryNames = Countries.List().Select(c => c.Name).ToArray();
 		#endregion attributes
 	}
 }

@@ -1,3 +1,4 @@
+using SimpleJson;
 namespace SelnoRa.Model
 {
    using System;
@@ -6,7 +7,6 @@ namespace SelnoRa.Model
    using System.Linq;
    using System.Net;
    using System.Text;
-   using SimpleJson;
    using SelnoRa.Framework;
    using SelnoRa.Model.MapServer;
 

@@ -72,6 +72,7 @@ namespace SelnoRa.Model
             OrcGetCountry,
             OrcGetBoatName,
             GeomagGetDeclination,
+            Profile = GetPicture, QueryProfile = GetProfile, Upload = UploadRace, MatchingRaces = GetMatchingRaces, PutCompetitorTrackers = UploadTrackeeSchedule,
         }
         public static int TileZoom { get { return 15; } }
 
