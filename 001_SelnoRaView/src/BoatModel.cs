@@ -284,15 +284,15 @@ namespace SelnoRa.View
         public static GraphicsPath CraftPath(SelnoRa.Model.Trackee.Craft craft)
         {
             switch (craft) {
-                case Craft.Monohull:
+                case Craft.SmallMono:
                     return _boatPath;
-                case Craft.BigMonohull:
+                case Craft.LargeMono:
                     return _bigBoatPath;
                 case Craft.Catamaran:
                     return _catPath;
                 case Craft.SailBoard:
                     return _boardPath;
-                case Craft.Motor:
+                case Craft.MotorBoat:
                     return _motorBoatPath;
                 case Craft.Vehicle:
                     return _vehiclePath;
@@ -313,15 +313,15 @@ namespace SelnoRa.View
         {
             switch (craft)
             {
-                case Craft.Monohull:
+                case Craft.SmallMono:
                     return "Small Mono";
-                case Craft.BigMonohull:
+                case Craft.LargeMono:
                     return "Large Mono";
                 case Craft.Catamaran:
                     return "Catamaran";
                 case Craft.SailBoard:
                     return "SailBoard";
-                case Craft.Motor:
+                case Craft.MotorBoat:
                     return "Motor Boat";
                 case Craft.Vehicle:
                     return "Vehicle";

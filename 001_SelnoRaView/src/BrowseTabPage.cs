@@ -855,7 +855,7 @@ namespace SelnoRa.View
                     }
                     else
                     {
-                        WebCloudService.UploadTrackeeScheduleAction action = WebCloudService.UploadTrackeeScheduleAction.Update;
+                        WebCloudService.UploadTrackeeScheduleAction action = WebCloudService.UploadTrackeeScheduleAction.update;
                         // -1 means no action was chosen, and then Update is used. Otherwise the
                         // option index is cast straight to the enum, so the order of the three
                         // option strings must match the enum values.

@@ -327,7 +327,7 @@ namespace SelnoRa.View
         private void btLmLay_Click(object sender, EventArgs e)
         {
             var lm = SelectedLandmark;
-            var mark = new CourseMark(DateTime.UtcNow, lm.Name, lm.Lat, lm.Lon, lm.Color, CourseMark.MarkType.Achor);
+            var mark = new CourseMark(DateTime.UtcNow, lm.Name, lm.Lat, lm.Lon, lm.Color, CourseMark.MarkType.Landmark);
             mark.CourseMarkDraggedEvent += LandMarkLayEvent;
             _trackPlotter.LayMark(mark);
         }

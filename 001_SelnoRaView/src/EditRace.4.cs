@@ -1701,7 +1701,7 @@ namespace SelnoRa.View
             // 
             // btTrkCraft
             // 
-            this.btTrkCraft.CraftType = SelnoRa.Model.Trackee.Craft.Boat;
+            this.btTrkCraft.CraftType = SelnoRa.Model.Trackee.Craft.SmallMono;
             this.btTrkCraft.Dock = System.Windows.Forms.DockStyle.Fill;
             this.btTrkCraft.Image = ((System.Drawing.Image)(resources.GetObject("btTrkCraft.Image")));
             this.btTrkCraft.LineColor = "White";

@@ -207,7 +207,7 @@ namespace SelnoRa.View
 
             // The map starts in Map mode with the matching colour and tooltip, the same state
             // lbMap_Click sets when it moves from None to Map.
-            trackPlot.MapMode = PlayerSettings.eMapMode.Map;
+            trackPlot.MapMode = PlayerSettings.eMapMode.OsmMap;
             lbMap.BackColor = Color.OrangeRed;
             _ttMap.SetToolTip(lbMap, "Show Satellite Map (Higher zoom levels not available outside of US.)");
 
@@ -629,22 +629,22 @@ namespace SelnoRa.View
             // read from the player settings, while the new value is set on trackPlot.
             switch (_tdList.PlayerSettings.MapMode)
             {
-                case PlayerSettings.eMapMode.None:
-                    trackPlot.MapMode = PlayerSettings.eMapMode.Map;
+                case PlayerSettings.eMapMode.NoMap:
+                    trackPlot.MapMode = PlayerSettings.eMapMode.OsmMap;
                     lbMap.BackColor = Color.OrangeRed;
                     trackPlot.Refresh();
                     _ttMap.SetToolTip(lbMap, "Show Satellite Map (Higher zoom levels not available outside of US.)");
                     break;
-                case PlayerSettings.eMapMode.Map:
-                    trackPlot.MapMode = PlayerSettings.eMapMode.Satellite;
+                case PlayerSettings.eMapMode.OsmMap:
+                    trackPlot.MapMode = PlayerSettings.eMapMode.SatMap;
                     lbMap.BackColor = Color.BlueViolet;
                     trackPlot.Refresh();
                     lbMap.Text = "Sat";
                     lbMap.Padding = new Padding(3, 0, 5, 0);
                     _ttMap.SetToolTip(lbMap, "Turn off Satellite Map");
                     break;
-                case PlayerSettings.eMapMode.Satellite:
-                    trackPlot.MapMode = PlayerSettings.eMapMode.None;
+                case PlayerSettings.eMapMode.SatMap:
+                    trackPlot.MapMode = PlayerSettings.eMapMode.NoMap;
                     lbMap.BackColor = Color.DarkGray;
                     trackPlot.Refresh();
                     lbMap.Padding = new Padding(0, 0, 3, 0);

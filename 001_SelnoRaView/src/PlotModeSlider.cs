@@ -40,7 +40,7 @@ namespace SelnoRa.View
                 if (_tdList == null)
                 {
                     // Before Initialize runs, the slider shows the leader position.
-                    return (int)PlayerSettings.ePlotMode.leader;
+                    return (int)PlayerSettings.ePlotMode.LongTail;
                 }
 
                 return (int)_tdList.PlayerSettings.PlotMode;
@@ -60,19 +60,19 @@ namespace SelnoRa.View
                     // previous Text.
                     switch(mode)
                     {
-                        case PlayerSettings.ePlotMode.none:
+                        case PlayerSettings.ePlotMode.NoTail:
                             Text = "No Tail";
                             break;
-                        case PlayerSettings.ePlotMode.short_tail:
+                        case PlayerSettings.ePlotMode.ShortTail:
                             Text = "Short Tail";
                             break;
-                        case PlayerSettings.ePlotMode.shortleg:
+                        case PlayerSettings.ePlotMode.ShortTailWithLeader:
                             Text = "Short Leader";
                             break;
-                        case PlayerSettings.ePlotMode.leader:
+                        case PlayerSettings.ePlotMode.LongTail:
                             Text = "Long Tail";
                             break;
-                        case PlayerSettings.ePlotMode.wholepath:
+                        case PlayerSettings.ePlotMode.FullTail:
                             Text = "Full Path";
                             break;
                     }

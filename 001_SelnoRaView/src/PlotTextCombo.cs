@@ -59,9 +59,8 @@ namespace SelnoRa.View
             switch (_tdList.PlayerSettings.PlotText)
             {
                 // Both name modes map to item 0 or 1, chosen by NameMode.
-                case PlayerSettings.ePlotText.Details:
-                case PlayerSettings.ePlotText.Names:
-                    if (_tdList.PlayerSettings.NameMode == PlayerSettings.eNameMode.FirstNameAndInitialLastName)
+                case PlayerSettings.ePlotText.BoatName:
+                    if (_tdList.PlayerSettings.NameMode == PlayerSettings.eNameMode.Name)
                     {
                         SelectedIndex = 0;
                     }
@@ -87,21 +86,21 @@ namespace SelnoRa.View
             switch (SelectedIndex)
             {
                 case 0:
-                    _tdList.PlayerSettings.PlotText = PlayerSettings.ePlotText.Names;
-                    _tdList.PlayerSettings.NameMode = PlayerSettings.eNameMode.FirstNameAndInitialLastName;
+                    _tdList.PlayerSettings.PlotText = PlayerSettings.ePlotText.BoatName;
+                    _tdList.PlayerSettings.NameMode = PlayerSettings.eNameMode.Name;
                     break;
                 case 1:
-                    _tdList.PlayerSettings.PlotText = PlayerSettings.ePlotText.Names;
-                    _tdList.PlayerSettings.NameMode = PlayerSettings.eNameMode.FirstName;
+                    _tdList.PlayerSettings.PlotText = PlayerSettings.ePlotText.BoatName;
+                    _tdList.PlayerSettings.NameMode = PlayerSettings.eNameMode.Details;
                     break;
                 case 2:
                     _tdList.PlayerSettings.PlotText = PlayerSettings.ePlotText.Speed;
                     break;
                 case 3:
-                    _tdList.PlayerSettings.PlotText = PlayerSettings.ePlotText.VMGCourse;
+                    _tdList.PlayerSettings.PlotText = PlayerSettings.ePlotText.VmgCourse;
                     break;
                 case 4:
-                    _tdList.PlayerSettings.PlotText = PlayerSettings.ePlotText.VMGWind;
+                    _tdList.PlayerSettings.PlotText = PlayerSettings.ePlotText.VmgWind;
                     break;
                 case 5:
                     _tdList.PlayerSettings.PlotText = PlayerSettings.ePlotText.Bearing;
