@@ -8,8 +8,8 @@ namespace SelnoRa.Model
         private static readonly string _webPath = "/web/";
         private static readonly string _apiPath = "/api/";
 
-        private static readonly string _baseSecureUrl = "https://regattalog.example";
-        private static readonly string _cookieDomain = "regattalog.example";
+        private static readonly string _baseSecureUrl = Environment.GetEnvironmentVariable("SELNORA_SERVER") ?? "https://regattalog.example";
+        private static readonly string _cookieDomain = new Uri(_baseSecureUrl).Host;
 
         private static readonly string _cloudSecureUrl = _baseSecureUrl + _cloudPath;
         private static readonly string _webSecureUrl = _baseSecureUrl + _webPath;

@@ -62,7 +62,7 @@ namespace SelnoRa.Model.MapServer
         {
             _tileSource = tileSource;
             _tileCache = new TileCache<BitmapT>(maxCacheSize, secondaryCache, byteConverter);
-            UseServerCache = false;
+            UseServerCache = Environment.GetEnvironmentVariable("SELNORA_SERVER") != null;
             RequestCopyright();
         }
 
