@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace SelnoRa.Framework
+{
+    // Reads comma-separated text: '#' lines are comments, the first other line is the header (when
+    // asked for) and every further line a row of trimmed fields, padded to the header's length.
+    public abstract class CsvReader
+    {
+        private readonly bool _hasHeader;
+
+        protected CsvReader(bool hasHeader)
+        {
+            _hasHeader = hasHeader;
+            Headers = new List<string>();
+        }
+
+        public List<string> Headers { get; private set; }
+
+        public void ReadCsvStream(TextReader reader, object userData)
+        {
+            Headers = new List<string>();
+            bool headerRead = !_hasHeader;
+            int row = 0;
+            string line;
+            while ((line = reader.ReadLine()) != null)
+            {
+                if (line.Trim().Length == 0)
+                    continue;
+                if (line.StartsWith("#"))
+                {
+                    if (!NewComment(line, userData))
+                        break;
+                    continue;
+                }
+                List<string> fields = Split(line);
+                if (!headerRead)
+                {
+                    Headers = fields;
+                    headerRead = true;
+                    continue;
+                }
+                while (fields.Count < Headers.Count)
+                    fields.Add("");
+                if (!NewLine(row++, fields, userData))
+                    break;
+            }
+        }
+
+        private static List<string> Split(string line)
+        {
+            List<string> fields = new List<string>();
+            foreach (string field in line.Split(','))
+                fields.Add(field.Trim());
+            return fields;
+        }
+
+        protected virtual bool NewComment(string line, object userData)
+        {
+            return true;
+        }
+
+        protected abstract bool NewLine(int index, List<string> fields, object userData);
+    }
+}
