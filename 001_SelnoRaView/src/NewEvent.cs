@@ -115,7 +115,7 @@ namespace SelnoRa.View
                 dtEventDate.CustomFormat = "dd MMM yyyy HH:mm:ss";
 
             tbNewEvent.Lines = new string[] {"Create a new race by copying the course from race", aSourceEventName};
-            tbNewEvent.TextChanged   += HandleEventNameTextChanged;
+            tbEventName.TextChanged  += HandleEventNameTextChanged;
             dtEventDate.ValueChanged += HandleEventDateChanged;
             btCreateEvent.Click      += HandleCreateEvent;
             btCancelEvent.Click      += HandleCancelEvent;
