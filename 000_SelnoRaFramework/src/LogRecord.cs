@@ -15,7 +15,7 @@ namespace SelnoRa.Framework
         // The MTK RCR (reason of recording) field; other device values are kept as numbers.
         public enum RCR { Absolute = 1 }
 
-        private readonly Dictionary<string, double> _values;
+        private Dictionary<string, double> _values;
         private readonly LogTotals[] _totals = new LogTotals[3];
         private readonly Valid _validCode;
         private readonly int _count;
@@ -72,6 +72,13 @@ namespace SelnoRa.Framework
         public double Deviation { get { return _hasLegBearing ? TtMath.Veer(_legBearing, Bearing) : 0.0; } }
 
         public double VmgKmh { get { return _hasLegBearing ? TtMath.Vmg(speed, Deviation) : 0.0; } }
+
+        internal void SetValue(string key, double value)
+        {
+            if (_values == null)
+                _values = new Dictionary<string, double>();
+            _values[key] = value;
+        }
 
         internal bool HasValue(string key)
         {

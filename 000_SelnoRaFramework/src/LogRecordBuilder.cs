@@ -5,10 +5,12 @@ using System.Globalization;
 namespace SelnoRa.Framework
 {
     // Gathers the fields of one fix while a file is read; Count is the index plus each field set.
+    // A value set after Build also reaches the record built last (NMEA stat lines follow their fix).
     public class LogRecordBuilder
     {
         private readonly HashSet<string> _set = new HashSet<string>();
         private Dictionary<string, double> _values;
+        private LogRecord _built;
         private int _index;
         private DateTime _utc;
         private double _lat, _lon, _distance, _speed, _bearing;
@@ -62,11 +64,14 @@ namespace SelnoRa.Framework
             if (_values == null)
                 _values = new Dictionary<string, double>();
             _values[key] = value;
+            if (_built != null)
+                _built.SetValue(key, value);
         }
 
         public LogRecord Build()
         {
-            return new LogRecord(this, _values == null ? null : new Dictionary<string, double>(_values), Count);
+            _built = new LogRecord(this, _values == null ? null : new Dictionary<string, double>(_values), Count);
+            return _built;
         }
     }
 }

@@ -6,10 +6,10 @@ namespace SelnoRa.Framework
 {
     public delegate void NewLogRecordDelegate(LogRecordBuilder record);
 
-    // Reads NMEA text line by line into the caller's builder. A fix runs from one timed sentence
-    // (RMC, GGA) up to the next one with another time: that sentence fires NewLogRecordEvent for the
-    // builder that holds the finished fix and is kept until the next Read, which puts it into the
-    // new builder. Also reads the $PTTAC, $PTTCD and $PTTCS sentences NmeaWriter writes.
+    // Reads NMEA text line by line into the caller's builder. An RMC sentence completes a fix and
+    // fires NewLogRecordEvent; stat lines ($PTTCS) after it and sentences of the same time still go
+    // to that fix. Without RMC, a timed sentence (GGA) of another time ends the fix: it fires the event
+    // and is kept until the next Read puts it into the new builder. Also reads $PTTAC and $PTTCD.
     public class NmeaReader
     {
         public event NewLogRecordDelegate NewLogRecordEvent;
@@ -21,6 +21,7 @@ namespace SelnoRa.Framework
         private string _heldType;
         private string[] _heldFields;
         private LogRecordBuilder _builder;
+        private LogRecordBuilder _fired;
         private bool _hasTime;
         private DateTime _time;
 
@@ -60,13 +61,14 @@ namespace SelnoRa.Framework
             }
             else if (type == "PTTCS" && fields.Length >= 1)
             {
+                LogRecordBuilder target = !_hasTime && _fired != null ? _fired : _builder;
                 int i = 1;
                 foreach (StatDictionary.StatDef def in StatDictionary.ListCustomStats(true))
                 {
                     if (def.TagName != fields[0] || i >= fields.Length)
                         continue;
                     if (fields[i].Length > 0)
-                        _builder.SetValue(def.Key, TtMath.ParseDouble(fields[i]));
+                        target.SetValue(def.Key, TtMath.ParseDouble(fields[i]));
                     i++;
                 }
             }
@@ -74,6 +76,8 @@ namespace SelnoRa.Framework
             {
                 DateTime utc;
                 if (!ReadTime(type.EndsWith("RMC") ? fields : null, fields.Length > 0 ? fields[0] : "", timeReference, out utc))
+                    return;
+                if (!_hasTime && _fired != null && utc == _time)
                     return;
                 if (_hasTime && utc != _time)
                 {
@@ -90,10 +94,18 @@ namespace SelnoRa.Framework
                 _time = utc;
                 timeReference = utc;
                 _builder.utc = utc;
-                if (type.EndsWith("RMC"))
-                    ApplyRmc(fields);
-                else
+                _fired = null;
+                if (type.EndsWith("GGA"))
+                {
                     ApplyGga(fields);
+                    return;
+                }
+                ApplyRmc(fields);
+                _fired = _builder;
+                _hasTime = false;
+                NewLogRecordDelegate done = NewLogRecordEvent;
+                if (done != null)
+                    done(_builder);
             }
         }
 

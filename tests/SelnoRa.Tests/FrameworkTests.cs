@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using SelnoRa.Framework;
+using Xunit;
+
+namespace SelnoRa.Tests
+{
+    public class FrameworkTests
+    {
+        private class Recorder : XmlDelegate
+        {
+            public readonly List<string> Log;
+            private readonly string _name;
+            public Recorder(string name, List<string> log) { _name = name; Log = log; }
+
+            public void ReadXmlStartElement(string elementName, Dictionary<string, string> attributes, StreamingXmlReader reader)
+            {
+                string a;
+                attributes.TryGetValue("n", out a);
+                Log.Add(_name + "<" + elementName + (a != null ? " n=" + a : ""));
+                if (_name == "parent" && elementName == "Child")
+                    reader.RegisterAndUseDelegate(new Recorder("child", Log), "Child");
+            }
+
+            public void ReadXmlEndElement(string elementName, string content, StreamingXmlReader reader)
+            {
+                Log.Add(_name + ">" + elementName + "=" + content + (reader.CurrentAttributes.ContainsKey("n") ? " n=" + reader.CurrentAttributes["n"] : ""));
+                if (elementName == "Stop")
+                    reader.AbortParsing();
+            }
+        }
+
+        [Fact]
+        public void XmlReaderHandsChildElementToChildDelegateAndAborts()
+        {
+            string xml = "<Doc><Root><Child n=\"x\"><Leaf>text</Leaf><Empty/></Child><After> </After><Stop/><Never/></Root></Doc>";
+            List<string> log = new List<string>();
+            using (StreamingXmlReader xr = new StreamingXmlReader(new MemoryStream(Encoding.UTF8.GetBytes(xml))))
+            {
+                xr.RegisterAndUseDelegate(new Recorder("parent", log), "Root");
+                xr.Parse();
+            }
+            Assert.Equal(new[] { "parent<Root", "parent<Child n=x", "child<Child n=x", "child<Leaf", "child>Leaf=text", "child<Empty", "child>Empty=",
+                "child>Child= n=x", "parent>Child= n=x", "parent<After", "parent>After=", "parent<Stop", "parent>Stop=" }, log);
+        }
+
+        [Fact]
+        public void DistanceAndBearingBetweenKnownPoints()
+        {
+            Assert.Equal(111195, TtMath.ComputeDistance(0, 0, 0, 1), 0);
+            Assert.Equal(90, TtMath.ComputeAngle(0, 0, 0, 1), 6);
+            Assert.Equal(180, TtMath.ComputeAngle(0, 0, -1, 0), 6);
+            double lat, lon;
+            TtMath.ComputeLatLon(-37.8, 144.9, 5000, 225, out lat, out lon);
+            Assert.Equal(5000, TtMath.ComputeDistance(-37.8, 144.9, lat, lon), 3);
+            Assert.Equal(-20, TtMath.Veer(10, 350));
+            Assert.Equal(20.0, TtMath.Veer(350.0, 10.0), 9);
+        }
+
+        [Fact]
+        public void NmeaCoderFramesAndRejectsBadChecksum()
+        {
+            Assert.Equal("$PMTK101*32", NmeaCoder.Encode("PMTK101"));
+            string good = NmeaCoder.Encode("PMTK001", new[] { "182", "3" }) + "\r\n";
+            string type;
+            string[] fields;
+            Assert.True(NmeaCoder.Decode(ref good, out type, out fields));
+            Assert.Equal("PMTK001", type);
+            Assert.Equal(new[] { "182", "3" }, fields);
+            string bad = "$PMTK001,182,3*00";
+            Assert.False(NmeaCoder.Decode(ref bad, out type, out fields));
+            string text = "hello";
+            Assert.False(NmeaCoder.Decode(ref text, out type, out fields));
+        }
+
+        // Reads lines as ConvertNmea does: a new builder after each finished record, the last one kept if valid.
+        private static List<LogRecord> ReadNmea(NmeaReader reader, IEnumerable<string> lines, DateTime timeReference)
+        {
+            List<LogRecord> records = new List<LogRecord>();
+            int index = 0;
+            LogRecordBuilder current = new LogRecordBuilder(index++, true) { ValidCode = LogRecord.Valid.Invalid };
+            reader.NewLogRecordEvent += b =>
+            {
+                records.Add(b.Build());
+                current = new LogRecordBuilder(index++, false) { ValidCode = LogRecord.Valid.Invalid };
+            };
+            foreach (string line in lines)
+                reader.Read(line, ref timeReference, current);
+            if (current.IsValid)
+                records.Add(current.Build());
+            return records;
+        }
+
+        [Fact]
+        public void NmeaLogWrittenByNmeaWriterReadsBackIntoRecords()
+        {
+            StatDictionary.DefineCustomStat("TESTHR", "Heart rate", "TESTBODY", 0, 0, 0, "bpm", "F0", 0);
+            List<StatDictionary.StatDef> tag = new List<StatDictionary.StatDef>();
+            foreach (StatDictionary.StatDef def in StatDictionary.ListCustomStats(true))
+                if (def.TagName == "TESTBODY")
+                    tag.Add(def);
+            List<string> lines = new List<string> { NmeaWriter.EncodeMetaData("Boat", "Crew", "Red"), NmeaWriter.EncodeStatDef(tag[0]) };
+            DateTime t0 = new DateTime(2024, 5, 1, 23, 59, 58, 500, DateTimeKind.Utc);
+            for (int i = 0; i < 3; i++)
+            {
+                LogRecordBuilder b = new LogRecordBuilder(i, i == 0) { utc = t0.AddSeconds(i), lat = -37.5 - i * 0.001, lon = 144.25 + i * 0.001, speed = 18.52 };
+                if (i == 1)
+                    b.SetValue("TESTHR", 120);
+                LogRecord r = b.Build();
+                lines.Add(NmeaWriter.EncodeGPRMC(r));
+                string custom = NmeaWriter.EncodeCustomStats(tag, r);
+                if (custom.Length > 0)
+                    lines.Add(custom);
+            }
+            lines.Insert(2, "$GPGSV,garbage*00");
+            NmeaReader reader = new NmeaReader();
+            List<LogRecord> records = ReadNmea(reader, lines, DateTime.Now);
+
+            Assert.Equal(3, records.Count);
+            Assert.Equal("Boat", reader.Name);
+            Assert.Equal("Red", reader.Color);
+            Assert.Equal(t0.AddSeconds(2), records[2].utc);
+            Assert.Equal(-37.502, records[2].lat, 6);
+            Assert.Equal(144.252, records[2].lon, 6);
+            Assert.Equal(18.52, records[0].speed, 2);
+            Assert.True(records[0].IsValid);
+            Assert.False(records[0].HasCustomStats);
+            Assert.Equal(120, records[1].value("TESTHR"));
+            Assert.False(records[2].HasCustomStats);
+        }
+
+        [Fact]
+        public void NmeaTimeOnlySentencesMoveOnPastMidnight()
+        {
+            string[] lines = { NmeaCoder.Encode("GPGGA,235959.000,3730.0000,S,14415.0000,E,1,08,1.0,5.0,M,,,,"),
+                NmeaCoder.Encode("GPGGA,000000.000,3730.0000,S,14415.0000,E,1,08,1.0,5.0,M,,,,"), NmeaCoder.Encode("GPGSA,A,3,,,,,,,,,,,,,2.0,1.0,1.7") };
+            List<LogRecord> records = ReadNmea(new NmeaReader(), lines, new DateTime(2024, 5, 1, 12, 0, 0));
+            Assert.Equal(2, records.Count);
+            Assert.Equal(new DateTime(2024, 5, 2, 0, 0, 0), records[1].utc);
+            Assert.Equal(-37.5, records[1].lat, 9);
+        }
+
+        [Fact]
+        public void CsvReaderHelperSkipsCommentsTrimsAndPads()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "# wind\nTIME, BEARING, SPEEDKMH,\n10:00, 200, 12.5,\n\n10:30,210\n");
+            CsvReaderHelper reader = new CsvReaderHelper(path);
+            File.Delete(path);
+            Assert.Equal(new[] { "TIME", "BEARING", "SPEEDKMH", "" }, reader.Headers.ToArray());
+            Assert.Equal(2, reader.Data.Length);
+            Assert.Equal("200", reader.Data[0][1]);
+            Assert.Equal(new[] { "10:30", "210", "", "" }, reader.Data[1].ToArray());
+        }
+    }
+}
