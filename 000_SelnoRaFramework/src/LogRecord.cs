@@ -80,6 +80,8 @@ namespace SelnoRa.Framework
             _values[key] = value;
         }
 
+        internal Dictionary<string, double> Values { get { return _values; } }
+
         internal bool HasValue(string key)
         {
             return _values != null && _values.ContainsKey(key);

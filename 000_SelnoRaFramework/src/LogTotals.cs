@@ -15,7 +15,7 @@ namespace SelnoRa.Framework
         private LogRecord _end;
         private int _count;
         private double _minSpeed, _maxSpeed;
-        private readonly Dictionary<string, double> _custom = new Dictionary<string, double>();
+        private readonly Dictionary<string, double[]> _custom = new Dictionary<string, double[]>();
         private double _referenceBearing = double.NaN;
         private bool _windKnown;
 
@@ -77,19 +77,21 @@ namespace SelnoRa.Framework
             _minSpeed = Math.Min(_minSpeed, r.speed);
             _maxSpeed = Math.Max(_maxSpeed, r.speed);
             if (r.HasCustomStats)
-                foreach (StatDictionary.StatDef def in StatDictionary.ListCustomStats(true))
+                foreach (KeyValuePair<string, double> pair in r.Values)
                 {
-                    double v;
-                    _custom.TryGetValue(def.Key, out v);
-                    _custom[def.Key] = v + r.value(def.Key);
+                    double[] sum;
+                    if (!_custom.TryGetValue(pair.Key, out sum))
+                        _custom[pair.Key] = sum = new double[2];
+                    sum[0] += pair.Value;
+                    sum[1]++;
                 }
         }
 
-        // Average of a custom stat over the records of the span.
+        // Average of a custom stat over the records of the span that hold it.
         public double GetCustomTotal(string statKey)
         {
-            double v;
-            return _count > 0 && _custom.TryGetValue(statKey, out v) ? v / _count : 0.0;
+            double[] sum;
+            return _custom.TryGetValue(statKey, out sum) ? sum[0] / sum[1] : 0.0;
         }
 
         public void SetTackDeviation(int referenceBearing, int windBearing)
