@@ -60,6 +60,28 @@ namespace SelnoRa.Tests
         }
 
         [Fact]
+        public void LatLonTextRoundTripsAndRejectsJunk()
+        {
+            Assert.Equal(-37.8123456, TtMath.ParseLat(TtMath.FormatLatitude(-37.8123456)), 1e-5);
+            Assert.Equal(144.9999999, TtMath.ParseLon(TtMath.FormatLongitude(144.9999999)), 1e-5);
+            Assert.Equal(-0.5, TtMath.ParseLon("0.5W"), 9);
+            Assert.True(double.IsNaN(TtMath.ParseLat("abc")));
+            Assert.True(double.IsNaN(TtMath.ParseLat("95")));
+        }
+
+        [Fact]
+        public void DateStringsKeepUtcAndFixedWidths()
+        {
+            DateTime utc = new DateTime(2024, 5, 1, 3, 4, 5, 67, DateTimeKind.Utc);
+            Assert.Equal("2024-05-01T03:04:05.067Z", DateUtils.UtcToStringWithMs(utc));
+            Assert.Equal(utc.AddMilliseconds(-67), DateUtils.DateFromDateTimeString(DateUtils.UtcToStringNoMs(utc)));
+            Assert.Equal(DateTimeKind.Utc, DateUtils.DateFromDateTimeString("2024-05-01T03:04:05Z").Kind);
+            Assert.Equal(utc, DateUtils.ToUxTimeUtc(utc).FromUxTimeUtc().AddMilliseconds(67));
+            Assert.Equal("-0:01:05", DateUtils.ShortStringFromInterval(TimeSpan.FromSeconds(-65), true));
+            Assert.Equal(DateTime.MaxValue.Ticks, DateUtils.AddTimeSpan(DateTime.MaxValue.AddDays(-1), TimeSpan.FromDays(7)).Ticks);
+        }
+
+        [Fact]
         public void NmeaCoderFramesAndRejectsBadChecksum()
         {
             Assert.Equal("$PMTK101*32", NmeaCoder.Encode("PMTK101"));
