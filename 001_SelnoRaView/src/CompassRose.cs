@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using SelnoRa.Framework;
-using SelnoRa.Com;
 using SelnoRa.Model;
 
 namespace SelnoRa.View

@@ -1,13 +1,9 @@
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using SelnoRa.Com;
-using SelnoRa.Data;
 using SelnoRa.Model;
 using SelnoRa.Framework;
-using SelnoRa.TrackLog;
 using SelnoRa.Device;
-using SelnoRa.Speech;
 
 namespace SelnoRa.View
 {

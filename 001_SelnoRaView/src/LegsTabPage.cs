@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using SelnoRa.Framework.Modules;
 using SelnoRa.Model;
 using SelnoRa.Framework;
-using SelnoRa.Model.Reports;
 
 namespace SelnoRa.View
 {

@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using System.Security.Cryptography;
 
 using SelnoRa.Model;
-using SelnoRa.Framework.Net;
-using SelnoRa.Framework.Modules;
 
 namespace SelnoRa.View
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 using SelnoRa.Framework;
-using SelnoRa.Model.CloudInterface.Response;
-using SelnoRa.Model.CloudInterface.Settings;
 using SelnoRa.View.Controls;
 
 namespace SelnoRa.View.Cloud
