@@ -77,10 +77,30 @@ namespace SelnoRa.Framework
             return (deg < 0 ? negative : positive) + " " + d.ToString(degFormat, NumberFormat) + " " + m.ToString("00.0000", NumberFormat);
         }
 
+        // Along the rhumb line or the great circle, as Settings.DistanceCalculationMethod says.
+        private static bool Rhumb { get { return Settings.DistanceCalculationMethod == Settings.DistCalculationMethod.Rhumb; } }
+
+        // Stretch of latitude on a Mercator chart, with the factor that turns longitude into distance.
+        private static double RhumbScale(double p1, double p2, out double dpsi)
+        {
+            dpsi = Math.Log(Math.Tan(Math.PI / 4 + p2 / 2) / Math.Tan(Math.PI / 4 + p1 / 2));
+            return Math.Abs(dpsi) > 1e-12 ? (p2 - p1) / dpsi : Math.Cos(p1);
+        }
+
+        private static double LongitudeDifference(double lon1, double lon2)
+        {
+            return DegreesToRadians((lon2 - lon1 + 540.0) % 360.0 - 180.0);
+        }
+
         public static double ComputeDistance(double lat1, double lon1, double lat2, double lon2)
         {
             double p1 = DegreesToRadians(lat1), p2 = DegreesToRadians(lat2);
-            double dp = p2 - p1, dl = DegreesToRadians(lon2 - lon1);
+            double dp = p2 - p1, dl = LongitudeDifference(lon1, lon2), dpsi;
+            if (Rhumb)
+            {
+                double q = RhumbScale(p1, p2, out dpsi);
+                return Math.Sqrt(dp * dp + q * q * dl * dl) * EarthRadiusMeter;
+            }
             double a = Math.Sin(dp / 2) * Math.Sin(dp / 2) + Math.Cos(p1) * Math.Cos(p2) * Math.Sin(dl / 2) * Math.Sin(dl / 2);
             return 2 * EarthRadiusMeter * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
         }
@@ -88,18 +108,32 @@ namespace SelnoRa.Framework
         public static double ComputeAngle(double lat1, double lon1, double lat2, double lon2)
         {
             double p1 = DegreesToRadians(lat1), p2 = DegreesToRadians(lat2);
-            double dl = DegreesToRadians(lon2 - lon1);
+            double dl = LongitudeDifference(lon1, lon2), dpsi;
             double y = Math.Sin(dl) * Math.Cos(p2);
             double x = Math.Cos(p1) * Math.Sin(p2) - Math.Sin(p1) * Math.Cos(p2) * Math.Cos(dl);
+            if (Rhumb)
+            {
+                RhumbScale(p1, p2, out dpsi);
+                y = dl;
+                x = dpsi;
+            }
             return (RadiansToDegrees(Math.Atan2(y, x)) + 360.0) % 360.0;
         }
 
         public static void ComputeLatLon(double lat, double lon, double distanceMeter, double bearing, out double latOut, out double lonOut)
         {
             double p1 = DegreesToRadians(lat), l1 = DegreesToRadians(lon);
-            double d = distanceMeter / EarthRadiusMeter, b = DegreesToRadians(bearing);
-            double p2 = Math.Asin(Math.Sin(p1) * Math.Cos(d) + Math.Cos(p1) * Math.Sin(d) * Math.Cos(b));
-            double l2 = l1 + Math.Atan2(Math.Sin(b) * Math.Sin(d) * Math.Cos(p1), Math.Cos(d) - Math.Sin(p1) * Math.Sin(p2));
+            double d = distanceMeter / EarthRadiusMeter, b = DegreesToRadians(bearing), p2, l2, dpsi;
+            if (Rhumb)
+            {
+                p2 = p1 + d * Math.Cos(b);
+                l2 = l1 + d * Math.Sin(b) / RhumbScale(p1, p2, out dpsi);
+            }
+            else
+            {
+                p2 = Math.Asin(Math.Sin(p1) * Math.Cos(d) + Math.Cos(p1) * Math.Sin(d) * Math.Cos(b));
+                l2 = l1 + Math.Atan2(Math.Sin(b) * Math.Sin(d) * Math.Cos(p1), Math.Cos(d) - Math.Sin(p1) * Math.Sin(p2));
+            }
             latOut = RadiansToDegrees(p2);
             lonOut = (RadiansToDegrees(l2) + 540.0) % 360.0 - 180.0;
         }

@@ -55,6 +55,19 @@ namespace SelnoRa.Tests
             double lat, lon;
             TtMath.ComputeLatLon(-37.8, 144.9, 5000, 225, out lat, out lon);
             Assert.Equal(5000, TtMath.ComputeDistance(-37.8, 144.9, lat, lon), 3);
+            Assert.Equal(90, TtMath.ComputeAngle(60, 0, 60, 10), 6);
+            Settings.DistanceCalculationMethod = Settings.DistCalculationMethod.GreatCircle;
+            try
+            {
+                Assert.Equal(85.7, TtMath.ComputeAngle(60, 0, 60, 10), 1);
+                Assert.Equal(111195, TtMath.ComputeDistance(0, 0, 0, 1), 0);
+                TtMath.ComputeLatLon(-37.8, 144.9, 5000, 225, out lat, out lon);
+                Assert.Equal(225, TtMath.ComputeAngle(-37.8, 144.9, lat, lon), 1);
+            }
+            finally
+            {
+                Settings.DistanceCalculationMethod = Settings.DistCalculationMethod.Rhumb;
+            }
             Assert.Equal(-20, TtMath.Veer(10, 350));
             Assert.Equal(20.0, TtMath.Veer(350.0, 10.0), 9);
         }
