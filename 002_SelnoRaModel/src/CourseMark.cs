@@ -102,14 +102,14 @@ namespace SelnoRa.Model
     }
 
     /// <summary>
-    /// Shifts every stored offset by the change in reference time. Moving the reference 60 s later
-    /// adds 60 to each offset.
+    /// Shifts every stored offset by the change in reference time, so each drag keeps its time.
+    /// Moving the reference 60 s later takes 60 from each offset.
     /// </summary>
     public virtual void UpdateReferenceTime( DateTime referenceTime ) {
       if ( _positions != null ) {
         double shift = referenceTime.Subtract( _referenceTime ).TotalSeconds;
         for ( int i = 0; i < _positionOffsets.Count; i++ ) {
-          _positionOffsets[i] += shift;
+          _positionOffsets[i] -= shift;
         }
       }
       _referenceTime = referenceTime;

@@ -4,6 +4,36 @@ using SelnoRa.Framework;
 namespace SelnoRa.Model
 {
     /// <summary>
+    /// A race-committee flag signal; equal events are the same signal, so a list keeps it once.
+    /// </summary>
+    public class RaceEvent
+    {
+        public DateTime Utc;
+        public string Action;
+        public string Fleet;
+        public string Signal;
+
+        public RaceEvent(DateTime utc, string action, string fleet, string signal)
+        {
+            Utc = utc;
+            Action = action;
+            Fleet = fleet;
+            Signal = signal;
+        }
+
+        public override bool Equals(object obj)
+        {
+            RaceEvent other = obj as RaceEvent;
+            return other != null && Utc == other.Utc && Action == other.Action && Fleet == other.Fleet && Signal == other.Signal;
+        }
+
+        public override int GetHashCode()
+        {
+            return Utc.GetHashCode() ^ (Signal ?? "").GetHashCode() ^ (Fleet ?? "").GetHashCode();
+        }
+    }
+
+    /// <summary>
     /// Key names for the fields of a race event.
     /// </summary>
     public static class RaceEventKeys {
