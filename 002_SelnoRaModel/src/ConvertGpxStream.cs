@@ -258,7 +258,7 @@ namespace SelnoRa.Model
             xw.WriteEndElement();
 
             // Only a standard event writes the start and finish pins as waypoints.
-            if (eventData.Type == EventData.EventType.Standard) {
+            if (eventData.Type == EventData.EventType.YachtRace) {
                 WriteWayPoint(xw, eventData.StartPin);
                 WriteWayPoint(xw, eventData.FinishPin);
             }

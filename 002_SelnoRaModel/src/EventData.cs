@@ -85,6 +85,7 @@ namespace SelnoRa.Model
             _wind = new WindData(_startTime);
             RallySchedule = new RallySchedule(this);
             RallyResults = new RallyResults(this);
+            RallyPenalties = new RallyPenalties();
             YachtClass = string.Empty;
             TimeZone = string.Empty;
             NameContext = YearContext = MonthContext = string.Empty;
@@ -175,6 +176,7 @@ namespace SelnoRa.Model
         public AnalysisSettings AnalysisSettings { get { return Settings.Analysis; } }
         public RallySchedule RallySchedule { get; private set; }
         public RallyResults RallyResults { get; private set; }
+        public RallyPenalties RallyPenalties { get; private set; }
         #endregion
 
         #region Start times and time window
@@ -322,6 +324,13 @@ namespace SelnoRa.Model
                 _defaultCourse = names;
             else
                 fd.Course = names;
+            CreateCourseMarks(names, landMarks);
+            HashSet<string> used = new HashSet<string>(_defaultCourse.Concat(_fleets.Where(f => f.Course != null).SelectMany(f => f.Course)));
+            _marks.RemoveAll(m => !IsLineMark(m) && !used.Contains(m.Name));
+        }
+
+        private void CreateCourseMarks(string[] names, LandMarks landMarks)
+        {
             foreach (string name in names)
             {
                 if (GetMark(name) != null)
@@ -340,8 +349,6 @@ namespace SelnoRa.Model
                     AddMark(_marks, cm);
                 }
             }
-            HashSet<string> used = new HashSet<string>(_defaultCourse.Concat(_fleets.Where(f => f.Course != null).SelectMany(f => f.Course)));
-            _marks.RemoveAll(m => !IsLineMark(m) && !used.Contains(m.Name));
         }
 
         private static void LayOnLandMark(CourseMark mark, LandMarks landMarks)
@@ -538,7 +545,6 @@ namespace SelnoRa.Model
             return Start;
         }
 
-        public RallyRule[] RallyPenalties { get { return Finish == null ? new RallyRule[0] : Finish.RallyRules; } }
         #endregion
 
         #region Hazards
@@ -802,6 +808,7 @@ namespace SelnoRa.Model
                     break;
                 case "EventData":
                     CreateLineMarks();
+                    CreateCourseMarks(_defaultCourse.Concat(_fleets.Where(f => f.Course != null).SelectMany(f => f.Course)).ToArray(), null);
                     break;
             }
         }

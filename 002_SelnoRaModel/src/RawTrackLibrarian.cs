@@ -80,7 +80,7 @@ namespace SelnoRa.Model
             // A zero Span means no window, so the full converted track is saved untrimmed.
             if (eventData.Span.TotalMinutes != 0)
             {
-                TimeSpan ts = TimeSpan.FromMinutes(eventData.TrimMinutes);
+                TimeSpan ts = TimeSpan.FromMinutes(eventData.TrimMinutesPriorStart);
                 // The window opens TrimMinutes before the event start and is widened by the same
                 // amount; e.g. start 10:00, Span 2h, Trim 15 gives 09:45 for 2h15m, ending at the
                 // original 12:00.

@@ -1113,7 +1113,7 @@ namespace SelnoRa.Model
 				if (last == -1)
 					last = track.LastIndex;
 			}
-			bool freeStartMode = eventData.StartAnalysisMode == EventData.StartMode.Free;
+			bool freeStartMode = eventData.StartAnalysisMode == EventData.StartMode.OpenStart;
 			bool multipleStarts = eventData.NumStarts > 1 && !eventData.UseFleets;
 			DateTime analysisUtc = DateUtils.AddTimeSpan(startUtc, eventData.AnalysisSettings.StartExpiryLimit);
 			// With several fleet starts and no fleets in use, the expiry counts from the latest

@@ -96,7 +96,7 @@ namespace SelnoRa.Model {
 			var courseElement = _xmlDoc.CreateElement( "Course" );
 			courseElement.SetAttribute( "Type", eventData.Type.ToString() );
 			_xmlDoc.DocumentElement.InsertAfter( courseElement, _xmlDoc.DocumentElement.LastChild );
-			if( eventData.Type == EventData.EventType.SailingRace ) {
+			if( eventData.Type == EventData.EventType.YachtRace ) {
 				// Order matters: start line, then course marks in sequence, then finish line, so
 				// readers can rebuild the course from element order.
 				CreateMarkTag( courseElement, eventData.StartBoat );
