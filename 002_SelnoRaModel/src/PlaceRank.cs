@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 
-using SelnoRa.Model.Mobile;
 
 namespace SelnoRa.Model
 {
