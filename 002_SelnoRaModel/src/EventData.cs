@@ -129,13 +129,13 @@ namespace SelnoRa.Model
             {
                 foreach (string n in new[] { "StartBoat", "StartPin", "FinishBoat", "FinishPin" })
                     if (GetMark(n) == null)
-                        AddMark(_marks, new CourseMark(_startTime, n, DefaultLat, DefaultLon, "DimGray") { IsLaid = false });
+                        AddMark(_marks, new CourseMark(_startTime, n, DefaultLat, DefaultLon, "DimGray"));
             }
             else
             {
                 foreach (string n in new[] { "Start", "Finish" })
                     if (GetMark(n) == null)
-                        AddMark(_marks, new GateMark(_startTime, n, DefaultLat, DefaultLon, "Yellow") { IsLaid = false });
+                        AddMark(_marks, new GateMark(_startTime, n, DefaultLat, DefaultLon, "Yellow"));
             }
         }
 
@@ -337,14 +337,14 @@ namespace SelnoRa.Model
                     continue;
                 if (GateMark.IsGateMark(name))
                 {
-                    GateMark gm = new GateMark(_startTime, name, DefaultLat, DefaultLon, "Yellow") { IsLaid = false };
+                    GateMark gm = new GateMark(_startTime, name, DefaultLat, DefaultLon, "Yellow");
                     LayOnLandMark(gm.GateA, landMarks);
                     LayOnLandMark(gm.GateB, landMarks);
                     AddMark(_marks, gm);
                 }
                 else
                 {
-                    CourseMark cm = new CourseMark(_startTime, name, DefaultLat, DefaultLon, "Blue") { IsLaid = false };
+                    CourseMark cm = new CourseMark(_startTime, name, DefaultLat, DefaultLon, "Blue");
                     LayOnLandMark(cm, landMarks);
                     AddMark(_marks, cm);
                 }
@@ -477,24 +477,18 @@ namespace SelnoRa.Model
             }
         }
 
-        private static double Distance(CourseMark a, CourseMark b)
-        {
-            return a == null || b == null ? 0.0 : TtMath.ComputeDistance(a.Lat, a.Lon, b.Lat, b.Lon);
-        }
-
         /// <summary>
         /// Metres from the end of a leg to the finish along the course: leg 0 ends at the start,
         /// leg i at course mark i-1.
         /// </summary>
         public double ComputeDistanceToFinishFromEndOfLeg(string fleet, int leg, Track track)
         {
-            string[] course = GetCourse(fleet);
-            List<CourseMark> route = new List<CourseMark> { Start };
-            route.AddRange(course.Select(GetMark));
-            route.Add(Finish);
+            List<LatLon> route = new List<LatLon> { StartLocation };
+            route.AddRange(GetCourse(fleet).Select(n => new LatLon(GetMark(n).Lat, GetMark(n).Lon)));
+            route.Add(FinishLocation);
             double dist = 0.0;
             for (int i = Math.Max(0, leg); i < route.Count - 1; i++)
-                dist += Distance(route[i], route[i + 1]);
+                dist += TtMath.ComputeDistance(route[i].Lat, route[i].Lon, route[i + 1].Lat, route[i + 1].Lon);
             return dist;
         }
 
@@ -516,7 +510,10 @@ namespace SelnoRa.Model
             string[] course = GetCourse(fleet);
             double dist = 0.0;
             for (int i = 0; i < course.Length; i++)
-                dist += Distance(GetMark(course[i]), GetMark(course[(i + 1) % course.Length]));
+            {
+                CourseMark a = GetMark(course[i]), b = GetMark(course[(i + 1) % course.Length]);
+                dist += TtMath.ComputeDistance(a.Lat, a.Lon, b.Lat, b.Lon);
+            }
             return dist;
         }
 

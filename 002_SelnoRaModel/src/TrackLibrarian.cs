@@ -186,6 +186,7 @@ namespace SelnoRa.Model
                 tdl.AnalyseFull();
                 tdl.SelectFirst();
             }
+            tdl.PlayerSettings.LoadEventPath(eventPath);
             tdl.ResumeNotifications();
         }
 
@@ -199,14 +200,9 @@ namespace SelnoRa.Model
             tdl.AnalyseFull();
         }
 
-        private static string EventDataFile(string eventPath)
-        {
-            return TrackLibrary.GetEventDataPath(eventPath);
-        }
-
         public static bool IsEventLocked(string eventPath)
         {
-            string path = EventDataFile(eventPath);
+            string path = TrackLibrary.GetEventDataPath(eventPath);
             return File.Exists(path) && (File.GetAttributes(path) & FileAttributes.ReadOnly) != 0;
         }
 
