@@ -61,18 +61,9 @@ namespace SelnoRa.Model
     }
 
     /// <summary>
-    /// Penalty points of a rally: per second early or late at a timed gate, and for a missed gate.
-    /// </summary>
-    public class RallyPenalties
-    {
-        public double PointsPerSecondEarly = 1.0;
-        public double PointsPerSecondLate = 1.0;
-        public double GateMissPoints = 300.0;
-    }
-
-    /// <summary>
-    /// One boat's rally score: a result per gate, placed at the track record where it was judged,
-    /// plus the judges' scores. Lower is better.
+    /// One boat's rally score: a point per second early or late at each gate, placed at the track
+    /// record where it was judged, plus the judges' scores. Lower is better. A missed gate, or one
+    /// reached over a leg sailed faster than a max speed rule, scores as five minutes off.
     /// </summary>
     public class RallyResult
     {
@@ -82,29 +73,42 @@ namespace SelnoRa.Model
             public double Score { get; set; }
         }
 
-        RallyPenalties _penalties;
+        const double GateMissScore = 300.0;
+        RallyRule[] _rules;
         List<RallyJudgedResult> _judged;
         List<GateResult> _gates = new List<GateResult>();
+        GateMark _lastGate;
+        DateTime _lastPassUtc;
 
-        public RallyResult(TrackData td, List<RallyJudgedResult> judged, RallyPenalties penalties)
+        public RallyResult(TrackData td, List<RallyJudgedResult> judged, RallyRule[] rules)
         {
             TrackeeName = td.Trackee.Name;
             _judged = judged ?? new List<RallyJudgedResult>();
-            _penalties = penalties ?? new RallyPenalties();
+            _rules = rules ?? new RallyRule[0];
         }
 
         public string TrackeeName { get; private set; }
 
         public void AddResult(GateMark gate, double lat, double lon, DateTime startUtc, TimeSpan expected, DateTime passUtc, int recordIndex)
         {
-            double seconds = passUtc.Subtract(DateUtils.AddTimeSpan(startUtc, expected)).TotalSeconds;
-            double score = seconds < 0 ? -seconds * _penalties.PointsPerSecondEarly : seconds * _penalties.PointsPerSecondLate;
+            double score = Math.Abs(passUtc.Subtract(DateUtils.AddTimeSpan(startUtc, expected)).TotalSeconds);
+            if (_lastGate != null && passUtc > _lastPassUtc)
+            {
+                double legKmh = TtMath.SpeedKmh(TtMath.ComputeDistance(_lastGate.Lat, _lastGate.Lon, gate.Lat, gate.Lon), passUtc.Subtract(_lastPassUtc));
+                foreach (RallyRule rule in _rules)
+                {
+                    if (rule.GetRule == RallyRule.Rule.MaxSpeed && legKmh > rule.MaxSpeedKmh)
+                        score = GateMissScore;
+                }
+            }
+            _lastGate = gate;
+            _lastPassUtc = passUtc;
             _gates.Add(new GateResult { RecordIndex = recordIndex, Score = score });
         }
 
         public void RecordGateMiss(EventData ed, GateMark gate, DateTime startUtc, TimeSpan expected, int recordIndex)
         {
-            _gates.Add(new GateResult { RecordIndex = recordIndex, Score = _penalties.GateMissPoints });
+            _gates.Add(new GateResult { RecordIndex = recordIndex, Score = GateMissScore });
         }
 
         // The score of the gates judged up to the record, plus the judges' scores.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SelnoRa.Util;
 
 namespace SelnoRa.Model
 {
