@@ -14,7 +14,7 @@ namespace SelnoRa.Framework
         private const string _eventDataFile = "Event.xml";
         private const string _invalidChars = "\\/:*?\"<>|";
 
-        public static string TrackRoot { get { return Folder(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "My Tracks"); } }
+        public static string TrackRoot { get { return Folder(Environment.GetEnvironmentVariable("SELNORA_DOCUMENTS") ?? Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "My Tracks"); } }
         public static string LoadedTracksDir { get { return Folder(TrackRoot, "Loaded Tracks"); } }
         public static string BackupDir { get { return Folder(AppDataDir, "Backup"); } }
         public static string ErrorDir { get { return Folder(AppDataDir, "Errors"); } }

@@ -7,6 +7,7 @@ using Microsoft.Win32;
 using System.Collections.Specialized;
 using System.Reflection;
 using SelnoRa.Framework;
+using SelnoRa.Framework.Modules;
 using System.Diagnostics;
 
 namespace SelnoRa.Model {
