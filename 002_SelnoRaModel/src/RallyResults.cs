@@ -61,9 +61,18 @@ namespace SelnoRa.Model
     }
 
     /// <summary>
-    /// One boat's rally score: a point per second early or late at each gate, placed at the track
-    /// record where it was judged, plus the judges' scores. Lower is better. A missed gate, or one
-    /// reached over a leg sailed faster than a max speed rule, scores as five minutes off.
+    /// Penalty points of a rally: per second early or late at a timed gate, and for a missed gate.
+    /// </summary>
+    public class RallyPenalties
+    {
+        public double PointsPerSecond = 1.0;
+        public double GateMissPoints = 300.0;
+    }
+
+    /// <summary>
+    /// One boat's rally score: penalty points per second early or late at each gate, placed at the
+    /// track record where it was judged, plus the judges' scores. Lower is better. A missed gate,
+    /// or one reached over a leg sailed faster than the gate's max speed rule, scores as missed.
     /// </summary>
     public class RallyResult
     {
@@ -73,32 +82,31 @@ namespace SelnoRa.Model
             public double Score { get; set; }
         }
 
-        const double GateMissScore = 300.0;
-        RallyRule[] _rules;
+        RallyPenalties _penalties;
         List<RallyJudgedResult> _judged;
         List<GateResult> _gates = new List<GateResult>();
         GateMark _lastGate;
         DateTime _lastPassUtc;
 
-        public RallyResult(TrackData td, List<RallyJudgedResult> judged, RallyRule[] rules)
+        public RallyResult(TrackData td, List<RallyJudgedResult> judged, RallyPenalties penalties)
         {
             TrackeeName = td.Trackee.Name;
             _judged = judged ?? new List<RallyJudgedResult>();
-            _rules = rules ?? new RallyRule[0];
+            _penalties = penalties ?? new RallyPenalties();
         }
 
         public string TrackeeName { get; private set; }
 
         public void AddResult(GateMark gate, double lat, double lon, DateTime startUtc, TimeSpan expected, DateTime passUtc, int recordIndex)
         {
-            double score = Math.Abs(passUtc.Subtract(DateUtils.AddTimeSpan(startUtc, expected)).TotalSeconds);
+            double score = Math.Abs(passUtc.Subtract(DateUtils.AddTimeSpan(startUtc, expected)).TotalSeconds) * _penalties.PointsPerSecond;
             if (_lastGate != null && passUtc > _lastPassUtc)
             {
                 double legKmh = TtMath.SpeedKmh(TtMath.ComputeDistance(_lastGate.Lat, _lastGate.Lon, gate.Lat, gate.Lon), passUtc.Subtract(_lastPassUtc));
-                foreach (RallyRule rule in _rules)
+                foreach (RallyRule rule in gate.RallyRules)
                 {
                     if (rule.GetRule == RallyRule.Rule.MaxSpeed && legKmh > rule.MaxSpeedKmh)
-                        score = GateMissScore;
+                        score = _penalties.GateMissPoints;
                 }
             }
             _lastGate = gate;
@@ -108,7 +116,7 @@ namespace SelnoRa.Model
 
         public void RecordGateMiss(EventData ed, GateMark gate, DateTime startUtc, TimeSpan expected, int recordIndex)
         {
-            _gates.Add(new GateResult { RecordIndex = recordIndex, Score = GateMissScore });
+            _gates.Add(new GateResult { RecordIndex = recordIndex, Score = _penalties.GateMissPoints });
         }
 
         // The score of the gates judged up to the record, plus the judges' scores.
