@@ -186,7 +186,7 @@ namespace SelnoRa.Model
         /// <summary>
         /// Add tracks to the lits from a list of TrackData
         /// </summary>
-        public void AddTracksFromTrackData(TrackData trackData, TrackSplitMode splitMode)
+        public void AddTracksFromTrackData(TrackData trackData, TrackSplitMode splitMode = TrackSplitMode.AutoSplit)
         {
             if (trackData.Records.Count == 0)
             {
