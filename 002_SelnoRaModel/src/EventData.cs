@@ -85,6 +85,7 @@ namespace SelnoRa.Model
             _wind = new WindData(_startTime);
             RallySchedule = new RallySchedule(this);
             RallyResults = new RallyResults(this);
+            RallyPenalties = new RallyPenalties();
             YachtClass = string.Empty;
             TimeZone = string.Empty;
             NameContext = YearContext = MonthContext = string.Empty;
@@ -175,6 +176,7 @@ namespace SelnoRa.Model
         public AnalysisSettings AnalysisSettings { get { return Settings.Analysis; } }
         public RallySchedule RallySchedule { get; private set; }
         public RallyResults RallyResults { get; private set; }
+        public RallyPenalties RallyPenalties { get; private set; }
         #endregion
 
         #region Start times and time window
@@ -540,10 +542,6 @@ namespace SelnoRa.Model
             return Start;
         }
 
-        /// <summary>
-        /// The rally rules set on any of the course marks.
-        /// </summary>
-        public RallyRule[] RallyPenalties { get { return _marks.SelectMany(m => m.RallyRules).ToArray(); } }
         #endregion
 
         #region Hazards
