@@ -223,7 +223,7 @@ namespace SelnoRa.Model
 
         public DateTime GetStartTime(string fleet)
         {
-            FleetData fd = _fleets.Find(f => f.Name == fleet);
+            FleetData fd = FindFleet(fleet);
             return fd == null ? _startTime : DateUtils.AddTimeSpan(_startTime, fd.StartOffset);
         }
 
@@ -278,14 +278,18 @@ namespace SelnoRa.Model
         }
 
         /// <summary>
-        /// The event fleet a boat sails in: its own fleet when the event has it, compared without
-        /// case; "" when fleets are off or the fleet is unknown.
+        /// The event fleet a boat sails in: its own fleet when the event has it (fleet names are
+        /// compared without case); "" when fleets are off or the fleet is unknown.
         /// </summary>
         public string MatchFleet(string trackeeFleet)
         {
-            if (!UseFleets || string.IsNullOrEmpty(trackeeFleet))
-                return "";
-            return GetFleets().FirstOrDefault(f => string.Equals(f, trackeeFleet, StringComparison.OrdinalIgnoreCase)) ?? "";
+            FleetData fd = UseFleets ? FindFleet(trackeeFleet) : null;
+            return fd == null ? "" : fd.Name;
+        }
+
+        private FleetData FindFleet(string fleet)
+        {
+            return string.IsNullOrEmpty(fleet) ? null : _fleets.Find(f => string.Equals(f.Name, fleet, StringComparison.OrdinalIgnoreCase));
         }
 
         public void RemoveFleetAt(int index)
@@ -302,7 +306,7 @@ namespace SelnoRa.Model
         /// </summary>
         public string[] GetCourse(string fleet)
         {
-            FleetData fd = string.IsNullOrEmpty(fleet) ? null : _fleets.Find(f => f.Name == fleet);
+            FleetData fd = FindFleet(fleet);
             return fd == null || fd.Course == null ? _defaultCourse : fd.Course;
         }
 
@@ -319,7 +323,7 @@ namespace SelnoRa.Model
         public void SetCourse(string fleet, string course, LandMarks landMarks)
         {
             string[] names = course.Split(new[] { ' ', '\t', ',' }, StringSplitOptions.RemoveEmptyEntries);
-            FleetData fd = string.IsNullOrEmpty(fleet) ? null : _fleets.Find(f => f.Name == fleet);
+            FleetData fd = FindFleet(fleet);
             if (fd == null)
                 _defaultCourse = names;
             else

@@ -202,6 +202,37 @@ namespace SelnoRa.Tests
         }
 
         [Fact]
+        public void SetCourseLaysNewMarksOnLandmarksAndDropsUnusedOnes()
+        {
+            EventData ed = LoadSample();
+            LandMarks landMarks = new LandMarks();
+            landMarks.Add(LandMark.NewWithColorString("3", -37.75, 144.85, "Red"));
+            ed.SetCourse("Silver", "1 3", landMarks);
+            Assert.Equal(-37.75, ed.GetMark("3").Lat, 6);
+            Assert.True(ed.GetMark("3").IsLaid);
+            ed.SetCourse("", "3", landMarks);
+            Assert.Null(ed.GetMark("2a-2b"));
+            Assert.Equal(-37.78, ed.GetMark("1").Lat, 6);
+            Assert.Equal("1 3", ed.GetCourseString("Silver"));
+            Assert.Equal("3", ed.GetCourseString("Gold"));
+        }
+
+        [Fact]
+        public void ChangingTheEventTypeLaysTheNewLineWhereTheOldOneWas()
+        {
+            EventData ed = LoadSample();
+            ed.ChangeEventType(EventData.EventType.YachtRace);
+            Assert.Null(ed.GetMark("Start"));
+            Assert.Equal(144.89, ed.StartBoat.Lon, 6);
+            Assert.Equal(144.91, ed.StartPin.Lon, 6);
+            Assert.Equal(144.90, ed.StartLocation.Lon, 6);
+            Assert.False(ed.FinishBoat.IsLaid);
+            ed.ChangeEventType(EventData.EventType.GeneralRace);
+            Assert.Null(ed.StartBoat);
+            Assert.Equal(144.90, ed.Start.Lon, 6);
+        }
+
+        [Fact]
         public void LockedEventsAndTheAutoPlayList()
         {
             TrackDataList tdl = new TrackDataList();
