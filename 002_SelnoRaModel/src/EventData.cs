@@ -46,6 +46,19 @@ namespace SelnoRa.Model
         }
 
         /// <summary>
+        /// A new event with its start and finish line and no course (for the missing CreateRaces and
+        /// rally pages, which build events).
+        /// </summary>
+        public EventData(EventType type, DateTime startLocalTime, TimeSpan span)
+        {
+            _startTime = startLocalTime.ToUniversalTime();
+            Init();
+            _type = type;
+            Span = span;
+            CreateLineMarks();
+        }
+
+        /// <summary>
         /// Copies the course, marks, hazards, fleets and options to a new start and span; tracks,
         /// results and publish parameters are not copied.
         /// </summary>
