@@ -65,14 +65,14 @@ namespace SelnoRa.Model
     /// </summary>
     public class RallyPenalties
     {
-        public double PointsPerSecondEarly = 1.0;
-        public double PointsPerSecondLate = 1.0;
+        public double PointsPerSecond = 1.0;
         public double GateMissPoints = 300.0;
     }
 
     /// <summary>
-    /// One boat's rally score: a result per gate, placed at the track record where it was judged,
-    /// plus the judges' scores. Lower is better.
+    /// One boat's rally score: penalty points per second early or late at each gate, placed at the
+    /// track record where it was judged, plus the judges' scores. Lower is better. A missed gate,
+    /// or one reached over a leg sailed faster than the gate's max speed rule, scores as missed.
     /// </summary>
     public class RallyResult
     {
@@ -85,6 +85,8 @@ namespace SelnoRa.Model
         RallyPenalties _penalties;
         List<RallyJudgedResult> _judged;
         List<GateResult> _gates = new List<GateResult>();
+        GateMark _lastGate;
+        DateTime _lastPassUtc;
 
         public RallyResult(TrackData td, List<RallyJudgedResult> judged, RallyPenalties penalties)
         {
@@ -97,8 +99,18 @@ namespace SelnoRa.Model
 
         public void AddResult(GateMark gate, double lat, double lon, DateTime startUtc, TimeSpan expected, DateTime passUtc, int recordIndex)
         {
-            double seconds = passUtc.Subtract(DateUtils.AddTimeSpan(startUtc, expected)).TotalSeconds;
-            double score = seconds < 0 ? -seconds * _penalties.PointsPerSecondEarly : seconds * _penalties.PointsPerSecondLate;
+            double score = Math.Abs(passUtc.Subtract(DateUtils.AddTimeSpan(startUtc, expected)).TotalSeconds) * _penalties.PointsPerSecond;
+            if (_lastGate != null && passUtc > _lastPassUtc)
+            {
+                double legKmh = TtMath.SpeedKmh(TtMath.ComputeDistance(_lastGate.Lat, _lastGate.Lon, gate.Lat, gate.Lon), passUtc.Subtract(_lastPassUtc));
+                foreach (RallyRule rule in gate.RallyRules)
+                {
+                    if (rule.GetRule == RallyRule.Rule.MaxSpeed && legKmh > rule.MaxSpeedKmh)
+                        score = _penalties.GateMissPoints;
+                }
+            }
+            _lastGate = gate;
+            _lastPassUtc = passUtc;
             _gates.Add(new GateResult { RecordIndex = recordIndex, Score = score });
         }
 
