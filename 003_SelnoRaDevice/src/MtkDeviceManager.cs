@@ -44,7 +44,7 @@ namespace SelnoRa.Device
         
         private string[] _nameData = new string[0];
 
-        public MtkDeviceManager(SerialGpsDriver device)
+        public MtkDeviceManager(ISerialGpsDriver device)
         {
             _mtk = new MtkDevice(device);
             _mtk.PositionReceivedEvent += SetPositionReceived;

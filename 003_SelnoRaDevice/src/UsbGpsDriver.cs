@@ -44,7 +44,7 @@ namespace SelnoRa.Device
             return drives.ToArray();
         }
 
-        public bool IsOpen
+        public virtual bool IsOpen
         {
             get
             {
@@ -56,7 +56,7 @@ namespace SelnoRa.Device
             _drive = null;
         }
 
-        public string Name
+        public virtual string Name
         {
             get
             {
@@ -64,7 +64,7 @@ namespace SelnoRa.Device
             }
         }
 
-        public long Capacity
+        public virtual long Capacity
         {
             get
             {
@@ -72,7 +72,7 @@ namespace SelnoRa.Device
             }
         }
 
-        public long BytesUsed
+        public virtual long BytesUsed
         {
             get
             {
