@@ -14,6 +14,7 @@ namespace SelnoRa.Model
 			Cloud,			// From cloud location (which may result in a cached file)
 			LiveUpdate,		// From YB-Track cumulative record file
 			Simulation,		// From a GPS simulator
+			LogToXml = Import,
 		}
 
 		List<Track> _tracks = new List<Track>();
@@ -1112,7 +1113,7 @@ namespace SelnoRa.Model
 				if (last == -1)
 					last = track.LastIndex;
 			}
-			bool freeStartMode = eventData.StartAnalysisMode == EventData.StartMode.Free;
+			bool freeStartMode = eventData.StartAnalysisMode == EventData.StartMode.OpenStart;
 			bool multipleStarts = eventData.NumStarts > 1 && !eventData.UseFleets;
 			DateTime analysisUtc = DateUtils.AddTimeSpan(startUtc, eventData.AnalysisSettings.StartExpiryLimit);
 			// With several fleet starts and no fleets in use, the expiry counts from the latest
@@ -1358,7 +1359,7 @@ namespace SelnoRa.Model
 			Dictionary<string, DateTime> firstFinisherByFleet = new Dictionary<string, DateTime>();
 			foreach (TrackData trkData in boats)
 			{
-				if (trkData._currentTrackIndex != -1 && trkData._hasCourseFinish && trkData.ResultCode.Status() == ResultCode.None)
+				if (trkData._currentTrackIndex != -1 && trkData._hasCourseFinish && trkData.ResultCode == ResultCode.None)
 				{
 					string fleet = eventData.MatchFleet(trkData.Trackee.Fleet);
 					DateTime previous;
