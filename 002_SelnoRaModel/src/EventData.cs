@@ -46,6 +46,19 @@ namespace SelnoRa.Model
         }
 
         /// <summary>
+        /// A new event with its start and finish line and no course (for the missing CreateRaces and
+        /// rally pages, which build events).
+        /// </summary>
+        public EventData(EventType type, DateTime startLocalTime, TimeSpan span)
+        {
+            _startTime = startLocalTime.ToUniversalTime();
+            Init();
+            _type = type;
+            Span = span;
+            CreateLineMarks();
+        }
+
+        /// <summary>
         /// Copies the course, marks, hazards, fleets and options to a new start and span; tracks,
         /// results and publish parameters are not copied.
         /// </summary>
@@ -85,6 +98,7 @@ namespace SelnoRa.Model
             _wind = new WindData(_startTime);
             RallySchedule = new RallySchedule(this);
             RallyResults = new RallyResults(this);
+            RallyPenalties = new RallyPenalties();
             YachtClass = string.Empty;
             TimeZone = string.Empty;
             NameContext = YearContext = MonthContext = string.Empty;
@@ -175,6 +189,7 @@ namespace SelnoRa.Model
         public AnalysisSettings AnalysisSettings { get { return Settings.Analysis; } }
         public RallySchedule RallySchedule { get; private set; }
         public RallyResults RallyResults { get; private set; }
+        public RallyPenalties RallyPenalties { get; private set; }
         #endregion
 
         #region Start times and time window
@@ -221,7 +236,7 @@ namespace SelnoRa.Model
 
         public DateTime GetStartTime(string fleet)
         {
-            FleetData fd = _fleets.Find(f => f.Name == fleet);
+            FleetData fd = FindFleet(fleet);
             return fd == null ? _startTime : DateUtils.AddTimeSpan(_startTime, fd.StartOffset);
         }
 
@@ -276,14 +291,18 @@ namespace SelnoRa.Model
         }
 
         /// <summary>
-        /// The event fleet a boat sails in: its own fleet when the event has it, compared without
-        /// case; "" when fleets are off or the fleet is unknown.
+        /// The event fleet a boat sails in: its own fleet when the event has it (fleet names are
+        /// compared without case); "" when fleets are off or the fleet is unknown.
         /// </summary>
         public string MatchFleet(string trackeeFleet)
         {
-            if (!UseFleets || string.IsNullOrEmpty(trackeeFleet))
-                return "";
-            return GetFleets().FirstOrDefault(f => string.Equals(f, trackeeFleet, StringComparison.OrdinalIgnoreCase)) ?? "";
+            FleetData fd = UseFleets ? FindFleet(trackeeFleet) : null;
+            return fd == null ? "" : fd.Name;
+        }
+
+        private FleetData FindFleet(string fleet)
+        {
+            return string.IsNullOrEmpty(fleet) ? null : _fleets.Find(f => string.Equals(f.Name, fleet, StringComparison.OrdinalIgnoreCase));
         }
 
         public void RemoveFleetAt(int index)
@@ -300,7 +319,7 @@ namespace SelnoRa.Model
         /// </summary>
         public string[] GetCourse(string fleet)
         {
-            FleetData fd = string.IsNullOrEmpty(fleet) ? null : _fleets.Find(f => f.Name == fleet);
+            FleetData fd = FindFleet(fleet);
             return fd == null || fd.Course == null ? _defaultCourse : fd.Course;
         }
 
@@ -317,7 +336,7 @@ namespace SelnoRa.Model
         public void SetCourse(string fleet, string course, LandMarks landMarks)
         {
             string[] names = course.Split(new[] { ' ', '\t', ',' }, StringSplitOptions.RemoveEmptyEntries);
-            FleetData fd = string.IsNullOrEmpty(fleet) ? null : _fleets.Find(f => f.Name == fleet);
+            FleetData fd = FindFleet(fleet);
             if (fd == null)
                 _defaultCourse = names;
             else
@@ -540,10 +559,6 @@ namespace SelnoRa.Model
             return Start;
         }
 
-        /// <summary>
-        /// The rally rules set on any of the course marks.
-        /// </summary>
-        public RallyRule[] RallyPenalties { get { return _marks.SelectMany(m => m.RallyRules).ToArray(); } }
         #endregion
 
         #region Hazards
