@@ -34,15 +34,12 @@ namespace SelnoRa.View
             {
                 switch (mark.Type)
                 {
-                    case CourseMark.MarkType.LineEnd:
-                    case CourseMark.MarkType.LineCenter:
-                    case CourseMark.MarkType.RallyStart:
-                        // When the race finishes at the start, line marks are left out of the
-                        // list; the start line itself is never listed.
+                    case CourseMark.MarkType.FinishBoat:
+                    case CourseMark.MarkType.FinishPin:
+                    case CourseMark.MarkType.Finish:
+                        // When the race finishes at the start, the finish marks are left out.
                         if (_eventData.FinishAtStart) continue;
                         break;
-                    case CourseMark.MarkType.LineStart:
-                        continue;
                 };
 
                 // Items are keyed by mark name, so later lookups with GetMark or GetHazard, and
@@ -56,22 +53,22 @@ namespace SelnoRa.View
                 }
                 switch (mark.Type)
                 {
-                    case CourseMark.MarkType.LeewardGate:
+                    case CourseMark.MarkType.StartBoat:
                         listItem.ImageIndex = 0;
                         break;
-                    case CourseMark.MarkType.Normal:
+                    case CourseMark.MarkType.StartPin:
                         listItem.ImageIndex = 1;
                         break;
-                    case CourseMark.MarkType.LineEnd:
+                    case CourseMark.MarkType.FinishBoat:
                         listItem.ImageIndex = 2;
                         break;
-                    case CourseMark.MarkType.LineCenter:
+                    case CourseMark.MarkType.FinishPin:
                         listItem.ImageIndex = 3;
                         break;
-                    case CourseMark.MarkType.WindwardGate:
+                    case CourseMark.MarkType.Rounding:
                         listItem.ImageIndex = 4;
                         break;
-                    case CourseMark.MarkType.Gate:
+                    case CourseMark.MarkType.GateMarkCenter:
                         listItem.ImageIndex = 5;
                         break;
                     // Any type not handled above falls back to the windward gate icon (4).
@@ -83,17 +80,17 @@ namespace SelnoRa.View
             foreach (CourseMark mark in _eventData.ListHazards())
             {
                 ListViewItem listItem = lvMarks.Items.Add(mark.Name);
-                listItem.Tag = CourseMark.MarkType.Hazard;
+                listItem.Tag = CourseMark.MarkType.Fixed;
                 if (!mark.IsLaid)
                 {
                     listItem.ForeColor = Color.Red;
                 }
                 listItem.ImageIndex = 6;
             }
-            // The "add hazard" entry carries the Hazard tag like real hazards, so every lookup by
+            // The "add hazard" entry carries the hazards' Fixed tag like real hazards, so every lookup by
             // hazard name must exclude _addHazardString first.
             ListViewItem hazardItem = lvMarks.Items.Add(_addHazardString);
-            hazardItem.Tag = CourseMark.MarkType.Hazard;
+            hazardItem.Tag = CourseMark.MarkType.Fixed;
             hazardItem.ImageIndex = 7;
             hazardItem.ForeColor = Color.Blue;
             ListViewItem markLayItem = lvMarks.Items.Add(_markLayToolString);
@@ -122,8 +119,8 @@ namespace SelnoRa.View
             // events, and never for the start flag.
             bool isAdjustableRounding = mark != null
                 && _eventData != null
-                && _eventData.Type == EventData.EventType.Rally
-                && mark.Type != CourseMark.MarkType.StartFlag;
+                && _eventData.Type == EventData.EventType.LogRally
+                && mark.Type != CourseMark.MarkType.Start;
             if (!isAdjustableRounding)
             {
                 lbDistTurn.Hide();
@@ -220,7 +217,7 @@ namespace SelnoRa.View
                     CourseMark mark = _currentMark;
                     // Only a Gate type is redirected to an end here, while PopulateMarkEditor
                     // redirects any GateMark; the centre choice lays the gate mark itself.
-                    if (mark.Type == CourseMark.MarkType.Gate)
+                    if (mark.Type == CourseMark.MarkType.GateMarkCenter)
                     {
                         if (rbGateA.Checked)
                         {
@@ -292,7 +289,7 @@ namespace SelnoRa.View
                     {
                         CourseMark.MarkType type = (CourseMark.MarkType)item.Tag;
                         CourseMark mark = null;
-                        if (type == CourseMark.MarkType.Hazard)
+                        if (type == CourseMark.MarkType.Fixed)
                         {
                             if (name == _addHazardString)
                             {
@@ -413,7 +410,7 @@ namespace SelnoRa.View
             if (item.Tag != null)
             {
                 CourseMark.MarkType type = (CourseMark.MarkType)item.Tag;
-                if (type == CourseMark.MarkType.Hazard)
+                if (type == CourseMark.MarkType.Fixed)
                 {
                     if (item.Text != _addHazardString)
                     {
@@ -549,7 +546,7 @@ namespace SelnoRa.View
             }
             lbTrkLengthUnits.Text = Settings.DefaultLengthUnitsName;
 
-            if (_raceEditor.TrackDataList.EventType == EventData.EventType.Rally)
+            if (_raceEditor.TrackDataList.EventType == EventData.EventType.LogRally)
             {
                 lbTrkOptionLabel.Show();
                 lbTrkOptionUnits.Show();
@@ -587,7 +584,7 @@ namespace SelnoRa.View
                 cmbTrkCountry.Text = Countries.Sanitise(trk.Country);
                 flagTrk.Country = Countries.Get(cmbTrkCountry.Text);
                 // Handicaps can be edited only with club tools and never for rally events.
-                allowHandicap = (_raceEditor.TrackDataList.EventType != EventData.EventType.Rally);
+                allowHandicap = (_raceEditor.TrackDataList.EventType != EventData.EventType.LogRally);
             }
             else
             {
@@ -755,7 +752,7 @@ namespace SelnoRa.View
         private void tbTrkOption_Leave(object sender, EventArgs e)
         {
             if (_raceEditor.TrackDataList.Current != null &&
-                _raceEditor.TrackDataList.EventType == EventData.EventType.Rally)
+                _raceEditor.TrackDataList.EventType == EventData.EventType.LogRally)
             {
                 double speed = TtMath.ParseDouble(tbTrkOption.Text);
                 // Speed is stored in km/h; the input is in knots when knots are the default units,

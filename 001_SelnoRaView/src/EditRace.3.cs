@@ -43,7 +43,7 @@ namespace SelnoRa.View
             {
                 _inOperation = true;
                 Track currentTrack = trackData.CurrentTrack;
-                FileRecord currentRecord = currentTrack.CurrentRecord;
+                SelnoRa.Framework.LogRecord currentRecord = currentTrack.CurrentRecord;
                 // The button shows the current record's UTC time plus the track's current
                 // interval, converted to local time, so that the user can set the start there.
                 DateTime time = (currentRecord.utc + currentTrack.CurrentInterval).ToLocalTime();

@@ -19,17 +19,17 @@ namespace SelnoRa.View
 #region Static Functions to set and get type of EventData
     private static SelnoRa.Model.EventData.EventType IndexToEventType(int index)
     { switch (index) { 
-      case 1: return SelnoRa.Model.EventData.EventType.VariableDistance; 
-      case 2: return SelnoRa.Model.EventData.EventType.YachtRace;
-      case 3: return SelnoRa.Model.EventData.EventType.NavRally;
-      default: return SelnoRa.Model.EventData.EventType.CorinthianYachtRace;
+      case 1: return SelnoRa.Model.EventData.EventType.VariableLapsRace; 
+      case 2: return SelnoRa.Model.EventData.EventType.GeneralRace;
+      case 3: return SelnoRa.Model.EventData.EventType.LogRally;
+      default: return SelnoRa.Model.EventData.EventType.YachtRace;
     } }
 
     private static int EventTypeToIndex(SelnoRa.Model.EventData.EventType eventType)
     { switch (eventType) {
-        case SelnoRa.Model.EventData.EventType.VariableDistance: return 1;
-        case SelnoRa.Model.EventData.EventType.YachtRace: return 2;
-        case SelnoRa.Model.EventData.EventType.NavRally: return 3;
+        case SelnoRa.Model.EventData.EventType.VariableLapsRace: return 1;
+        case SelnoRa.Model.EventData.EventType.GeneralRace: return 2;
+        case SelnoRa.Model.EventData.EventType.LogRally: return 3;
         default: return 0;
       } } 
 #endregion
@@ -218,7 +218,7 @@ namespace SelnoRa.View
       _raceEditor.TrackDataList.CurrentTrackDataChangedEvent += HandleCurrentTrackChanged;
 
       // The first segment is bound for every event type except yacht races.
-      timeSplitter.BindFirstSegment = _raceEditor.TrackDataList.EventType != EventData.EventType.YachtRace;
+      timeSplitter.BindFirstSegment = _raceEditor.TrackDataList.EventType != EventData.EventType.GeneralRace;
       timeSplitter.InnerSegmentsFixed = false;
       timeSplitter.FirstSeg = TimeSpan.FromMinutes(5);
       timeSplitter.SegmentCount = 2;
@@ -258,7 +258,7 @@ namespace SelnoRa.View
     {
       _raceEditor.TrackPlotter.CancelLayMark();
       _stopwatch.Stop();
-      
+      WebCloudService.Instance().RequestCompleteEvent -= HandleWcsComplete;
       _raceEditor.TrackDataList.TrackNavigationEvent -= HandleTrackNavigation;
       _raceEditor.TrackDataList.EventDataChangedEvent -= HandleEventDataChanged;
       _raceEditor.TrackDataList.CourseMarkMovedEvent -= HandleCourseMarkMoved;
@@ -531,7 +531,7 @@ namespace SelnoRa.View
 
     private void nudSplitBeforeStart_ValueChanged(object sender, EventArgs e)
     {
-      if (!_inOperation) { _eventData.TrimMinutes = (int)nudSplitBeforeStart.Value; PopulateTimeSplitter(); }
+      if (!_inOperation) { _eventData.TrimMinutesPriorStart = (int)nudSplitBeforeStart.Value; PopulateTimeSplitter(); }
     }
 
     private void HandleTimeSplitterChanged(object sender, EventArgs e)
@@ -740,9 +740,9 @@ namespace SelnoRa.View
       cmbEventType.SelectedIndex = EventTypeToIndex(_eventData.Type);
       switch (_eventData.Type)
       {
-        case EventData.EventType.VariableDistance: lbCourseHint.Text = _courseHintVariableLaps; break;
-        case EventData.EventType.NavRally: lbCourseHint.Text = _courseHintNavRally; break;
-        case EventData.EventType.YachtRace: lbCourseHint.Text = _courseHintGeneralRace; break;
+        case EventData.EventType.VariableLapsRace: lbCourseHint.Text = _courseHintVariableLaps; break;
+        case EventData.EventType.LogRally: lbCourseHint.Text = _courseHintNavRally; break;
+        case EventData.EventType.GeneralRace: lbCourseHint.Text = _courseHintGeneralRace; break;
         default: lbCourseHint.Text = _courseHintYachtRace; break;
       }
 

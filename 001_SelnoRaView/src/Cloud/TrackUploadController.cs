@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using SelnoRa.Model;
-using SelnoRa.Model.WebCloudService;
+using static SelnoRa.Model.WebCloudService;
 
 namespace SelnoRa.View.Cloud
 {
