@@ -217,7 +217,7 @@ namespace SelnoRa.View
       _raceEditor.TrackDataList.CourseMarkMovedEvent += HandleCourseMarkMoved;
       _raceEditor.TrackDataList.CurrentTrackDataChangedEvent += HandleCurrentTrackChanged;
 
-      // The first segment is bound for every event type except yacht races.
+      // The first segment is bound for every event type except multi-purpose races.
       timeSplitter.BindFirstSegment = _raceEditor.TrackDataList.EventType != EventData.EventType.GeneralRace;
       timeSplitter.InnerSegmentsFixed = false;
       timeSplitter.FirstSeg = TimeSpan.FromMinutes(5);
