@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using SelnoRa.Framework;
+using SelnoRa.Model;
 using Xunit;
 
 namespace SelnoRa.Tests
@@ -129,7 +130,7 @@ namespace SelnoRa.Tests
         }
 
         [Fact]
-        public void NmeaLogWrittenByNmeaWriterReadsBackIntoRecords()
+        public void NmeaLogWrittenByNmeaWriterReadsBackThroughConvertNmea()
         {
             StatDictionary.DefineCustomStat("TESTHR", "Heart rate", "TESTBODY", 0, 0, 0, "bpm", "F0", 0);
             List<StatDictionary.StatDef> tag = new List<StatDictionary.StatDef>();
@@ -150,12 +151,15 @@ namespace SelnoRa.Tests
                     lines.Add(custom);
             }
             lines.Insert(2, "$GPGSV,garbage*00");
-            NmeaReader reader = new NmeaReader();
-            List<LogRecord> records = ReadNmea(reader, lines, DateTime.Now);
+            string path = Path.GetTempFileName();
+            File.WriteAllLines(path, lines);
+            TrackMetaData meta = new TrackMetaData();
+            List<LogRecord> records = new List<LogRecord>();
+            new ConvertNmea(path).ReadGpsData(meta, records);
+            File.Delete(path);
 
             Assert.Equal(3, records.Count);
-            Assert.Equal("Boat", reader.Name);
-            Assert.Equal("Red", reader.Color);
+            Assert.Equal("Boat", meta.Trackee);
             Assert.Equal(t0.AddSeconds(2), records[2].utc);
             Assert.Equal(-37.502, records[2].lat, 6);
             Assert.Equal(144.252, records[2].lon, 6);
@@ -164,6 +168,60 @@ namespace SelnoRa.Tests
             Assert.False(records[0].HasCustomStats);
             Assert.Equal(120, records[1].value("TESTHR"));
             Assert.False(records[2].HasCustomStats);
+        }
+
+        [Fact]
+        public void GpxFileReadsThroughConvertGpx()
+        {
+            string gpx = "<?xml version=\"1.0\"?><gpx version=\"1.1\" creator=\"t\" xmlns=\"http://www.topografix.com/GPX/1/1\"><metadata>"
+                + "<bounds minlat=\"-37.9\" minlon=\"144.8\" maxlat=\"-37.7\" maxlon=\"145.0\"/><extensions><statdef><key>TESTPULSE</key><name>Pulse</name>"
+                + "<tag>pulse</tag><tagIndex>1</tagIndex><dateIndex>0</dateIndex><timeIndex>0</timeIndex><units>bpm</units><format>F0</format><default>0</default></statdef>"
+                + "</extensions></metadata><trk><name>Boat</name><trkseg><trkpt lat=\"-37.8\" lon=\"144.9\"><time>2024-05-01T12:00:00Z</time></trkpt>"
+                + "<trkpt lat=\"-37.801\" lon=\"144.901\"><time>2024-05-01T12:00:01.500Z</time><extensions><pulse tagIndex=\"1\">131</pulse></extensions></trkpt>"
+                + "</trkseg></trk></gpx>";
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, gpx);
+            TrackMetaData meta = new TrackMetaData();
+            List<LogRecord> records = new List<LogRecord>();
+            new ConvertGpx(path).ReadGpsData(meta, records);
+            TrackMetaData quick = new ConvertGpx(path).GetTrackMetaData();
+            File.Delete(path);
+
+            Assert.Equal(2, records.Count);
+            Assert.Equal(new DateTime(2024, 5, 1, 12, 0, 1, 500), records[1].utc);
+            Assert.Equal(-37.801, records[1].lat);
+            Assert.Equal(131, records[1].value("TESTPULSE"));
+            Assert.Equal(-37.9, meta.Bounds.MinLat);
+            Assert.Equal(145.0, quick.Bounds.MaxLon);
+        }
+
+        [Fact]
+        public void CsvExportReadsBackThroughConvertCsv()
+        {
+            StatDictionary.DefineCustomStat("TESTDEPTH", "Depth", "depth", 0, 0, 0, "m", "F1", 0);
+            List<LogRecord> source = new List<LogRecord>();
+            DateTime t0 = new DateTime(2024, 5, 1, 12, 0, 0, 250, DateTimeKind.Utc);
+            for (int i = 0; i < 3; i++)
+            {
+                LogRecordBuilder b = new LogRecordBuilder(i, i == 0) { utc = t0.AddSeconds(i), lat = -37.5 - i * 0.001, lon = 144.25 };
+                b.SetValue("TESTDEPTH", 4.5 + i);
+                source.Add(b.Build());
+            }
+            TrackData td = new TrackData(TrackData.GpsSource.File, "boat.csv", source, TrackSplitMode.NoSplit);
+            td.Trackee = new Trackee("Boat");
+            string path = Path.GetTempFileName();
+            using (StreamWriter sw = new StreamWriter(path))
+                ConvertCsv.Serialise(td, sw);
+            TrackMetaData meta = new TrackMetaData();
+            List<LogRecord> records = new List<LogRecord>();
+            new ConvertCsv(path).ReadGpsData(meta, records);
+            File.Delete(path);
+
+            Assert.Equal(3, records.Count);
+            Assert.Equal(t0.AddSeconds(2), records[2].utc);
+            Assert.Equal(-37.502, records[2].lat, 6);
+            Assert.Equal(6.5, records[2].value("TESTDEPTH"), 6);
+            Assert.Equal(3, meta.Count);
         }
 
         [Fact]
