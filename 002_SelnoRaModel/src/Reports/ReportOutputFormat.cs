@@ -1,0 +1,4 @@
+namespace SelnoRa.Reports
+{
+    public enum ReportOutputFormat { Html, Csv, Xml }
+}
