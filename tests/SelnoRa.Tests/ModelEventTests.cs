@@ -27,6 +27,8 @@ namespace SelnoRa.Tests
     <Mark><Name>Start</Name><Lat>-37.80000000</Lat><Lon>144.91000000</Lon><Color>Yellow</Color><Type>GateMark</Type></Mark></GateMark>
   <Mark><Name>1</Name><Lat>-37.78000000</Lat><Lon>144.90000000</Lon><Color>Blue</Color><Type>Rounding</Type></Mark>
   <Hazards><Mark><Name>Rock</Name><Lat>-37.79000000</Lat><Lon>144.95000000</Lon><Color>DarkOrange</Color><Type>Fixed</Type></Mark></Hazards>
+  <Wind RefTime=""2024-03-09T01:00:00Z"" NominatedBearing=""200""><Entry Offset=""600"">210</Entry></Wind>
+  <UploadParms cid=""3"" locked=""0"" private=""0"" raceid=""77"" rgid=""0"" seq=""1"" state=""HIDDEN""><RaceName>Heat</RaceName><Comment /><Message /></UploadParms>
   <Result name=""Tui"" code=""DSQ"" detected=""None"" finish=""0"" place=""0"" />
 </EventData>";
 
@@ -94,6 +96,9 @@ namespace SelnoRa.Tests
             Assert.Equal(new[] { "1", "2a-2b" }, ed.GetCourse("Gold"));
             Assert.Equal(ed.StartTime.AddMinutes(5), ed.GetStartTime("Silver"));
             Assert.Equal(ResultCode.DSQ, ed.ResultOverrides["Tui"].Code);
+            Assert.Equal(210, ed.Wind.GetWind(ed.StartTime.AddMinutes(11)).Bearing);
+            Assert.Equal(77, ed.UploadParms.RaceId);
+            Assert.Equal(PublishState.Hidden, ed.UploadParms.State);
             Assert.Equal(EventData.EventType.GeneralRace, TrackLibrarian.GetEventType(_dir));
         }
 
