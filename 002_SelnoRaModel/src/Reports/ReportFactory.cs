@@ -60,7 +60,7 @@ namespace SelnoRa.Reports
                 foreach (TrackData td in _tdList.ActiveTracks())
                 {
                     Track track = td.CurrentTrack;
-                    for (int leg = 0; leg <= track.Legs.Count; leg++)
+                    for (int leg = 0; leg < track.Legs.Count; leg++)
                     {
                         LogTotals totals = track.GetLegTotals(leg);
                         if (totals != null)
