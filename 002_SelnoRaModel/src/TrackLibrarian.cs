@@ -29,10 +29,10 @@ namespace SelnoRa.Model
             remove { _eventUpdate -= value; }
         }
 
-        private static void RaiseEventUpdate(EventData ed)
+        private static void RaiseEventUpdate(string year, string month)
         {
             if (_eventUpdate != null)
-                _eventUpdate(ed.YearContext, ed.MonthContext);
+                _eventUpdate(year, month);
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace SelnoRa.Model
             else if (File.Exists(raceEventsPath))
                 File.Delete(raceEventsPath);
             SaveAllTracks(tdl);
-            RaiseEventUpdate(ed);
+            RaiseEventUpdate(ed.YearContext, ed.MonthContext);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace SelnoRa.Model
                 xw.Close();
             }
             if (notify)
-                RaiseEventUpdate(ed);
+                RaiseEventUpdate(ed.YearContext, ed.MonthContext);
         }
 
         public static bool HasEventData(EventData ed)
@@ -216,6 +216,19 @@ namespace SelnoRa.Model
         {
             foreach (string file in Directory.GetFiles(eventPath))
                 File.SetAttributes(file, File.GetAttributes(file) & ~FileAttributes.ReadOnly);
+        }
+
+        /// <summary>
+        /// Renames the event folder (for the EventRename dialog, which leaves the rename to the
+        /// librarian); an autoplay entry follows it.
+        /// </summary>
+        public void RenameEvent(string year, string month, string eventName, string newEventName)
+        {
+            string from = TrackLibrary.GetEventPath(year, month, eventName), to = TrackLibrary.GetEventPath(year, month, newEventName);
+            Directory.Move(from, to);
+            if (IsEventInAutoPlayList(from))
+                File.WriteAllLines(AutoPlayFile, ReadAutoPlayList().Select(p => p == from ? to : p));
+            RaiseEventUpdate(year, month);
         }
 
         #region Autoplay list

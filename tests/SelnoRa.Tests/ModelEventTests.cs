@@ -238,7 +238,7 @@ namespace SelnoRa.Tests
         }
 
         [Fact]
-        public void LockedEventsAndTheAutoPlayList()
+        public void LockRenameAndTheAutoPlayList()
         {
             TrackDataList tdl = new TrackDataList();
             tdl.EventData = LoadSample();
@@ -256,6 +256,13 @@ namespace SelnoRa.Tests
             Assert.Equal("other", librarian.GetNextAutoPlayEventName(tdl));
             librarian.RemoveEventFromAutoPlayList("other");
             Assert.Equal(a, librarian.GetNextAutoPlayEventName(tdl));
+
+            EventData ed = tdl.EventData;
+            librarian.RenameEvent(ed.YearContext, ed.MonthContext, ed.NameContext, "Sat9 Final");
+            string renamed = TrackLibrary.GetEventPath(ed.YearContext, ed.MonthContext, "Sat9 Final");
+            Assert.True(File.Exists(TrackLibrary.GetEventDataPath(renamed)));
+            Assert.True(librarian.IsEventInAutoPlayList(renamed));
+            Assert.False(Directory.Exists(a));
         }
     }
 }
