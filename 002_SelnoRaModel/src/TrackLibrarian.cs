@@ -49,10 +49,7 @@ namespace SelnoRa.Model
             IGpsDataConverter converter = ConverterFactory.CreateConverter(file);
             if (converter == null)
                 throw new InvalidDataException("Unknown GPS file type: " + Path.GetFileName(file));
-            TrackData td = converter.ConvertToTrackData(mode);
-            if (td == null)
-                throw new InvalidDataException("No GPS data in " + Path.GetFileName(file));
-            tdl.Add(td);
+            tdl.Add(converter.ConvertToTrackData(mode));
             return converter.SourceType;
         }
 
