@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using SelnoRa.Framework;
+using SelnoRa.Model;
+using SelnoRa.Model.MapServer;
+using SelnoRa.Stubs;
+using Xunit;
+
+namespace SelnoRa.Tests
+{
+    // Runs alone: it points the program's data folder (XDG_DATA_HOME, Mono) and its server (SELNORA_SERVER)
+    // at this test's temp folder and at the stand-in cloud server started here on loopback.
+    [CollectionDefinition("Cloud", DisableParallelization = true)]
+    public class CloudCollection { }
+
+    [Collection("Cloud")]
+    public class CloudServerTests
+    {
+        class Replies
+        {
+            readonly Dictionary<int, Tuple<HttpStatusCode, object>> _done = new Dictionary<int, Tuple<HttpStatusCode, object>>();
+
+            public void On(WebCloudConnection wcc, object context)
+            {
+                lock (_done) { _done[wcc.Id] = Tuple.Create(wcc.StatusCode, context); Monitor.PulseAll(_done); }
+            }
+
+            public Tuple<HttpStatusCode, object> Await(int id)
+            {
+                lock (_done)
+                {
+                    while (!_done.ContainsKey(id))
+                        Assert.True(Monitor.Wait(_done, 20000), "no reply to request " + id);
+                    return _done[id];
+                }
+            }
+        }
+
+        static readonly string Dir = Path.Combine(Path.GetTempPath(), "cloud_" + Guid.NewGuid().ToString("N"));
+        static readonly Replies Cloud = new Replies(), Licence = new Replies();
+        static readonly WebCloudService Wcs;
+
+        static CloudServerTests()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            Environment.SetEnvironmentVariable("SELNORA_SERVER", "http://127.0.0.1:" + port);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Dir, "appdata"));
+            new CloudServer(new Uri(WebServer.BaseSecureUrl).Port, Path.Combine(Dir, "server")).Start();
+            Wcs = WebCloudService.Instance();
+            Wcs.RequestCompleteEvent += Cloud.On;
+            WebLicenseService.Instance().RequestCompleteEvent += Licence.On;
+        }
+
+        public CloudServerTests()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+        }
+
+        static string Csv(string name, DateTime start)
+        {
+            var sb = new StringBuilder(string.Format("#Trackee: {0}-Boat-Red\n#FirstTime: {1:yyyy-MM-ddTHH:mm:ssZ}\n#LastTime: {2:yyyy-MM-ddTHH:mm:ssZ}\n", name, start, start.AddMinutes(4)));
+            sb.Append("INDEX,DATE,TIME,MILLISECOND,LATITUDE,LONGITUDE,\n");
+            for (int i = 0; i < 5; i++)
+                sb.AppendFormat("{0},{1:yyyy-MM-dd},{1:HH:mm:ss},000,{2:F6},144.900000,\n", i, start.AddMinutes(i), -37.8 - i * 0.001);
+            string path = Path.Combine(Dir, name + ".csv");
+            File.WriteAllText(path, sb.ToString());
+            return path;
+        }
+
+        static TrackDataList Race(DateTime start)
+        {
+            string xml = Path.Combine(Dir, "Event.xml");
+            File.WriteAllText(xml, "<?xml version=\"1.0\"?><EventData><Type>GeneralRace</Type><StartTime>" + start.ToString("yyyy-MM-ddTHH:mm:ssZ")
+                + "</StartTime><Span>600</Span><TrimMinutes>5</TrimMinutes></EventData>");
+            var tdl = new TrackDataList { EventData = new EventData(xml) };
+            tdl.EventData.SetContext("Sat9 Heat 1");
+            new TrackLibrarian().LoadFile(Csv("Tui", start), tdl, TrackSplitMode.NoSplit);
+            return tdl;
+        }
+
+        static int Publish(TrackDataList tdl, int rgid)
+        {
+            var parms = new UploadRaceParms(WebClientId.Instance().ClientId, "Heat 1", "", false, false, 0, rgid, 1, false, PublishState.Online, "");
+            var reply = Cloud.Await(Wcs.UploadRace(tdl, parms));
+            Assert.Equal(HttpStatusCode.OK, reply.Item1);
+            return int.Parse(Regex.Match((string)reply.Item2, @"\((\d+)\)").Groups[1].Value);
+        }
+
+        static void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 200 && !done(); i++)
+                Thread.Sleep(100);
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void ClientRegistersThenUpdatesWithoutALicence()
+        {
+            WebClientId client = WebClientId.Instance();
+            Until(() => client.ClientId != 0);
+            Assert.Equal(client.ClientId.ToString(), File.ReadAllLines(TrackLibrary.LicenseDir + "ClientId")[0]);
+
+            int id = client.ClientId;
+            client.RegisterClient();
+            Until(() => client.Connected && File.ReadAllLines(TrackLibrary.LicenseDir + "ClientId").Length == 2);
+            Thread.Sleep(500);
+            Assert.Equal(id, client.ClientId);
+            Assert.Equal("", client.Error);
+            Assert.Equal(0, client.TlicId);
+            Assert.Equal(0, Register.AppCode);
+        }
+
+        [Fact]
+        public void LicenceRequestsAreRefusedAndTheProgramStaysUnlicensed()
+        {
+            WebClientId client = WebClientId.Instance();
+            bool upgraded = false;
+            client.LicenseUpgradedEvent += (s, e) => upgraded = true;
+            var update = Licence.Await(client.LicenseService.GetUpdatedLicense(client.ClientId));
+            var fresh = Licence.Await(client.LicenseService.GetNewLicense(client.ClientId, "ANY-CODE"));
+            Assert.Equal(HttpStatusCode.Forbidden, update.Item1);
+            Assert.Equal(HttpStatusCode.Forbidden, fresh.Item1);
+            Assert.IsNotType<WebLicenseService.LicenseData>(update.Item2);
+            Assert.False(upgraded);
+            Assert.Equal(0, Register.AppCode);
+            Assert.Equal("", Register.Name);
+            Assert.Empty(Directory.GetFiles(TrackLibrary.LicenseDir, "*.lic"));
+        }
+
+        [Fact]
+        public void PublishedRaceIsListedInItsRegattaAndLoadsBack()
+        {
+            DateTime start = new DateTime(2024, 3, 9, 1, 0, 0, DateTimeKind.Utc);
+            TrackDataList tdl = Race(start);
+            int raceId = Publish(tdl, 7);
+
+            var regattas = (WebRegattaData)Cloud.Await(Wcs.GetRegattaData(7)).Item2;
+            WebRegattaData.RaceMeta race = regattas.regattas.Single().races.Single(r => r.raceid == raceId);
+            Assert.Equal("Heat 1", race.name);
+            Assert.Equal(start, race.GetStartUtc());
+            Assert.Equal(start.AddMinutes(10), race.GetEndUtc());
+
+            var back = new TrackDataList();
+            Assert.Null(Cloud.Await(Wcs.LoadRace(back, raceId, "Heat 1", null)).Item2);
+            Assert.Equal("Tui", back.Single().Trackee.Name);
+            Assert.Equal(5, back[0].CurrentTrack.Count);
+            Assert.Equal(start, back.EventData.StartTime);
+        }
+
+        [Fact]
+        public void UploadedTrackMatchesItsRaceAndIsFoundAroundIt()
+        {
+            DateTime start = new DateTime(2024, 4, 13, 2, 0, 0, DateTimeKind.Utc);
+            int raceId = Publish(Race(start), 0);
+            var raw = new RawTrack(Csv("Kea", start));
+            Assert.Equal(HttpStatusCode.OK, Cloud.Await(Wcs.UploadTrack(raw, false, new[] { raceId })).Item1);
+
+            var matches = (WebCloudService.MatchingRaces)Cloud.Await(Wcs.GetMatchingRaces(new[] { raw })).Item2;
+            Assert.Equal(new[] { "Kea" }, matches.races.Single(r => r.raceid == raceId).tracks);
+
+            TilePos tp = TilePos.CreateFromLatLon(-37.8, 144.9, WebServer.TileZoom);
+            var found = new TrackDataList();
+            Assert.Null(Cloud.Await(Wcs.GetTracks(found, start, TimeSpan.FromMinutes(10), (int)tp.XIndex, (int)tp.YIndex, 1)).Item2);
+            Assert.Equal("Kea", found.Single().Trackee.Name);
+            Assert.Equal(-37.804, found[0].CurrentTrack[found[0].CurrentTrack.LastIndex].lat, 6);
+
+            var elsewhere = new TrackDataList();
+            Cloud.Await(Wcs.GetTracks(elsewhere, start, TimeSpan.FromMinutes(10), (int)tp.XIndex + 5, (int)tp.YIndex, 1));
+            Assert.Empty(elsewhere);
+        }
+
+        [Fact]
+        public void SignInWithACodeFetchesProfileAndPictureThenSignsOut()
+        {
+            Cloud.Await(Wcs.ExchangeAppLoginCode("ann", null));
+            Assert.True(WebServer.LoggedIn);
+            Assert.Null(Cloud.Await(Wcs.GetProfile()).Item2);
+            Assert.Equal("ann", WebServer.Profile.UserName);
+            Cloud.Await(Wcs.GetPicture(s => new Bitmap(s)));
+            Assert.IsType<Bitmap>(WebServer.Profile.Photo);
+            Cloud.Await(Wcs.Logout());
+            Assert.False(WebServer.LoggedIn);
+        }
+
+        [Fact]
+        public void ErrorReportsAreSentThenDeleted()
+        {
+            WebReportError.GenerateReport(new InvalidOperationException("boom"), "what happened", null);
+            Assert.NotEmpty(WebReportError.ListReports());
+            Assert.True(WebReportError.SendReports());
+            Assert.Empty(WebReportError.ListReports());
+        }
+    }
+}
