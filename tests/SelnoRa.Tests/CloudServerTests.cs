@@ -26,21 +26,27 @@ namespace SelnoRa.Tests
     {
         class Replies
         {
-            readonly Dictionary<int, Tuple<HttpStatusCode, object>> _done = new Dictionary<int, Tuple<HttpStatusCode, object>>();
+            readonly List<Tuple<WebCloudConnection, HttpStatusCode, object>> _done = new List<Tuple<WebCloudConnection, HttpStatusCode, object>>();
 
             public void On(WebCloudConnection wcc, object context)
             {
-                lock (_done) { _done[wcc.Id] = Tuple.Create(wcc.StatusCode, context); Monitor.PulseAll(_done); }
+                lock (_done) { _done.Add(Tuple.Create(wcc, wcc.StatusCode, context)); Monitor.PulseAll(_done); }
             }
 
-            public Tuple<HttpStatusCode, object> Await(int id)
+            public Tuple<WebCloudConnection, HttpStatusCode, object> Await(Func<WebCloudConnection, bool> match)
             {
                 lock (_done)
                 {
-                    while (!_done.ContainsKey(id))
-                        Assert.True(Monitor.Wait(_done, 20000), "no reply to request " + id);
-                    return _done[id];
+                    Tuple<WebCloudConnection, HttpStatusCode, object> reply;
+                    while ((reply = _done.FirstOrDefault(r => match(r.Item1))) == null)
+                        Assert.True(Monitor.Wait(_done, 20000), "no reply");
+                    return reply;
                 }
+            }
+
+            public Tuple<WebCloudConnection, HttpStatusCode, object> Await(int id)
+            {
+                return Await(wcc => wcc.Id == id);
             }
         }
 
@@ -57,6 +63,9 @@ namespace SelnoRa.Tests
             Environment.SetEnvironmentVariable("SELNORA_SERVER", "http://127.0.0.1:" + port);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Dir, "appdata"));
             new CloudServer(new Uri(WebServer.BaseSecureUrl).Port, Path.Combine(Dir, "server")).Start();
+            // The client registers first, so its handlers have run by the time a reply is recorded here.
+            SynchronizationContext.SetSynchronizationContext(null);
+            WebClientId.Instance();
             Wcs = WebCloudService.Instance();
             Wcs.RequestCompleteEvent += Cloud.On;
             WebLicenseService.Instance().RequestCompleteEvent += Licence.On;
@@ -93,8 +102,8 @@ namespace SelnoRa.Tests
         {
             var parms = new UploadRaceParms(WebClientId.Instance().ClientId, "Heat 1", "", false, false, 0, rgid, 1, false, PublishState.Online, "");
             var reply = Cloud.Await(Wcs.UploadRace(tdl, parms));
-            Assert.Equal(HttpStatusCode.OK, reply.Item1);
-            return int.Parse(Regex.Match((string)reply.Item2, @"\((\d+)\)").Groups[1].Value);
+            Assert.Equal(HttpStatusCode.OK, reply.Item2);
+            return int.Parse(Regex.Match((string)reply.Item3, @"\((\d+)\)").Groups[1].Value);
         }
 
         static void Until(Func<bool> done)
@@ -113,8 +122,7 @@ namespace SelnoRa.Tests
 
             int id = client.ClientId;
             client.RegisterClient();
-            Until(() => client.Connected && File.ReadAllLines(TrackLibrary.LicenseDir + "ClientId").Length == 2);
-            Thread.Sleep(500);
+            Assert.Equal(HttpStatusCode.OK, Cloud.Await(wcc => wcc.ServiceType == WebServer.ServiceType.UpdateClient).Item2);
             Assert.Equal(id, client.ClientId);
             Assert.Equal("", client.Error);
             Assert.Equal(0, client.TlicId);
@@ -129,9 +137,9 @@ namespace SelnoRa.Tests
             client.LicenseUpgradedEvent += (s, e) => upgraded = true;
             var update = Licence.Await(client.LicenseService.GetUpdatedLicense(client.ClientId));
             var fresh = Licence.Await(client.LicenseService.GetNewLicense(client.ClientId, "ANY-CODE"));
-            Assert.Equal(HttpStatusCode.Forbidden, update.Item1);
-            Assert.Equal(HttpStatusCode.Forbidden, fresh.Item1);
-            Assert.IsNotType<WebLicenseService.LicenseData>(update.Item2);
+            Assert.Equal(HttpStatusCode.Forbidden, update.Item2);
+            Assert.Equal(HttpStatusCode.Forbidden, fresh.Item2);
+            Assert.IsNotType<WebLicenseService.LicenseData>(update.Item3);
             Assert.False(upgraded);
             Assert.Equal(0, Register.AppCode);
             Assert.Equal("", Register.Name);
@@ -145,14 +153,14 @@ namespace SelnoRa.Tests
             TrackDataList tdl = Race(start);
             int raceId = Publish(tdl, 7);
 
-            var regattas = (WebRegattaData)Cloud.Await(Wcs.GetRegattaData(7)).Item2;
+            var regattas = (WebRegattaData)Cloud.Await(Wcs.GetRegattaData(7)).Item3;
             WebRegattaData.RaceMeta race = regattas.regattas.Single().races.Single(r => r.raceid == raceId);
             Assert.Equal("Heat 1", race.name);
             Assert.Equal(start, race.GetStartUtc());
             Assert.Equal(start.AddMinutes(10), race.GetEndUtc());
 
             var back = new TrackDataList();
-            Assert.Null(Cloud.Await(Wcs.LoadRace(back, raceId, "Heat 1", null)).Item2);
+            Assert.Null(Cloud.Await(Wcs.LoadRace(back, raceId, "Heat 1", null)).Item3);
             Assert.Equal("Tui", back.Single().Trackee.Name);
             Assert.Equal(5, back[0].CurrentTrack.Count);
             Assert.Equal(start, back.EventData.StartTime);
@@ -164,14 +172,14 @@ namespace SelnoRa.Tests
             DateTime start = new DateTime(2024, 4, 13, 2, 0, 0, DateTimeKind.Utc);
             int raceId = Publish(Race(start), 0);
             var raw = new RawTrack(Csv("Kea", start));
-            Assert.Equal(HttpStatusCode.OK, Cloud.Await(Wcs.UploadTrack(raw, false, new[] { raceId })).Item1);
+            Assert.Equal(HttpStatusCode.OK, Cloud.Await(Wcs.UploadTrack(raw, false, new[] { raceId })).Item2);
 
-            var matches = (WebCloudService.MatchingRaces)Cloud.Await(Wcs.GetMatchingRaces(new[] { raw })).Item2;
+            var matches = (WebCloudService.MatchingRaces)Cloud.Await(Wcs.GetMatchingRaces(new[] { raw })).Item3;
             Assert.Equal(new[] { "Kea" }, matches.races.Single(r => r.raceid == raceId).tracks);
 
             TilePos tp = TilePos.CreateFromLatLon(-37.8, 144.9, WebServer.TileZoom);
             var found = new TrackDataList();
-            Assert.Null(Cloud.Await(Wcs.GetTracks(found, start, TimeSpan.FromMinutes(10), (int)tp.XIndex, (int)tp.YIndex, 1)).Item2);
+            Assert.Null(Cloud.Await(Wcs.GetTracks(found, start, TimeSpan.FromMinutes(10), (int)tp.XIndex, (int)tp.YIndex, 1)).Item3);
             Assert.Equal("Kea", found.Single().Trackee.Name);
             Assert.Equal(-37.804, found[0].CurrentTrack[found[0].CurrentTrack.LastIndex].lat, 6);
 
@@ -185,7 +193,7 @@ namespace SelnoRa.Tests
         {
             Cloud.Await(Wcs.ExchangeAppLoginCode("ann", null));
             Assert.True(WebServer.LoggedIn);
-            Assert.Null(Cloud.Await(Wcs.GetProfile()).Item2);
+            Assert.Null(Cloud.Await(Wcs.GetProfile()).Item3);
             Assert.Equal("ann", WebServer.Profile.UserName);
             Cloud.Await(Wcs.GetPicture(s => new Bitmap(s)));
             Assert.IsType<Bitmap>(WebServer.Profile.Photo);
