@@ -209,5 +209,14 @@ namespace SelnoRa.Tests
             Assert.True(WebReportError.SendReports());
             Assert.Empty(WebReportError.ListReports());
         }
+
+        [Fact]
+        public void MapTilesComeThroughTheServerCacheRoute()
+        {
+            var maps = new WebMapServer<Bitmap>(MapDefs.eTileSource.HereMaps, 10, new DummySecondaryCache(), b => new Bitmap(new MemoryStream(b)));
+            TilePos tp = TilePos.CreateFromLatLon(-37.8, 144.9, 12);
+            Until(() => maps.GetTile(tp) != null);
+            Assert.Null(maps.CopyrightFetchUrl);
+        }
     }
 }

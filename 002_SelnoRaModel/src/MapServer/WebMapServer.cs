@@ -109,7 +109,7 @@ namespace SelnoRa.Model.MapServer
                 {
                     case MapDefs.eTileSource.HereMaps:
                     case MapDefs.eTileSource.HereMapsAerial:
-                        return HereRequestBase + "/copyright" + HereAPIKey;
+                        return UseServerCache ? null : HereRequestBase + "/copyright" + HereAPIKey;
                 }
                 return null;
             }
