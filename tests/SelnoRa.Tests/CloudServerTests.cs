@@ -189,6 +189,20 @@ namespace SelnoRa.Tests
         }
 
         [Fact]
+        public void LiveUpdateAddsTracksUploadedToTheRaceSinceItsLastRecord()
+        {
+            DateTime start = new DateTime(2024, 5, 11, 3, 0, 0, DateTimeKind.Utc);
+            int raceId = Publish(Race(start), 0);
+            Cloud.Await(Wcs.UploadTrack(new RawTrack(Csv("Kea", start.AddMinutes(5))), false, new[] { raceId }));
+            var live = new TrackDataList();
+            Cloud.Await(Wcs.LoadRace(live, raceId, "Heat 1", null));
+            live.RequestLiveUpdate();
+            Assert.Equal(HttpStatusCode.OK, Cloud.Await(wcc => wcc.ServiceType == WebServer.ServiceType.GetRaceUpdate).Item2);
+            Assert.Equal(new[] { "Tui", "Kea" }, live.Select(td => td.Trackee.Name));
+            Assert.Equal(5, live[1].CurrentTrack.Count);
+        }
+
+        [Fact]
         public void SignInWithACodeFetchesProfileAndPictureThenSignsOut()
         {
             Cloud.Await(Wcs.ExchangeAppLoginCode("ann", null));
