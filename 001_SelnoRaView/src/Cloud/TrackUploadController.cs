@@ -314,7 +314,7 @@ namespace SelnoRa.View.Cloud
       {
         // Positions are turned into map tiles at WebServer.TileZoom so they compare with the race
         // tile bounds, which are inclusive.
-        MapServer.TilePos tp = MapServer.TilePos.CreateFromLatLon(trk[i].lat, trk[i].lon, WebServer.TileZoom);
+        SelnoRa.Model.MapServer.TilePos tp = SelnoRa.Model.MapServer.TilePos.CreateFromLatLon(trk[i].lat, trk[i].lon, WebServer.TileZoom);
         int tilex = (Int32)tp.XIndex;
         int tiley = (Int32)tp.YIndex;
         if (tilex >= minTilex && tilex <= maxTilex && tiley >= minTiley && tiley <= maxTiley)
