@@ -124,13 +124,14 @@ namespace SelnoRa.View
                 DateTime start = timeSplitter.GetSegmentStartDateTime(i);
                 EventData ed = new EventData(_types[cmbEventType.SelectedIndex], start, timeSplitter.RefDate + ends[i] - start);
                 ed.SetContext(start.ToString("ddd%d") + " " + TrackLibrary.ValidateCandidateEventName(start, RaceName(i)));
+                ed.TrimMinutesPriorStart = 5; // EditRace's lead-in before the start (1 to 30 minutes)
                 tdList.Clear(0, "");
                 tdList.StopNotifications();
                 tdList.EventData = ed;
                 foreach (RawTrack rt in CheckedTracks.Where(ed.MatchCandidateRawTrack))
                     librarian.LoadFile(rt.FilePath, tdList, TrackSplitMode.NoSplit);
                 for (int t = 0; t < tdList.Count; t++)
-                    tdList[t].Resize(ed.StartTime, ed.Span);
+                    tdList[t].Resize(ed.StartTime - TimeSpan.FromMinutes(ed.TrimMinutesPriorStart), ed.Span + TimeSpan.FromMinutes(ed.TrimMinutesPriorStart));
                 librarian.SaveEvent(tdList);
                 tdList.ResumeNotifications();
                 if (firstPath == null) firstPath = TrackLibrarian.GetEventPath(ed, false);
@@ -180,6 +181,7 @@ namespace SelnoRa.View
             this.tlp.Controls.Add(this.lbTitle, 0, 0);
             this.tlp.SetColumnSpan(this.lbTitle, 2);
             this.dtDate.Format = System.Windows.Forms.DateTimePickerFormat.Long;
+            this.dtDate.Width = 250;
             this.clbTracks.Dock = System.Windows.Forms.DockStyle.Fill;
             this.clbTracks.CheckOnClick = true;
             this.clbTracks.Height = 180;

@@ -331,11 +331,11 @@ namespace SelnoRa.View
                     tlpTrackLoader.Controls.Remove((Control)_tlPanel);
                     _tlPanel = null;
                 }
-                // Loader panels go in column 1, row 0 of tlpTrackLoader, below the button row;
+                // Loader panels go in column 0, row 1 of tlpTrackLoader, below the button row;
                 // race editor panels fill cell 0,0 of tlpRaceEditor.
                 Control c = (Control)panel;
                 tlpTrackLoader.Controls.Add(c);
-                tlpTrackLoader.SetCellPosition(c, new TableLayoutPanelCellPosition(1, 0));
+                tlpTrackLoader.SetCellPosition(c, new TableLayoutPanelCellPosition(0, 1));
                 c.Dock = DockStyle.Fill;
                 _tlPanel = panel;
             }
