@@ -34,7 +34,7 @@ namespace SelnoRa.View
                 return;
             }
 
-            bool isDistanceRace = _tdList.EventData.Type == EventData.EventType.DistanceRace;
+            bool isDistanceRace = _tdList.EventData.Type == EventData.EventType.VariableLapsRace;
             Placings.SortPlaceRanks(list, true, isDistanceRace, Placings.ZFlagPenalty(_tdList.EventData, list.Count));
 
             // now handle handicaps

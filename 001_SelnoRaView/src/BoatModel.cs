@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using SelnoRa.Framework;
 using SelnoRa.Model;
-using SelnoRa.Model.Trackee;
+using static SelnoRa.Model.Trackee;
 
 namespace SelnoRa.View
 {

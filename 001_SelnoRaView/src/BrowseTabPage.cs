@@ -12,7 +12,6 @@ using SelnoRa.Framework;
 using SelnoRa.Framework.Modules;
 using SelnoRa.Model;
 using SelnoRa.View.Cloud;
-using SelnoRa.View.NewEvent;
 
 namespace SelnoRa.View
 {
@@ -50,10 +49,10 @@ namespace SelnoRa.View
 			_trackPlot = trackPlot;
 			_eventFilter = cmbEventFilter;
 			_eventFilter.Items.Add(new FilterItem());
-			_eventFilter.Items.Add(new FilterItem(EventData.EventType.YachtEvent));
-			_eventFilter.Items.Add(new FilterItem(EventData.EventType.MultiPurpose));
-			_eventFilter.Items.Add(new FilterItem(EventData.EventType.VariableLaps));
-			_eventFilter.Items.Add(new FilterItem(EventData.EventType.NavRally));
+			_eventFilter.Items.Add(new FilterItem(EventData.EventType.YachtRace));
+			_eventFilter.Items.Add(new FilterItem(EventData.EventType.GeneralRace));
+			_eventFilter.Items.Add(new FilterItem(EventData.EventType.VariableLapsRace));
+			_eventFilter.Items.Add(new FilterItem(EventData.EventType.LogRally));
 			_eventFilter.SelectedIndex = 0;
 			_eventFilter.SelectedValueChanged += HandleEventFilterChanged;
 			_treeView = treeView;
@@ -320,13 +319,13 @@ namespace SelnoRa.View
 						int imageIndex;
 						switch (evtType)
 						{
-							case EventData.EventType.MultiPurpose:
+							case EventData.EventType.GeneralRace:
 								imageIndex = 20;
 								break;
-							case EventData.EventType.NavRally:
+							case EventData.EventType.LogRally:
 								imageIndex = 21;
 								break;
-							case EventData.EventType.VariableLaps:
+							case EventData.EventType.VariableLapsRace:
 								imageIndex = 22;
 								break;
 							default:
@@ -1288,7 +1287,7 @@ namespace SelnoRa.View
 				ConvertTtx converter = new ConvertTtx(dlg.FileName);
 				// NavRally exports have no record limit. Every other type is limited to
 				// Settings.MaxExportRecords.
-				if (_tdList.EventType != EventData.EventType.NavRally)
+				if (_tdList.EventType != EventData.EventType.LogRally)
 				{
 				    converter.MaxExportRecordCount = Settings.MaxExportRecords;
 				}
@@ -1507,7 +1506,7 @@ namespace SelnoRa.View
 					// The returned path is not used after this. SaveEventData works from the event
 					// data, and the new name parts come from its Year, Month and Name context.
 					eventPath = TrackLibrary.CreateEventPath(eventData.StartLocalTime, eventData.NameContext);
-					_trackLibrarian.SaveEventData(eventData, false);
+					TrackLibrarian.SaveEventData(eventData, false);
 					HandleEventUpdate(eventData.YearContext, eventData.MonthContext);
 					// The new tag reuses the source event's tree node, which HandleEventUpdate may
 					// already have removed. SelectEvent only needs the year, month and name.
@@ -1593,11 +1592,11 @@ namespace SelnoRa.View
 				if (AllTypes) return "All events";
 				switch (_evtType)
 				{
-					case EventData.EventType.MultiPurpose:
+					case EventData.EventType.GeneralRace:
 						return "Multi-purpose Races";
-					case EventData.EventType.VariableLaps:
+					case EventData.EventType.VariableLapsRace:
 						return "Variable Laps Races";
-					case EventData.EventType.NavRally:
+					case EventData.EventType.LogRally:
 						return "Navigation Rallies";
                     default:
                         return "Yacht Races";

@@ -338,9 +338,9 @@ namespace SelnoRa.View
 
         private void CreateWindControls(Rectangle clientRectangle)
         {
-            // Controls are created only once per open and never for steering events, so the wind
+            // Controls are created only once per open, so the wind
             // entry is not replaced mid edit.
-            if (_lbBearing == null && _tdList.EventData != null && _tdList.EventData.Type != EventData.EventType.Steering)
+            if (_lbBearing == null && _tdList.EventData != null)
             {
                 // Cloned so edits change only the copy until Apply stores it.
                 _windEntry = _tdList.CurrentWind.Clone();

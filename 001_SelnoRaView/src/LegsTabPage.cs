@@ -85,7 +85,7 @@ namespace SelnoRa.View
         idx++;
       }
       TrackData[] allTracks = _trackDataList.ActiveTracks();
-      // Leg of the current track; in non-Test events every boat shows this same leg number when
+      // Leg of the current track; every boat shows this same leg number when
       // only the current leg is wanted.
       int cl = 0;
       if (_trackDataList.CurrentTrack != null) {
@@ -95,15 +95,8 @@ namespace SelnoRa.View
         bool isCurrent = (td == _trackDataList.Current);
         Track track = td.CurrentTrack;
         if (_cbCurrentLeg.Checked) {
-          // Test events show each boat's own current leg instead of the shared one.
-          if (_trackDataList.EventType == EventData.EventType.Test)
-          {
-            TrackGridTag tag = new TrackGridTag(td, td.CurrentTrack.CurrentLeg, 1);
-            AddTableLegRow(tag, isCurrent);
-          } else {
-            TrackGridTag tag = new TrackGridTag(td, cl, 1);
-            AddTableLegRow(tag, isCurrent);
-          }
+          TrackGridTag tag = new TrackGridTag(td, cl, 1);
+          AddTableLegRow(tag, isCurrent);
         } else {
           // Legs below NextLeg are the ones already sailed; NextLeg itself is handled below.
           for (int i = 0; i < track.Legs.NextLeg; i++) {

@@ -543,7 +543,7 @@ namespace SelnoRa.View
             // pnPlotTools
             // 
             this.pnPlotTools.Controls.AddRange(new Control[] {
-                this.btZoomIn, this.btZoomOut, this.zoomBar, this.lbTrack, this.lbAuto, this.lbMap, this.lbSync, this.btFullscreen});
+                this.btZoomIn, this.btZoomOut, this.lbTrack, this.lbAuto, this.lbMap, this.lbSync, this.btFullscreen});
             this.pnPlotTools.Dock = DockStyle.Fill;
             this.pnPlotTools.FlowDirection = FlowDirection.TopDown;
             this.pnPlotTools.Margin = new Padding(0);
@@ -560,8 +560,6 @@ namespace SelnoRa.View
             this.btZoomOut.Size = new Size(36, 32);
             this.btZoomOut.Text = "-";
             this.btZoomOut.Click += new System.EventHandler(this.btZoomOut_Click);
-            this.zoomBar.Name = "zoomBar";
-            this.zoomBar.Size = new Size(36, 160);
             this.lbTrack.BackColor = Color.DarkGray;
             this.lbTrack.Name = "lbTrack";
             this.lbTrack.Size = new Size(36, 22);
@@ -606,7 +604,7 @@ namespace SelnoRa.View
             this.navStatsDataGrid.AllowUserToAddRows = false;
             this.navStatsDataGrid.AllowUserToDeleteRows = false;
             this.navStatsDataGrid.AllowUserToResizeRows = false;
-            this.navStatsDataGrid.Columns.Add(new DataGridViewTextBoxColumn { Name = "nameCol", AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells, SortMode = DataGridViewColumnSortMode.NotSortable });
+            this.navStatsDataGrid.Columns.Add(new DataGridViewTextBoxColumn { Name = "nameCol", HeaderText = "", AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells, SortMode = DataGridViewColumnSortMode.NotSortable });
             this.navStatsDataGrid.Dock = DockStyle.Fill;
             this.navStatsDataGrid.Margin = new Padding(0);
             this.navStatsDataGrid.Name = "navStatsDataGrid";
@@ -627,30 +625,39 @@ namespace SelnoRa.View
             this.timeLine.Name = "timeLine";
             this.pnNavButtons.Controls.AddRange(new Control[] {
                 this.btLegL, this.btTackL, this.btPtL, this.btPlotAction, this.btPtR, this.btTackR, this.btLegR,
-                this.throttle, this.plotModeCombo, this.plotTextCombo, this.lbTime, this.lbTimeOfDay});
+                this.throttle, this.zoomBar, this.plotModeCombo, this.plotTextCombo, this.lbTime, this.lbTimeOfDay});
             this.pnNavButtons.Dock = DockStyle.Fill;
             this.pnNavButtons.Name = "pnNavButtons";
             this.btLegL.BackgroundImage = Properties.Resources.LegLeft;
             this.btLegL.Name = "btLegL";
+            this.btLegL.Text = "|<";
             this.btTackL.BackgroundImage = Properties.Resources.TackLeft;
             this.btTackL.Name = "btTackL";
+            this.btTackL.Text = "<<";
             this.btPtL.BackgroundImage = Properties.Resources.PtLeft;
             this.btPtL.Name = "btPtL";
+            this.btPtL.Text = "<";
             this.btPlotAction.Name = "btPlotAction";
             this.btPtR.BackgroundImage = Properties.Resources.PtRight;
             this.btPtR.Name = "btPtR";
+            this.btPtR.Text = ">";
             this.btTackR.BackgroundImage = Properties.Resources.TackRight;
             this.btTackR.Name = "btTackR";
+            this.btTackR.Text = ">>";
             this.btLegR.BackgroundImage = Properties.Resources.LegRight;
             this.btLegR.Name = "btLegR";
+            this.btLegR.Text = ">|";
             foreach (Button button in new Button[] { this.btLegL, this.btTackL, this.btPtL, this.btPlotAction, this.btPtR, this.btTackR, this.btLegR })
             {
                 button.BackColor = Color.Transparent;
+                button.ForeColor = Color.White;
                 button.BackgroundImageLayout = ImageLayout.Zoom;
                 button.Size = new Size(32, 32);
             }
             this.throttle.Name = "throttle";
             this.throttle.Size = new Size(120, 32);
+            this.zoomBar.Name = "zoomBar";
+            this.zoomBar.Size = new Size(120, 32);
             this.plotModeCombo.DropDownStyle = ComboBoxStyle.DropDownList;
             this.plotModeCombo.Name = "plotModeCombo";
             this.plotModeCombo.Width = 80;
@@ -734,7 +741,7 @@ namespace SelnoRa.View
             this.AutoScaleMode = AutoScaleMode.None;
             this.ClientSize = new Size(1264, 761);
             this.Controls.Add(this.verticalSplitter);
-            this.Icon = ((Icon)(resources.GetObject("$this.Icon")));
+            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "MainForm";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "SelnoRa";

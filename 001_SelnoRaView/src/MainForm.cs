@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using System.Xml;
@@ -135,8 +136,9 @@ namespace SelnoRa.View
             }
 
             // Pages are matched by their Name rather than their index. A page whose name has no
-            // case here gets no controller, and the matching field stays null.
-            foreach (TabPage page in tabControlTop.TabPages)
+            // case here gets no controller, and the matching field stays null. A copy of the pages
+            // is walked, because a page controller may remove its page from the control.
+            foreach (TabPage page in tabControlTop.TabPages.Cast<TabPage>().ToArray())
             {
                 switch (page.Name)
                 {
@@ -160,7 +162,7 @@ namespace SelnoRa.View
                 }
             }
 
-            foreach (TabPage page in tabControlBottom.TabPages)
+            foreach (TabPage page in tabControlBottom.TabPages.Cast<TabPage>().ToArray())
             {
                 switch (page.Name)
                 {
@@ -334,8 +336,8 @@ namespace SelnoRa.View
             if (WebServer.LoggedIn)
             {
                 // The browser session is cleared before the cloud logout, so the next sign-in does
-                // not silently reuse the old session.
-                CloudWebForm.ClearBrowserSession();
+                // not silently reuse the old session. Without wininet (Mono) there is none to clear.
+                try { CloudWebForm.ClearBrowserSession(); } catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException) { }
                 WebCloudService.Instance().Logout();
             }
             else
@@ -409,7 +411,7 @@ namespace SelnoRa.View
                     _tdList.Clear(0, "");
                     tabControlTop.SelectTab(_logRallyEventTabPage.Page);
                     // Populate is skipped when the event type is already NavRally.
-                    if (_tdList.EventType != EventData.EventType.NavRally)
+                    if (_tdList.EventType != EventData.EventType.LogRally)
                     {
                         _logRallyEventTabPage.Populate();
                     }
@@ -491,10 +493,10 @@ namespace SelnoRa.View
                 string name = _tdList.EventData.FullNameContext;
                 switch (_tdList.EventType)
                 {
-                    case EventData.EventType.Laps:
+                    case EventData.EventType.VariableLapsRace:
                         Title = "Laps: " + name;
                         return;
-                    case EventData.EventType.NavRally:
+                    case EventData.EventType.LogRally:
                         Title = "NavRally: " + name;
                         return;
                     default:
@@ -758,7 +760,7 @@ namespace SelnoRa.View
             if (sidebarSplitter.Panel2Collapsed)
             {
                 sidebarSplitter.Panel2Collapsed = false;
-                if (_tdList.EventType == EventData.EventType.NavRally)
+                if (_tdList.EventType == EventData.EventType.LogRally)
                 {
                     tabControlBottom.SelectTab(LogRallyResultsTab);
                 }

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 using SelnoRa.Model;
-using SelnoRa.Model.EventData;
+using static SelnoRa.Model.EventData;
 using SelnoRa.Framework;
 
 namespace SelnoRa.View
@@ -47,14 +47,14 @@ namespace SelnoRa.View
             // that layout.
             switch (_eventType)
             {
-                case EventType.YACHT_RACE:
-                case EventType.OFFSHORE_RACE:
+                case EventType.YachtRace:
+                case EventType.VariableLapsRace:
                     _content = new NavStatsYachtRaceContent(_tdList, _grid);
                     break;
-                case EventType.GENERAL_RACE:
+                case EventType.GeneralRace:
                     _content = new NavStatsGeneralRaceContent(_tdList, _grid);
                     break;
-                case EventType.LOG_RALLY:
+                case EventType.LogRally:
                     _content = new NavStatsLogRallyContent(_tdList, _grid);
                     break;
                 default:

@@ -21,7 +21,7 @@ namespace SelnoRa.View
             mTrackData = aTrackData;
             mEventType = aEventType;
 
-            if (aEventType == EventData.EventType.Race)
+            if (aEventType == EventData.EventType.YachtRace)
                 dtEventDate.CustomFormat = "HH:mm, dddd dd MMM yyyy";
             else
                 dtEventDate.CustomFormat = "dd MMM yyyy HH:mm:ss";
@@ -81,7 +81,7 @@ namespace SelnoRa.View
             btCancelEvent.Click      += HandleCancelEvent;
 
             // Customize help text for races
-            if (aEventType == EventData.EventType.Race)
+            if (aEventType == EventData.EventType.YachtRace)
             {
                 lbNameExample.Text = "E.g: SYC Cup";
 
@@ -109,7 +109,7 @@ namespace SelnoRa.View
             cmbLandmark.Enabled = false;
             cmbLandmark.Visible = false;
 
-            if (aSourceEvent.Type == EventData.EventType.Race)
+            if (aSourceEvent.Type == EventData.EventType.YachtRace)
                 dtEventDate.CustomFormat = "HH:mm, dddd dd MMM yyyy";
             else
                 dtEventDate.CustomFormat = "dd MMM yyyy HH:mm:ss";
@@ -133,7 +133,7 @@ namespace SelnoRa.View
                 DateTime wStart = dtEventDate.Value;
 
                 // All internal race times should have whole minute precision rather than second.
-                if (mEventType == EventData.EventType.Race && wStart.Second != 0)
+                if (mEventType == EventData.EventType.YachtRace && wStart.Second != 0)
                     wStart = wStart - new TimeSpan(0, 0, wStart.Second);
 
                 return wStart;

@@ -33,7 +33,7 @@ namespace SelnoRa.View
         {
             Items.Clear();
             Items.AddRange( new string[] {"Name", "Details", "Speed", "VMG Course", "VMG Wind", "Bearing", "All"});
-            if (_tdList.EventType == EventData.EventType.Rally)
+            if (_tdList.EventType == EventData.EventType.LogRally)
             {
                 if (_tdList.PlayerSettings.ShowRallyGates)
                 {

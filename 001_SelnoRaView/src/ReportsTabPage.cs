@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using SelnoRa.Model;
-using SelnoRa.Model.EventData;
+using static SelnoRa.Model.EventData;
 using SelnoRa.Reports;
 using SelnoRa.Framework;
 using System.Diagnostics;
@@ -91,8 +91,8 @@ namespace SelnoRa.View
 
         public void Populate()
         {
-            // Enabled only for VolvoRace events or when AppCode has bit 128 or bit 32 set.
-            if (_tdList.EventType != EventType.VolvoRace && (Register.AppCode & 128) == 0 && (Register.AppCode & 32) == 0)
+            // Enabled only when AppCode has bit 128 or bit 32 set.
+            if ((Register.AppCode & 128) == 0 && (Register.AppCode & 32) == 0)
             {
                 this.Disable();
                 return;
@@ -102,14 +102,13 @@ namespace SelnoRa.View
 
             _listBoxReports.Items.Clear();
 
-            // VolvoRace lists reports even with no active tracks; other event types need at least
-            // one.
-            if (_tdList.EventType == EventType.VolvoRace || _tdList.ActiveCount > 0)
+            // Reports need at least one active track.
+            if (_tdList.ActiveCount > 0)
                 _listBoxReports.Items.AddRange(ReportFactory.ListReports(_tdList.EventType));
 
             if (_listBoxReports.Items.Count > 0)
             {
-                _btAdjustResults.Visible = (_tdList.EventType != EventType.VolvoRace);
+                _btAdjustResults.Visible = true;
                 _listBoxReports.SelectedIndex = 0;
                 _btCreateReport.Enabled = true;
                 _lbReportsHeader.Text = _defaultHeaderText;

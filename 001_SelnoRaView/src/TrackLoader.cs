@@ -614,7 +614,7 @@ namespace SelnoRa.View
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
                 String[] data = (String[])e.Data.GetData(DataFormats.FileDrop);
-                // Only a single dropped file of a recognised type other than Splits is accepted.
+                // Only a single dropped file of a recognised type is accepted.
                 // In every other case the effect stays unset, so the drop is refused.
                 if (data.Length != 1)
                 {
@@ -622,7 +622,7 @@ namespace SelnoRa.View
                 }
                 string fileName = data[0];
                 SelnoRa.Model.GpsSourceType type = SelnoRa.Model.ConverterFactory.GetGpsSourceType(fileName);
-                if (type == SelnoRa.Model.GpsSourceType.NONE || type == SelnoRa.Model.GpsSourceType.Splits)
+                if (type == SelnoRa.Model.GpsSourceType.NONE)
                 {
                     return;
                 }
