@@ -338,8 +338,7 @@ namespace SelnoRa.View
 
         private void CreateWindControls(Rectangle clientRectangle)
         {
-            // Controls are created only once per open, so the wind
-            // entry is not replaced mid edit.
+            // Controls are created only once per open, so the wind entry is not replaced mid edit.
             if (_lbBearing == null && _tdList.EventData != null)
             {
                 // Cloned so edits change only the copy until Apply stores it.
