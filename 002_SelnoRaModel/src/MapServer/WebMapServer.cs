@@ -62,7 +62,7 @@ namespace SelnoRa.Model.MapServer
         {
             _tileSource = tileSource;
             _tileCache = new TileCache<BitmapT>(maxCacheSize, secondaryCache, byteConverter);
-            UseServerCache = false;
+            UseServerCache = Environment.GetEnvironmentVariable("SELNORA_SERVER") != null;
             RequestCopyright();
         }
 
@@ -109,7 +109,7 @@ namespace SelnoRa.Model.MapServer
                 {
                     case MapDefs.eTileSource.HereMaps:
                     case MapDefs.eTileSource.HereMapsAerial:
-                        return HereRequestBase + "/copyright" + HereAPIKey;
+                        return UseServerCache ? null : HereRequestBase + "/copyright" + HereAPIKey;
                 }
                 return null;
             }
