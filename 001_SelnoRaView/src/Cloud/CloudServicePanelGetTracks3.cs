@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using SelnoRa.Framework;
-using SelnoRa.View.Controls;
 
 namespace SelnoRa.View.Cloud
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using SelnoRa.Model.WebRegattaData;
+using static SelnoRa.Model.WebRegattaData;
 
 namespace SelnoRa.View.Cloud
 {

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 using SelnoRa.Model;
-using SelnoRa.Model.WebCloudService;
+using static SelnoRa.Model.WebCloudService;
+using MapServer = SelnoRa.Model.MapServer;
 
 namespace SelnoRa.View.Cloud
 {
