@@ -41,12 +41,21 @@ namespace SelnoRa.View
                 DialogResult = DialogResult.None;
                 return;
             }
-            if (_trackLibrarian != null && NewName != _eventName && !_trackLibrarian.RenameEvent(_year, _month, _eventName, NewName))
+            if (_trackLibrarian != null && NewName != _eventName && !Rename())
             {
                 MessageBox.Show(this, "A race of that name already exists, or the race could not be renamed.",
                                 "Unable to Rename Race", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 DialogResult = DialogResult.None;
             }
+        }
+
+        /// <summary>
+        /// The librarian moves the folder; a name already in use makes the move fail.
+        /// </summary>
+        private bool Rename()
+        {
+            try { _trackLibrarian.RenameEvent(_year, _month, _eventName, NewName); return true; }
+            catch (System.IO.IOException) { return false; }
         }
 
         private void InitializeComponent()

@@ -92,6 +92,19 @@ namespace SelnoRa.Model
             _wind.NominatedBearing = src._wind.NominatedBearing;
         }
 
+        /// <summary>
+        /// The folder name that follows the latest one of a day: a trailing number goes up by one
+        /// ("Sat6 Heat 2" gives "Sat6 Heat 3"), otherwise " 2" is added.
+        /// </summary>
+        public static string NextEventName(string latestFolder)
+        {
+            string name = latestFolder.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
+            int number;
+            if (name.Length < latestFolder.Length && name.EndsWith(" ") && int.TryParse(latestFolder.Substring(name.Length), out number))
+                return name + (number + 1);
+            return latestFolder + " 2";
+        }
+
         private void Init()
         {
             _finishTimeOnStation = _startTime;
