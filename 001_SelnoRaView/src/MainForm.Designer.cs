@@ -254,6 +254,7 @@ namespace SelnoRa.View
                 this.tbRallyBearing, this.btRallyApplyDistBrng, this.rbTrue, this.rbMagnetic, this.lbRallyDistTurn,
                 this.tbRallyGateDistFromTurn, this.btRallyApplyDistTurn, this.btRallyLay, this.btRallySchedule,
                 this.btRallyRules, this.btSimulate, this.btRallySaveEvent});
+            this.LogRallyEventTab.AutoScroll = true;
             this.LogRallyEventTab.Name = "LogRallyEventTab";
             this.LogRallyEventTab.Text = "Nav Rally";
             this.lbRallyEventName.Bounds = new Rectangle(8, 10, 250, 20);
