@@ -4,6 +4,7 @@ using System.Linq;
 
 using SelnoRa.Model;
 using static SelnoRa.Model.WebCloudService;
+using MapServer = SelnoRa.Model.MapServer;
 
 namespace SelnoRa.View.Cloud
 {
