@@ -54,7 +54,7 @@ namespace SelnoRa.View
         /// </summary>
         private bool Rename()
         {
-            try { _trackLibrarian.RenameEvent(_year, _month, _eventName, NewName); return true; }
+            try { return _trackLibrarian.RenameEvent(_year, _month, _eventName, NewName); }
             catch (System.IO.IOException) { return false; }
         }
 

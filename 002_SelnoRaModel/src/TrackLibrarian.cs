@@ -219,13 +219,16 @@ namespace SelnoRa.Model
         /// Renames the event folder (for the EventRename dialog, which leaves the rename to the
         /// librarian); an autoplay entry follows it.
         /// </summary>
-        public void RenameEvent(string year, string month, string eventName, string newEventName)
+        public bool RenameEvent(string year, string month, string eventName, string newEventName)
         {
             string from = TrackLibrary.GetEventPath(year, month, eventName), to = TrackLibrary.GetEventPath(year, month, newEventName);
+            if (!Directory.Exists(from) || Directory.Exists(to))
+                return false;
             Directory.Move(from, to);
             if (IsEventInAutoPlayList(from))
                 File.WriteAllLines(AutoPlayFile, ReadAutoPlayList().Select(p => p == from ? to : p));
             RaiseEventUpdate(year, month);
+            return true;
         }
 
         #region Autoplay list
