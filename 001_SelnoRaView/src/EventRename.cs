@@ -41,21 +41,12 @@ namespace SelnoRa.View
                 DialogResult = DialogResult.None;
                 return;
             }
-            if (_trackLibrarian != null && NewName != _eventName && !Rename())
+            if (_trackLibrarian != null && NewName != _eventName && !_trackLibrarian.RenameEvent(_year, _month, _eventName, NewName))
             {
                 MessageBox.Show(this, "A race of that name already exists, or the race could not be renamed.",
                                 "Unable to Rename Race", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 DialogResult = DialogResult.None;
             }
-        }
-
-        /// <summary>
-        /// The librarian moves the folder; a name already in use makes the move fail.
-        /// </summary>
-        private bool Rename()
-        {
-            try { return _trackLibrarian.RenameEvent(_year, _month, _eventName, NewName); }
-            catch (System.IO.IOException) { return false; }
         }
 
         private void InitializeComponent()
