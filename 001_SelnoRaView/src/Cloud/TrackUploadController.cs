@@ -4,6 +4,7 @@ using System.Linq;
 
 using SelnoRa.Model;
 using static SelnoRa.Model.WebCloudService;
+using MapServer = SelnoRa.Model.MapServer;
 
 namespace SelnoRa.View.Cloud
 {
@@ -314,7 +315,7 @@ namespace SelnoRa.View.Cloud
       {
         // Positions are turned into map tiles at WebServer.TileZoom so they compare with the race
         // tile bounds, which are inclusive.
-        SelnoRa.Model.MapServer.TilePos tp = SelnoRa.Model.MapServer.TilePos.CreateFromLatLon(trk[i].lat, trk[i].lon, WebServer.TileZoom);
+        MapServer.TilePos tp = MapServer.TilePos.CreateFromLatLon(trk[i].lat, trk[i].lon, WebServer.TileZoom);
         int tilex = (Int32)tp.XIndex;
         int tiley = (Int32)tp.YIndex;
         if (tilex >= minTilex && tilex <= maxTilex && tiley >= minTiley && tiley <= maxTiley)
