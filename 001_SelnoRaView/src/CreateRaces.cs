@@ -180,8 +180,7 @@ namespace SelnoRa.View
             this.lbTitle.Text = "Create Races";
             this.tlp.Controls.Add(this.lbTitle, 0, 0);
             this.tlp.SetColumnSpan(this.lbTitle, 2);
-            this.dtDate.Format = System.Windows.Forms.DateTimePickerFormat.Long;
-            this.dtDate.Width = 250;
+            this.dtDate.Format = System.Windows.Forms.DateTimePickerFormat.Short;
             this.clbTracks.Dock = System.Windows.Forms.DockStyle.Fill;
             this.clbTracks.CheckOnClick = true;
             this.clbTracks.Height = 180;
