@@ -177,10 +177,15 @@ namespace SelnoRa.View
 		}
 
 		// We get commit immediately for these events
+		private bool _sorting;
 		private void HandleValueChanged(object sender, DataGridViewCellEventArgs e)
 		{
-			// Every committed edit can change the ranking, so re-sort after each one.
+			// Every committed edit can change the ranking, so re-sort after each one. Mono's grid
+			// raises this again while it rebinds the re-sorted rows, which must not re-sort.
+			if (_sorting) return;
+			_sorting = true;
 			_arList.SortPlaces();
+			_sorting = false;
 		}
 
 		// Process the reset button
