@@ -1,12 +1,13 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using SelnoRa.Framework;
 
 namespace SelnoRa.View
 {
     /// <summary>
     /// Race editor panel shown while no race is loaded: create races from the loaded tracks, or go
-    /// back to the Track Loader to load some.
+    /// back to the Track Loader to load some where the licence allows it.
     /// </summary>
     public class NoRace : UserControl, ITrackLoaderPanel
     {
@@ -16,6 +17,8 @@ namespace SelnoRa.View
         {
             _raceEditor = raceEditor;
             InitializeComponent();
+            // The loader is offered only with the licence bits that show the main window's Track Loader button.
+            btLoadTracks.Visible = (Register.AppCode & 16) != 0 || (Register.AppCode & 64) != 0 || (Register.AppCode & 256) != 0;
         }
 
         public TrackLoader.PanelType Type { get { return TrackLoader.PanelType.NoRace; } }
