@@ -21,6 +21,8 @@ namespace SelnoRa.Tests
         readonly string _dir = Path.Combine(Path.GetTempPath(), "loader_" + Guid.NewGuid().ToString("N"));
         readonly string _oldDocs = Environment.GetEnvironmentVariable("SELNORA_DOCUMENTS");
         readonly List<string> _messages = new List<string>();
+        // Answers to the next modal dialogs: each is tried on every open form until it handles one.
+        readonly List<Func<Form, bool>> _answers = new List<Func<Form, bool>>();
         readonly Timer _closer = new Timer { Interval = 50 };
         TrackDataList _tdList;
         bool _closed;
@@ -34,6 +36,7 @@ namespace SelnoRa.Tests
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                     if (f.GetType().Name == "MessageBoxForm") { _messages.Add(f.Text); f.Close(); }
+                    else _answers.RemoveAll(a => a(f));
             };
             _closer.Start();
         }
@@ -62,6 +65,23 @@ namespace SelnoRa.Tests
                 if (m != null) { m.Invoke(o, new object[] { o, EventArgs.Empty }); return; }
             }
             throw new MissingMethodException(method);
+        }
+
+        static IEnumerable<Control> All(Control c)
+        {
+            foreach (Control x in c.Controls) { yield return x; foreach (Control y in All(x)) yield return y; }
+        }
+
+        // Picks the file in the next open-file dialog (Mono's dialog form: file type and file name combos, Open button).
+        void OpenFile(string path)
+        {
+            _answers.Add(f =>
+            {
+                if (f.GetType().Name != "DialogForm") return false;
+                All(f).OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = path;
+                All(f).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                return true;
+            });
         }
 
         // A boat hovering below the start line from 09:50, sailing north from 10:00 to 50.81 and back.
@@ -205,6 +225,38 @@ namespace SelnoRa.Tests
                 dialog.Close();
             }
             Assert.Empty(_tdList.EventData.ResultOverrides);
+        }
+    
+
+        [Fact]
+        public void EditRaceOptionsAddAFleetSetAHandicapAndImportWind()
+        {
+            TrackLoader loader = LoaderWithTracks();
+            CreateRace(loader, "Cup", 1);
+            loader = LoaderFor(_tdList);
+            loader.RaceEditor.ShowPanel(TrackLoader.PanelType.EditRace);
+            EditRace edit = (EditRace)Get(loader, "_rePanel");
+            // Starts, fleets and handicaps are shown with a club licence only; their handlers are driven here.
+            ((CheckBox)Get(edit, "cbFleets")).Checked = true;
+            _answers.Add(f => f is AddEditFleet && (((TextBox)Get(f, "tbFleetName")).Text = "Red") != null && Click(f, "btAddEdit"));
+            Call(edit, "btAddStart_Click");
+            Assert.Contains("Red", _tdList.EventData.GetFleets(), StringComparer.OrdinalIgnoreCase);
+            ((ComboBox)Get(edit, "cmbHandicap")).SelectedIndex = (int)Settings.Handicap.TCC;
+            ((TextBox)Get(edit, "tbTcc")).Text = "1.05";
+            Call(edit, "tbTcc_Leave");
+            Assert.Equal(1.05, _tdList.Current.Trackee.GetTcc(_tdList.EventData.HandicapCourseType));
+            string csv = Path.Combine(_dir, "wind.csv");
+            File.WriteAllText(csv, "TIME,BEARING,SPEED\n2026-12-12 10:00:00,350,20\n2026-12-12 10:10:00,10,25\nbad,,\n");
+            OpenFile(csv);
+            Call(edit, "btImportWind_Click");
+            Assert.Equal(new[] { 350, 10 }, _tdList.EventData.Wind.ListWindEntries().Select(w => w.Bearing));
+            loader.Close();
+        }
+
+        static bool Click(Form f, string button)
+        {
+            ((Button)Get(f, button)).PerformClick();
+            return true;
         }
     }
 }
