@@ -253,6 +253,26 @@ namespace SelnoRa.Tests
             loader.Close();
         }
 
+        [Fact]
+        public void TrackToolsThinAndDeleteTheCurrentTrack()
+        {
+            TrackLoader loader = LoaderWithTracks();
+            CreateRace(loader, "Cup", 1);
+            loader = LoaderFor(_tdList);
+            loader.RaceEditor.ShowPanel(TrackLoader.PanelType.EditRace);
+            EditRace edit = (EditRace)Get(loader, "_rePanel");
+            int points = _tdList.CurrentTrack.Count;
+            _answers.Add(f => f is TrackTools && Click(f, "btThinTrack") && Click(f, "btClose"));
+            Call(edit, "btTrkTools_Click");
+            Assert.InRange(_tdList.CurrentTrack.Count, points / 2 - 1, points / 2 + 1);
+            string name = _tdList.Current.Trackee.Name;
+            _answers.Add(f => f is TrackTools && Click(f, "btDeleteTrack"));
+            Call(edit, "btTrkTools_Click");
+            Assert.Equal(2, _tdList.Count);
+            Assert.DoesNotContain(name, Enumerable.Range(0, 2).Select(i => _tdList[i].Trackee.Name));
+            loader.Close();
+        }
+
         static bool Click(Form f, string button)
         {
             ((Button)Get(f, button)).PerformClick();
