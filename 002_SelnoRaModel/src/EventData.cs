@@ -254,7 +254,7 @@ namespace SelnoRa.Model
         }
 
         public TimeSpan Span { get; set; }
-        public int TrimMinutesPriorStart { get; set; }
+        public int TrimMinutesPriorStart { get; set; } = 1;
         public int TrimMinutesAfterFinish { get; private set; }
 
         public DateTime FinishTimeOnStation
@@ -278,8 +278,9 @@ namespace SelnoRa.Model
         /// </summary>
         public bool MatchCandidateRawTrack(RawTrack rawTrack)
         {
-            DateTime from = DateUtils.SubtractTimeSpan(_startTime, TimeSpan.FromMinutes(TrimMinutesPriorStart));
-            DateTime to = DateUtils.AddTimeSpan(_startTime, Span + TimeSpan.FromMinutes(TrimMinutesAfterFinish));
+            // Raw tracks keep their times in local time.
+            DateTime from = DateUtils.SubtractTimeSpan(StartLocalTime, TimeSpan.FromMinutes(TrimMinutesPriorStart));
+            DateTime to = DateUtils.AddTimeSpan(StartLocalTime, Span + TimeSpan.FromMinutes(TrimMinutesAfterFinish));
             return rawTrack.FirstTime <= to && DateUtils.AddTimeSpan(rawTrack.FirstTime, rawTrack.Duration) >= from;
         }
         #endregion
