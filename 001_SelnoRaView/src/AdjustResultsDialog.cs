@@ -179,9 +179,14 @@ namespace SelnoRa.View
 		// We get commit immediately for these events
 		private void HandleValueChanged(object sender, DataGridViewCellEventArgs e)
 		{
-			// Every committed edit can change the ranking, so re-sort after each one.
+			// Every committed edit can change the ranking, so re-sort after each one. Mono commits
+			// the open edit again while the sort resets the rows, so that nested change is skipped.
+			if (_sorting) return;
+			_sorting = true;
 			_arList.SortPlaces();
+			_sorting = false;
 		}
+		private bool _sorting;
 
 		// Process the reset button
 		private void HandleCellContentClick(object sender, DataGridViewCellEventArgs e)
