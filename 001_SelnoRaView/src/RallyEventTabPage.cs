@@ -100,7 +100,7 @@ namespace SelnoRa.View
         }
 
         /// <summary>
-        /// Starts a new rally at the next whole hour, centred where the plot is.
+        /// Starts a new rally at the next whole hour, centred where the plot is, finishing at the start.
         /// </summary>
         public void Populate()
         {
@@ -109,6 +109,7 @@ namespace SelnoRa.View
             LatLon centre = _trackPlot.GetCenterLatLon();
             ed.SetDefaultLocation(centre.Lat, centre.Lon);
             ed.SetContext("");
+            ed.FinishAtStart = true;
             _tdList.EventData = ed;
             ShowEvent();
         }
@@ -124,14 +125,13 @@ namespace SelnoRa.View
         }
 
         // The mark being placed: the last one of the course, or a finish apart from the start
-        // once that last mark is laid.
+        // until it is laid.
         private CourseMark CurrentMark
         {
             get
             {
                 EventData ed = Rally;
-                CourseMark last = LastMark;
-                return ed != null && ed.DefaultCourse.Length > 0 && last.IsLaid && !ed.FinishAtStart && !ed.Finish.IsLaid ? ed.Finish : last;
+                return ed != null && !ed.FinishAtStart && !ed.Finish.IsLaid ? ed.Finish : LastMark;
             }
         }
 
