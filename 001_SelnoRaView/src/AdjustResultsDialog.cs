@@ -177,16 +177,16 @@ namespace SelnoRa.View
 		}
 
 		// We get commit immediately for these events
+		private bool _sorting;
 		private void HandleValueChanged(object sender, DataGridViewCellEventArgs e)
 		{
-			// Every committed edit can change the ranking, so re-sort after each one. Mono commits
-			// the open edit again while the sort resets the rows, so that nested change is skipped.
+			// Every committed edit can change the ranking, so re-sort after each one. Mono's grid
+			// raises this again while it rebinds the re-sorted rows, which must not re-sort.
 			if (_sorting) return;
 			_sorting = true;
 			_arList.SortPlaces();
 			_sorting = false;
 		}
-		private bool _sorting;
 
 		// Process the reset button
 		private void HandleCellContentClick(object sender, DataGridViewCellEventArgs e)
