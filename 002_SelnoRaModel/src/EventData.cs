@@ -701,7 +701,7 @@ namespace SelnoRa.Model
                     xw.WriteAttributeString("course", string.Join(" ", fd.Course));
                 xw.WriteEndElement();
             }
-            foreach (CourseMark m in _marks)
+            foreach (CourseMark m in _marks.Where(m => m.IsLaid))
                 m.Serialise(xw);
             if (_hazards.Count > 0)
             {

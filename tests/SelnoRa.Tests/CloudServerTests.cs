@@ -197,7 +197,7 @@ namespace SelnoRa.Tests
             var live = new TrackDataList();
             Cloud.Await(Wcs.LoadRace(live, raceId, "Heat 1", null));
             live.RequestLiveUpdate();
-            Assert.Equal(HttpStatusCode.OK, Cloud.Await(wcc => wcc.ServiceType == WebServer.ServiceType.GetRaceUpdate).Item2);
+            Assert.Equal(HttpStatusCode.OK, Cloud.Await(wcc => wcc.ServiceType == WebServer.ServiceType.GetRaceUpdate && wcc.Context == live).Item2);
             Assert.Equal(new[] { "Tui", "Kea" }, live.Select(td => td.Trackee.Name));
             Assert.Equal(5, live[1].CurrentTrack.Count);
         }
