@@ -319,7 +319,7 @@ namespace SelnoRa.View
             ShowEvent();
         }
 
-        internal static void ReadSchedule(RallySchedule schedule, string[] csv)
+        private static void ReadSchedule(RallySchedule schedule, string[] csv)
         {
             string[] headers = csv[0].Split(',');
             List<string[]> rows = csv.Skip(1).Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l => l.Split(',')).ToList();
@@ -380,7 +380,7 @@ namespace SelnoRa.View
             MessageBox.Show("Rally " + ed.FullNameContext + " has been saved", "Rally Saved", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
-        internal static string CheckRally(EventData ed)
+        private static string CheckRally(EventData ed)
         {
             if (ed.NameContext.Length == 0)
                 return "The rally has no name.";

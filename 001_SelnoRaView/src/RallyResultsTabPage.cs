@@ -64,7 +64,7 @@ namespace SelnoRa.View
         /// <summary>
         /// One row per boat with a rally result, lowest penalty first; ties share a place.
         /// </summary>
-        internal static List<string[]> ResultRows(TrackDataList tdList)
+        private static List<string[]> ResultRows(TrackDataList tdList)
         {
             List<string[]> rows = new List<string[]>();
             EventData ed = tdList.EventData;
@@ -82,9 +82,9 @@ namespace SelnoRa.View
             return rows;
         }
 
-        private static readonly string[] CourseHeaders = { "Mark", "Latitude", "Longitude", "Leg (" + Settings.Rally.LengthUnitsName + ")", "Bearing", "Rules" };
+        private static string[] CourseHeaders { get { return new[] { "Mark", "Latitude", "Longitude", "Leg (" + Settings.Rally.LengthUnitsName + ")", "Bearing", "Rules" }; } }
 
-        internal static List<string[]> CourseRows(EventData ed)
+        private static List<string[]> CourseRows(EventData ed)
         {
             List<string[]> rows = new List<string[]>();
             if (ed == null)

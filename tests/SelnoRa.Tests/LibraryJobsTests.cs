@@ -268,6 +268,7 @@ namespace SelnoRa.Tests
                 {
                     JobUi.Answer(JobUi.SaveAs(file));
                     JobUi.Menu(kea, "Export to " + (file.EndsWith("gpx") ? "GPX" : "NMEA"));
+                    Assert.Equal("Kea", JobUi.Field<TrackDataList>(form, "_tdList").Single().Trackee.Name);   // the track alone is opened
                     back = new TrackDataList();
                     lib.LoadFile(Path.Combine(JobUi.Dir, file), back, TrackSplitMode.NoSplit);
                     Assert.Equal(60, back.RecordCount);
