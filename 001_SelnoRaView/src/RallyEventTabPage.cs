@@ -100,7 +100,7 @@ namespace SelnoRa.View
         }
 
         /// <summary>
-        /// Starts a new rally at the next whole hour, centred where the plot is.
+        /// Starts a new rally at the next whole hour, centred where the plot is, finishing at the start.
         /// </summary>
         public void Populate()
         {
@@ -109,6 +109,7 @@ namespace SelnoRa.View
             LatLon centre = _trackPlot.GetCenterLatLon();
             ed.SetDefaultLocation(centre.Lat, centre.Lon);
             ed.SetContext("");
+            ed.FinishAtStart = true;
             _tdList.EventData = ed;
             ShowEvent();
         }
@@ -124,14 +125,13 @@ namespace SelnoRa.View
         }
 
         // The mark being placed: the last one of the course, or a finish apart from the start
-        // once that last mark is laid.
+        // until it is laid.
         private CourseMark CurrentMark
         {
             get
             {
                 EventData ed = Rally;
-                CourseMark last = LastMark;
-                return ed != null && ed.DefaultCourse.Length > 0 && last.IsLaid && !ed.FinishAtStart && !ed.Finish.IsLaid ? ed.Finish : last;
+                return ed != null && !ed.FinishAtStart && !ed.Finish.IsLaid ? ed.Finish : LastMark;
             }
         }
 
@@ -319,7 +319,7 @@ namespace SelnoRa.View
             ShowEvent();
         }
 
-        internal static void ReadSchedule(RallySchedule schedule, string[] csv)
+        private static void ReadSchedule(RallySchedule schedule, string[] csv)
         {
             string[] headers = csv[0].Split(',');
             List<string[]> rows = csv.Skip(1).Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l => l.Split(',')).ToList();
@@ -380,7 +380,7 @@ namespace SelnoRa.View
             MessageBox.Show("Rally " + ed.FullNameContext + " has been saved", "Rally Saved", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
-        internal static string CheckRally(EventData ed)
+        private static string CheckRally(EventData ed)
         {
             if (ed.NameContext.Length == 0)
                 return "The rally has no name.";
