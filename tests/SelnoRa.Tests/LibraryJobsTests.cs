@@ -28,7 +28,7 @@ namespace SelnoRa.Tests
             Directory.CreateDirectory(Dir);
         }
 
-        public static MainForm Start()
+        public static MainForm Start(params string[] args)
         {
             Environment.SetEnvironmentVariable("SELNORA_DOCUMENTS", Dir);
             // As at a program start, no window of an earlier test listens to the shared events.
@@ -39,7 +39,7 @@ namespace SelnoRa.Tests
             Timer closeAbout = new Timer { Interval = 100 };
             closeAbout.Tick += (s, e) => { foreach (Form f in Application.OpenForms) if (f is AboutTT) { f.Close(); break; } };
             closeAbout.Start();
-            MainForm form = new MainForm(new string[0]);
+            MainForm form = new MainForm(args);
             closeAbout.Dispose();
             Timer answerer = new Timer { Interval = 200 };
             answerer.Tick += (s, e) =>

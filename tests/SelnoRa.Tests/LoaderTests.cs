@@ -47,15 +47,7 @@ namespace SelnoRa.Tests
             Environment.SetEnvironmentVariable("SELNORA_DOCUMENTS", _oldDocs);
         }
 
-        static object Get(object o, string name)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
-                if (f != null) return f.GetValue(o);
-            }
-            throw new MissingFieldException(name);
-        }
+        static object Get(object o, string name) { return JobUi.Field<object>(o, name); }
 
         static void Call(object o, string method)
         {
