@@ -61,7 +61,7 @@ namespace SelnoRa.Tests
             Settings.Rally.ScheduleCustomCol2Enabled = true;
             Settings.Browser.SetOpenMonths("2024", new List<string> { "Mar" });
             saveData.Save();
-            try
+            Action reset = () =>
             {
                 Settings.DefaultLengthUnits = Settings.LengthUnits.Meter;
                 Settings.HandicapMode = Settings.Handicap.None;
@@ -70,6 +70,10 @@ namespace SelnoRa.Tests
                 Settings.Rally.ScheduleCustomCol2 = "";
                 Settings.Rally.ScheduleCustomCol2Enabled = false;
                 Settings.Browser.ResetBrowseTree();
+            };
+            try
+            {
+                reset();
 
                 LandMarks restored = new LandMarks();
                 Start(path, restored);
@@ -89,13 +93,7 @@ namespace SelnoRa.Tests
             }
             finally
             {
-                Settings.DefaultLengthUnits = Settings.LengthUnits.Meter;
-                Settings.HandicapMode = Settings.Handicap.None;
-                Settings.Analysis.FinishWindow = TimeSpan.Zero;
-                Settings.Gps.ComPort = null;
-                Settings.Rally.ScheduleCustomCol2 = "";
-                Settings.Rally.ScheduleCustomCol2Enabled = false;
-                Settings.Browser.ResetBrowseTree();
+                reset();
             }
         }
 
