@@ -33,6 +33,7 @@ namespace SelnoRa.Model.MapServer
         public static readonly string HereSateliteQuery = "&style=satellite.day";
         private static readonly string HerePostfix = "png8";
         private static readonly string HereGeocode = "https://geocode.search.hereapi.com/v1/geocode{0}&q=";
+        private static readonly string ServerGeocode = WebServer.ApiSecureUrl + "geocode/v1/geocode{0}&q=";
         private static readonly string HereAPIKey = "?apiKey=YOUR_HERE_API_KEY";
         #endregion
 
@@ -128,7 +129,7 @@ namespace SelnoRa.Model.MapServer
         {
             get
             {
-                return string.Format(HereGeocode, HereAPIKey);
+                return string.Format(Environment.GetEnvironmentVariable("SELNORA_SERVER") != null ? ServerGeocode : HereGeocode, HereAPIKey);
             }
         }
         #endregion
