@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using SelnoRa.Framework;
 using SelnoRa.Framework.Modules;
@@ -41,15 +42,8 @@ namespace SelnoRa.View
             Controls.AddRange(new Control[] { logo, lbVersion, lbLicense, features, _lbStatus, _btClose });
 
             // One line per licence feature; its AppCode bit says whether it is licensed.
-            Array values = Enum.GetValues(typeof(Feature));
-            bool[] licensed = new bool[values.Length];
-            string[] names = new string[values.Length];
-            for (int i = 0; i < values.Length; i++)
-            {
-                licensed[i] = (Register.AppCode & 1 << (int)values.GetValue(i)) != 0;
-                names[i] = values.GetValue(i).ToString();
-            }
-            features.Populate(licensed, names);
+            string[] names = Enum.GetNames(typeof(Feature)), licensed = Modules.CurrentLicensedFeatureNames(Register.AppCode);
+            features.Populate(names.Select(n => licensed.Contains(n)).ToArray(), names);
 
             _closeDisabled = disableClose;
             if (_closeDisabled)
