@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using SelnoRa.Framework;
@@ -49,15 +48,7 @@ namespace SelnoRa.Tests
 
         static object Get(object o, string name) { return JobUi.Field<object>(o, name); }
 
-        static void Call(object o, string method)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                MethodInfo m = t.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance);
-                if (m != null) { m.Invoke(o, new object[] { o, EventArgs.Empty }); return; }
-            }
-            throw new MissingMethodException(method);
-        }
+        static void Call(object o, string method) { JobUi.Call(o, method, o, EventArgs.Empty); }
 
         static IEnumerable<Control> All(Control c)
         {
