@@ -13,9 +13,6 @@ namespace SelnoRa.View
     /// </summary>
     internal class SettingsDialog : TTForm
     {
-        private TrackDataList _tdList;
-        private TrackLibrarian _trackLibrarian;
-        private TrackeeSchedule _trackeeSchedule;
         private TrackPlotter _trackPlot;
         private SaveData _saveData;
         private ComboBox _cmbLength, _cmbSpeed, _cmbHandicap;
@@ -26,9 +23,6 @@ namespace SelnoRa.View
         public SettingsDialog(TrackDataList tdList, TrackLibrarian trackLibrarian, TrackeeSchedule trackeeSchedule,
             TrackPlotter trackPlot, SaveData saveData)
         {
-            _tdList = tdList;
-            _trackLibrarian = trackLibrarian;
-            _trackeeSchedule = trackeeSchedule;
             _trackPlot = trackPlot;
             _saveData = saveData;
             Text = "Settings";
@@ -57,7 +51,7 @@ namespace SelnoRa.View
             tabs.TabPages.Add(landmarks);
             Panel carrier = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
             landmarks.Controls.Add(carrier);
-            EditLandmarks editLandmarks = new EditLandmarks(_tdList, _trackPlot);
+            EditLandmarks editLandmarks = new EditLandmarks(tdList, _trackPlot);
             carrier.Controls.Add(editLandmarks);
             editLandmarks.Populate();
 
