@@ -10,13 +10,11 @@ namespace SelnoRa.Framework
     {
         public enum ColumnType { Pandora }
 
-        private readonly ColumnType _type;
         private readonly int _width;
         private bool _fixedWidth;
 
         protected SpacedColumnReader(ColumnType type, int width)
         {
-            _type = type;
             _width = width;
             Headers = new List<string>();
         }

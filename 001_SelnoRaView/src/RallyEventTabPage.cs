@@ -27,7 +27,6 @@ namespace SelnoRa.View
         private DateTimePicker _dtStart;
         private ComboBox _cmbInterval;
         private CheckBox _cbFinishAtStart;
-        private RadioButton _rbTrue;
         private TextBox _tbLat, _tbLon, _tbDist, _tbBearing, _tbGateDist;
         private bool _populating;
 
@@ -52,7 +51,6 @@ namespace SelnoRa.View
             _dtStart = dtRallyStart;
             _cmbInterval = cmbRallyInterval;
             _cbFinishAtStart = cbRallyFinishAtStart;
-            _rbTrue = rbTrue;
             _tbLat = tbRallyLat;
             _tbLon = tbRallyLon;
             _tbDist = tbRallyDist;

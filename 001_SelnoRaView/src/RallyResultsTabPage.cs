@@ -18,7 +18,6 @@ namespace SelnoRa.View
     {
         private static readonly string[] ResultHeaders = { "Place", "Boat", "Skipper", "Start Offset", "Speed (Knots)", "Finish Time", "Penalty" };
         private TrackDataList _tdList;
-        private TrackLibrarian _trackLibrarian;
         private DataGridView _grid;
         private bool _populating;
 
@@ -27,7 +26,6 @@ namespace SelnoRa.View
             : base(tabControl, tabPage)
         {
             _tdList = tdList;
-            _trackLibrarian = trackLibrarian;
             _grid = rallyResultsDataGrid;
             _grid.ReadOnly = true;
             _grid.AllowUserToAddRows = false;
