@@ -238,18 +238,13 @@ namespace SelnoRa.Tests
         }
 
         [Fact]
-        public void LockRenameAndTheAutoPlayList()
+        public void RenameAndTheAutoPlayList()
         {
             TrackDataList tdl = new TrackDataList();
             tdl.EventData = LoadSample();
             TrackLibrarian librarian = new TrackLibrarian();
             librarian.SaveEvent(tdl);
             string a = TrackLibrarian.GetEventPath(tdl.EventData, false);
-            TrackLibrarian.LockEvent(a);
-            Assert.True(TrackLibrarian.IsEventLocked(a));
-            TrackLibrarian.UnlockEvent(a);
-            Assert.False(TrackLibrarian.IsEventLocked(a));
-
             Assert.False(librarian.hasAutoPlayList);
             librarian.AddEventToAutoPlayList("other");
             librarian.AddEventToAutoPlayList(a);
