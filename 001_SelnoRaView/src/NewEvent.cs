@@ -96,7 +96,7 @@ namespace SelnoRa.View
 
         /// <summary>
         /// This constructor copies a race course, so it never sets mEventType. EventStart therefore
-        /// only trims seconds when that field's default value is Race.
+        /// only trims seconds when that field's default value is YachtRace.
         /// </summary>
         public NewEvent(String aHeadingText, String aSourceEventName, EventData aSourceEvent)
         {
