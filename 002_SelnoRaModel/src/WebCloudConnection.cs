@@ -220,11 +220,15 @@ namespace SelnoRa.Model
                 WebServer.ClearCookie();
             }
 
-            // After Cancel the callback is skipped, so the caller never receives Response and
-            // Dispose must close it.
+            // After Cancel the callback is skipped, so the caller never receives Response; it is
+            // closed here, as a response left open holds one of the host's connections.
             if (_delegate != null && !_cancelled)
             {
                 _delegate(this);
+            }
+            else if (_cancelled)
+            {
+                Dispose();
             }
         }
 
