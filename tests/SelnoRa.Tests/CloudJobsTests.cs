@@ -11,7 +11,9 @@ using System.Threading;
 using System.Windows.Forms;
 using SelnoRa.Framework;
 using SelnoRa.Model;
+using SelnoRa.View;
 using SelnoRa.View.Cloud;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace SelnoRa.Tests
@@ -232,6 +234,35 @@ namespace SelnoRa.Tests
             race.RequestLiveUpdate();
             Pump(() => race.Count == 2);
             Assert.Equal("Kea", race[1].Trackee.Name);
+        }
+
+        [Fact]
+        public void ScheduleUploadSendsTheNicknamedRowsToTheChosenScheduledRace()
+        {
+            DateTime start = DateTime.UtcNow.AddHours(1);
+            start = start.AddTicks(-(start.Ticks % TimeSpan.TicksPerSecond));
+            int raceId = Publish(Race("Sun Live", start), 0);
+            using (MainForm main = JobUi.Start())
+            using (var pump = new System.Windows.Forms.Timer { Interval = 20 })
+            {
+                pump.Tick += (s, e) => UiThread.Run();
+                pump.Start();
+                File.WriteAllText(Path.Combine(TrackLibrary.TrackRoot, "CompetitorSchedule_Club.csv"), "NAME,NICKNAME\nKea,kea-1\nTui,\n");
+                JobUi.Answer(f =>
+                {
+                    ListBox races = JobUi.Find<ListBox>(f, l => true);
+                    Pump(() => races.Items.Count > 0);
+                    races.SelectedItem = races.Items.Cast<WebRegattaData.RaceMeta>().Single(r => r.raceid == raceId);
+                    JobUi.Find<RadioButton>(f, r => r.Text.StartsWith("Replace")).Checked = true;
+                    JobUi.Ok(f);
+                });
+                JobUi.Call(JobUi.Field<object>(main, "_browseTabPage"), "HandleScheduleUpload", new ToolStripMenuItem { Tag = "CompetitorSchedule_Club.csv" }, EventArgs.Empty);
+                Pump(() => JobUi.Dialogs.Any(d => d.EndsWith(":Competitor Schedule Uploaded")));
+            }
+            var schedules = JObject.Parse(File.ReadAllText(Path.Combine(CloudServerTests.Dir, "server", "state.json")))["Schedules"];
+            var rows = JArray.Parse((string)schedules[raceId.ToString()]);
+            Assert.Equal("kea-1", (string)rows.Single()["nickname"]);
+            Assert.Equal("Kea", (string)rows.Single()["trkname"]);
         }
 
         [Fact]

@@ -50,7 +50,7 @@ namespace SelnoRa.Tests
             }
         }
 
-        static readonly string Dir = Path.Combine(Path.GetTempPath(), "cloud_" + Guid.NewGuid().ToString("N"));
+        internal static readonly string Dir = Path.Combine(Path.GetTempPath(), "cloud_" + Guid.NewGuid().ToString("N"));
         static readonly Replies Cloud = new Replies(), Licence = new Replies();
         static readonly WebCloudService Wcs;
 
