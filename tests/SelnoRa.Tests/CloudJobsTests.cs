@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Concurrent;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
@@ -94,27 +92,11 @@ namespace SelnoRa.Tests
         static string Message(CloudServiceForm form) { return Find(form, "lbMessage").Text; }
         static string[] Log(CloudServiceForm form) { return ((ListBox)Find(form, "lbLog")).Items.Cast<string>().ToArray(); }
 
-        static string Csv(string name, DateTime start, double lat = -33.85)
-        {
-            var sb = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "#Trackee: {0}-Boat-Red\n#FirstTime: {1:yyyy-MM-ddTHH:mm:ssZ}\n#LastTime: {2:yyyy-MM-ddTHH:mm:ssZ}\n#MinLat: {3}\n#MaxLat: {4}\n#MinLon: 151.25\n#MaxLon: 151.25\n"
-                + "INDEX,DATE,TIME,MILLISECOND,LATITUDE,LONGITUDE,\n", name, start, start.AddMinutes(4), lat - 0.004, lat));
-            for (int i = 0; i < 5; i++)
-                sb.AppendFormat("{0},{1:yyyy-MM-dd},{1:HH:mm:ss},000,{2:F6},151.250000,\n", i, start.AddMinutes(i), lat - i * 0.001);
-            string path = Path.Combine(Dir, name + start.Ticks + ".csv");
-            File.WriteAllText(path, sb.ToString());
-            return path;
-        }
-
         // A race saved into the library and opened from it, as the library tree does.
         static TrackDataList Race(string name, DateTime start)
         {
-            string xml = Path.Combine(Dir, "Event.xml");
-            File.WriteAllText(xml, "<?xml version=\"1.0\"?><EventData><Type>GeneralRace</Type><StartTime>" + start.ToString("yyyy-MM-ddTHH:mm:ssZ")
-                + "</StartTime><Span>600</Span><TrimMinutes>5</TrimMinutes></EventData>");
-            var tdl = new TrackDataList { EventData = new EventData(xml) };
-            tdl.EventData.SetContext(name);
+            TrackDataList tdl = CloudServerTests.Race(start, name);
             var librarian = new TrackLibrarian();
-            librarian.LoadFile(Csv("Tui", start), tdl, TrackSplitMode.NoSplit);
             librarian.SaveEvent(tdl);
             var race = new TrackDataList();
             librarian.LoadEvent(race, TrackLibrarian.GetEventPath(tdl.EventData, false));
@@ -174,8 +156,8 @@ namespace SelnoRa.Tests
         {
             DateTime start = new DateTime(2024, 6, 15, 1, 0, 0, DateTimeKind.Utc);
             TrackDataList tdl = Race("Sun Heat 2", start);
-            Send(() => Wcs.UploadTrack(new RawTrack(Csv("Tui", start)), false, new int[0]));
-            Send(() => Wcs.UploadTrack(new RawTrack(Csv("Kea", start.AddMinutes(2))), false, new int[0]));
+            Send(() => Wcs.UploadTrack(new RawTrack(CloudServerTests.Csv("Tui", start)), false, new int[0]));
+            Send(() => Wcs.UploadTrack(new RawTrack(CloudServerTests.Csv("Kea", start.AddMinutes(2))), false, new int[0]));
 
             CloudServiceForm form = Open(New("GetRaceTracksController", tdl, new TrackLibrarian(), "Sun Heat 2"));
             Pump(() => form.Panel is CloudServicePanelGetRaceTracks);
@@ -193,7 +175,7 @@ namespace SelnoRa.Tests
         {
             DateTime recent = DateTime.UtcNow.AddMinutes(-30);
             recent = recent.AddTicks(-(recent.Ticks % TimeSpan.TicksPerSecond));
-            Send(() => Wcs.UploadTrack(new RawTrack(Csv("Moa", recent)), false, new int[0]));
+            Send(() => Wcs.UploadTrack(new RawTrack(CloudServerTests.Csv("Moa", recent)), false, new int[0]));
             var mine = new TrackDataList();
             CloudServiceForm form = Open(new GetTracksController(mine, DateTime.Now - TimeSpan.FromHours(2), TimeSpan.FromHours(2)));
             Pump(() => form.Panel is CloudServicePanelGetTracks3);
@@ -204,10 +186,10 @@ namespace SelnoRa.Tests
             Assert.Equal("Moa", mine.Single().Trackee.Name);
 
             DateTime start = new DateTime(2024, 6, 22, 1, 0, 0, DateTimeKind.Utc);
-            Send(() => Wcs.UploadTrack(new RawTrack(Csv("Kaka", start.AddMinutes(1))), false, new int[0]));
-            Send(() => Wcs.UploadTrack(new RawTrack(Csv("Weka", start, -34.5)), false, new int[0]));
+            Send(() => Wcs.UploadTrack(new RawTrack(CloudServerTests.Csv("Kaka", start.AddMinutes(1))), false, new int[0]));
+            Send(() => Wcs.UploadTrack(new RawTrack(CloudServerTests.Csv("Weka", start, -34.5)), false, new int[0]));
             var near = new TrackDataList();
-            form = Open(new GetTracksController(near, new RawTrack(Csv("Tui", start))));
+            form = Open(new GetTracksController(near, new RawTrack(CloudServerTests.Csv("Tui", start))));
             Pump(() => form.Panel is CloudServicePanelGetTracks3);
             Click(form.Panel, "btNext");
             Pump(() => Message(form) == "Loaded 1 track");
@@ -221,7 +203,7 @@ namespace SelnoRa.Tests
             DateTime start = new DateTime(2024, 6, 29, 1, 0, 0, DateTimeKind.Utc);
             TrackDataList tdl = Race("Sat Heat 3", start);
             int raceId = Publish(tdl, 0);
-            var raw = new RawTrack(Csv("Kea", start.AddMinutes(1)));
+            var raw = new RawTrack(CloudServerTests.Csv("Kea", start.AddMinutes(1)));
 
             CloudServiceForm form = Open(new TrackUploadController(new[] { raw }, new TrackDataList()));
             Pump(() => form.Panel is CloudServicePanelQuestion && form.Panel.Visible);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -76,24 +77,25 @@ namespace SelnoRa.Tests
             SynchronizationContext.SetSynchronizationContext(null);
         }
 
-        static string Csv(string name, DateTime start)
+        // A QStarz CSV track of five points a minute apart, heading south from lat.
+        internal static string Csv(string name, DateTime start, double lat = -37.8)
         {
-            var sb = new StringBuilder(string.Format("#Trackee: {0}-Boat-Red\n#FirstTime: {1:yyyy-MM-ddTHH:mm:ssZ}\n#LastTime: {2:yyyy-MM-ddTHH:mm:ssZ}\n", name, start, start.AddMinutes(4)));
-            sb.Append("INDEX,DATE,TIME,MILLISECOND,LATITUDE,LONGITUDE,\n");
+            var sb = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "#Trackee: {0}-Boat-Red\n#FirstTime: {1:yyyy-MM-ddTHH:mm:ssZ}\n#LastTime: {2:yyyy-MM-ddTHH:mm:ssZ}\n#MinLat: {3}\n#MaxLat: {4}\n#MinLon: 144.9\n#MaxLon: 144.9\n"
+                + "INDEX,DATE,TIME,MILLISECOND,LATITUDE,LONGITUDE,\n", name, start, start.AddMinutes(4), lat - 0.004, lat));
             for (int i = 0; i < 5; i++)
-                sb.AppendFormat("{0},{1:yyyy-MM-dd},{1:HH:mm:ss},000,{2:F6},144.900000,\n", i, start.AddMinutes(i), -37.8 - i * 0.001);
-            string path = Path.Combine(Dir, name + ".csv");
+                sb.AppendFormat(CultureInfo.InvariantCulture, "{0},{1:yyyy-MM-dd},{1:HH:mm:ss},000,{2:F6},144.900000,\n", i, start.AddMinutes(i), lat - i * 0.001);
+            string path = Path.Combine(Directory.CreateDirectory(Path.Combine(Dir, start.Ticks.ToString())).FullName, name + ".csv");
             File.WriteAllText(path, sb.ToString());
             return path;
         }
 
-        static TrackDataList Race(DateTime start)
+        internal static TrackDataList Race(DateTime start, string name = "Sat9 Heat 1")
         {
             string xml = Path.Combine(Dir, "Event.xml");
             File.WriteAllText(xml, "<?xml version=\"1.0\"?><EventData><Type>GeneralRace</Type><StartTime>" + start.ToString("yyyy-MM-ddTHH:mm:ssZ")
                 + "</StartTime><Span>600</Span><TrimMinutes>5</TrimMinutes></EventData>");
             var tdl = new TrackDataList { EventData = new EventData(xml) };
-            tdl.EventData.SetContext("Sat9 Heat 1");
+            tdl.EventData.SetContext(name);
             new TrackLibrarian().LoadFile(Csv("Tui", start), tdl, TrackSplitMode.NoSplit);
             return tdl;
         }
