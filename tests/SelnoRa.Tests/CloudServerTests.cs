@@ -108,18 +108,11 @@ namespace SelnoRa.Tests
             return int.Parse(Regex.Match((string)reply.Item3, @"\((\d+)\)").Groups[1].Value);
         }
 
-        static void Until(Func<bool> done)
-        {
-            for (int i = 0; i < 200 && !done(); i++)
-                Thread.Sleep(100);
-            Assert.True(done());
-        }
-
         [Fact]
         public void ClientRegistersThenUpdatesWithoutALicence()
         {
             WebClientId client = WebClientId.Instance();
-            Until(() => client.ClientId != 0);
+            DeviceTests.Until(() => client.ClientId != 0);
             Assert.Equal(client.ClientId.ToString(), File.ReadAllLines(TrackLibrary.LicenseDir + "ClientId")[0]);
 
             int id = client.ClientId;
@@ -231,7 +224,7 @@ namespace SelnoRa.Tests
         {
             var maps = new WebMapServer<Bitmap>(MapDefs.eTileSource.HereMaps, 10, new DummySecondaryCache(), b => new Bitmap(new MemoryStream(b)));
             TilePos tp = TilePos.CreateFromLatLon(-37.8, 144.9, 12);
-            Until(() => maps.GetTile(tp) != null);
+            DeviceTests.Until(() => maps.GetTile(tp) != null);
             Assert.Null(maps.CopyrightFetchUrl);
         }
     }

@@ -24,7 +24,7 @@ namespace SelnoRa.Tests
             return b.Build();
         }
 
-        static void Until(Func<bool> condition)
+        internal static void Until(Func<bool> condition)
         {
             Assert.True(SpinWait.SpinUntil(condition, 20000));
         }
