@@ -41,7 +41,7 @@ namespace SelnoRa.View.Cloud
 
         public void PrevPanel()
         {
-            if (_panels.Count > 0) pnHost.Controls.Remove(_panels.Pop());
+            if (_panels.Count > 0) _panels.Pop();
             ShowPanel();
         }
 
