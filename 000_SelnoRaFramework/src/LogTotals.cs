@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SelnoRa.Framework
 {
     // Running totals over a span of records (a tack, a leg or the race). The start record is not
-    // counted: its distance belongs to the span before.
+    // counted: its distance belongs to the span before. Each record of the span holds a copy of the
+    // totals up to it; only the end record holds the completed totals.
     public class LogTotals
     {
         public enum Tack { Port, Starboard }
@@ -15,7 +17,7 @@ namespace SelnoRa.Framework
         private LogRecord _end;
         private int _count;
         private double _minSpeed, _maxSpeed;
-        private readonly Dictionary<string, double[]> _custom = new Dictionary<string, double[]>();
+        private Dictionary<string, double[]> _custom = new Dictionary<string, double[]>();
         private double _referenceBearing = double.NaN;
         private bool _windKnown;
 
@@ -56,7 +58,9 @@ namespace SelnoRa.Framework
         {
             if (r != _start && r != _end)
                 Accumulate(r);
-            r.SetTotals(_kind, this);
+            LogTotals copy = (LogTotals)MemberwiseClone();
+            copy._custom = _custom.ToDictionary(pair => pair.Key, pair => (double[])pair.Value.Clone());
+            r.SetTotals(_kind, copy);
         }
 
         public void Complete(LogRecord r)

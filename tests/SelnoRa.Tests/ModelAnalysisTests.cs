@@ -93,6 +93,32 @@ namespace SelnoRa.Tests
             Assert.Equal(new[] { 1, 2 }, ranks.Select(r => r.Place));
         }
 
+        // Kea beats to A in three tacks of 550, 500 and 400 m at 5 m/s: a tack row each, counted as the replay moves.
+        [Fact]
+        public void Tacks_OneCompleteTotalPerTackAndTheReplayCountsThem()
+        {
+            EventData ed = LoadEvent("<Type>YachtRace</Type><Course>A</Course>" +
+                MarkXml("StartBoat", 100, 0, "StartBoat") + MarkXml("StartPin", -100, 0, "StartPin") +
+                MarkXml("FinishBoat", -100, 700, "FinishBoat") + MarkXml("FinishPin", -450, 700, "FinishPin") + MarkXml("A", -271, 1157, "Rounding"));
+            var tdl = new TrackDataList { EventData = ed };
+            tdl.Add(Boat("Kea", Path(Gun.AddSeconds(-60), 5, 0, -300, 0, 0, -331, 439, -30, 838, -271, 1157, -271, 500)));
+            tdl.AnalyseFull();
+            Track track = tdl[0].CurrentTrack;
+            track.GotoLeg(0);
+            track.NextPoint();
+            List<LogTotals> tacks = Enumerable.Range(track.LegStart + 1, track.LegEnd - track.LegStart)
+                .Select(i => track[i].GetTotals(LogRecord.Total.Tack)).Where(t => t.IsComplete).ToList();
+            Assert.Equal(3, tacks.Count);
+            foreach (var tack in tacks.Zip(new[] { 550.0, 500, 400 }, (t, d) => new { t.Distance, d }))
+                Assert.InRange(tack.Distance, tack.d - 50, tack.d + 50);      // within a fix
+            Assert.Equal(1, track.CurrentTack);
+            track.NextTack();
+            Assert.Equal(tacks[0].Distance, track.CurrentRecord.GetTotals(LogRecord.Total.Tack).Distance);
+            track.NextPoint();
+            Assert.Equal(2, track.CurrentTack);
+            Assert.InRange(track.CurrentRecord.GetTotals(LogRecord.Total.Tack).Distance, 1, 100);
+        }
+
         [Fact]
         public void HandicapPlacings_CorrectSlowBoatAhead()
         {
