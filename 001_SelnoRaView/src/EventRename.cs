@@ -38,15 +38,15 @@ namespace SelnoRa.View
         {
             if (NewName.Length == 0 || NewTrackee.HasInvalidCharsMessage(NewName))
             {
-                DialogResult = DialogResult.None;
                 return;
             }
             if (_trackLibrarian != null && NewName != _eventName && !_trackLibrarian.RenameEvent(_year, _month, _eventName, NewName))
             {
                 MessageBox.Show(this, "A race of that name already exists, or the race could not be renamed.",
                                 "Unable to Rename Race", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                DialogResult = DialogResult.None;
+                return;
             }
+            DialogResult = DialogResult.OK;
         }
 
         private void InitializeComponent()
@@ -61,7 +61,6 @@ namespace SelnoRa.View
             this.lbPrompt.Text = "Name";
             this.tbName.Location = new System.Drawing.Point(12, 28);
             this.tbName.Size = new System.Drawing.Size(260, 20);
-            this.btOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.btOK.Location = new System.Drawing.Point(116, 58);
             this.btOK.Size = new System.Drawing.Size(75, 23);
             this.btOK.Text = "OK";

@@ -48,10 +48,10 @@ namespace SelnoRa.View
             string name = tbName.Text.Trim();
             if (name.Length == 0 || name == Trackee.UnknownTrackee || HasInvalidCharsMessage(name))
             {
-                DialogResult = DialogResult.None;
                 return;
             }
             _trackee = new Trackee(name, tbDetails.Text, cmbColor.SelectedColorName ?? Trackee.RandomColor(name));
+            DialogResult = DialogResult.OK;
         }
 
         private void InitializeComponent()
@@ -82,7 +82,6 @@ namespace SelnoRa.View
             this.cmbColor.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cmbColor.Location = new System.Drawing.Point(90, 64);
             this.cmbColor.Size = new System.Drawing.Size(200, 21);
-            this.btOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.btOK.Location = new System.Drawing.Point(134, 96);
             this.btOK.Size = new System.Drawing.Size(75, 23);
             this.btOK.Text = "OK";

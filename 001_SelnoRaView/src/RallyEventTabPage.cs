@@ -334,14 +334,14 @@ namespace SelnoRa.View
         }
 
         /// <summary>
-        /// Sets or clears the max speed rule of the leg into the current mark; an empty speed clears it.
+        /// Sets or clears the max speed rule of the leg into the current mark; a speed of 0 clears it.
         /// </summary>
         private void HandleRules(object sender, EventArgs e)
         {
             CourseMark mark = CurrentMark;
             if (mark == null) return;
             string current = mark.RallyRules.Length == 0 ? "" : TtUtils.LocalizedSpeed(mark.RallyRules[0].MaxSpeedKmh).ToString("F1", TtMath.NumberFormat);
-            using (EventRename dlg = new EventRename(current, "Max speed (" + Settings.DefaultSpeedUnitsName + ") on the leg to " + MarkName(mark) + "; empty for none"))
+            using (EventRename dlg = new EventRename(current, "Max speed (" + Settings.DefaultSpeedUnitsName + ") on the leg to " + MarkName(mark) + "; 0 for none"))
             {
                 dlg.Text = "Rally Rules";
                 if (dlg.ShowDialog(_trackPlot.FindForm()) != DialogResult.OK) return;

@@ -224,9 +224,9 @@ namespace SelnoRa.Tests
                 Assert.Equal("Bay Race Copy", tdl.EventData.NameContext);
                 Assert.Equal(new[] { "M1", "M2" }, tdl.EventData.DefaultCourse);
 
-                // An empty name is refused and the dialog stays; the new name moves the folder.
+                // An empty name is refused and the dialog stays (seen once the dialog's own loop has run); the new name moves the folder.
                 bool stayed = false;
-                JobUi.Answer(f => { TextBox tb = JobUi.Field<TextBox>(f, "tbName"); tb.Text = ""; JobUi.Ok(f); JobUi.Pump(100); stayed = f.Visible; tb.Text = "Bay Race Two"; JobUi.Ok(f); });
+                JobUi.Answer(f => { TextBox tb = JobUi.Field<TextBox>(f, "tbName"); tb.Text = ""; JobUi.Ok(f); f.BeginInvoke((Action)(() => { stayed = f.Visible; tb.Text = "Bay Race Two"; JobUi.Ok(f); })); });
                 JobUi.Menu(JobUi.Node(form, month[0], month[1], "Bay Race Copy"), "Rename");
                 Assert.True(stayed);
                 Assert.True(Directory.Exists(TrackLibrary.GetEventPath(month[0], month[1], "Bay Race Two")));

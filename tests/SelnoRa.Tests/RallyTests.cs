@@ -83,7 +83,7 @@ namespace SelnoRa.Tests
                 Assert.Equal("1", grid.Rows[0].Cells[0].Value);
 
                 bool refusedEmpty = false;
-                JobUi.Answer(f => { TextBox tb = JobUi.Field<TextBox>(f, "tbName"); tb.Text = ""; JobUi.Ok(f); JobUi.Pump(100); refusedEmpty = f.Visible; tb.Text = "Gulf Rally"; JobUi.Ok(f); });
+                JobUi.Answer(f => { TextBox tb = JobUi.Field<TextBox>(f, "tbName"); tb.Text = ""; JobUi.Ok(f); f.BeginInvoke((Action)(() => { refusedEmpty = f.Visible; tb.Text = "Gulf Rally"; JobUi.Ok(f); })); });
                 B(form, "btRallySaveEvent").PerformClick();
                 Assert.True(refusedEmpty);
                 EventData saved = new EventData(TrackLibrary.GetEventDataPath(TrackLibrarian.GetEventPath(ed, false)));
