@@ -23,7 +23,7 @@ namespace SelnoRa.View
             {
                 if (EventName.Length == 0) return null;
                 EventData copy = new EventData(_source, EventStart, _source.Span);
-                copy.SetContext(EventName);
+                copy.SetContext(copy.StartLocalTime.ToString("ddd%d") + " " + EventName);
                 return copy;
             }
         }

@@ -178,10 +178,10 @@ namespace SelnoRa.View
             if (ed == null) return;
             bool saved = ed.NameContext.Length > 0 && TrackLibrarian.HasEventData(ed);
             using (EventRename dlg = saved ? new EventRename(_trackLibrarian, ed.YearContext, ed.MonthContext, ed.NameContext)
-                                           : new EventRename(ed.NameContext, "Name of the rally"))
+                                           : new EventRename(NameOf(ed), "Name of the rally"))
             {
                 if (dlg.ShowDialog(_trackPlot.FindForm()) == DialogResult.OK)
-                    ed.SetContext(dlg.NewName);
+                    if (saved) ed.SetContext(dlg.NewName); else SetName(ed, dlg.NewName);
             }
             _tdList.NotifyEventDataChanged();
             ShowEvent();
@@ -194,7 +194,18 @@ namespace SelnoRa.View
             TimeSpan change = _dtStart.Value - ed.StartLocalTime;
             ed.SetStartLocalTime(0, _dtStart.Value);
             ed.RallySchedule.AdjustCustomStartOffsets(change);
-            ed.SetContext(ed.NameContext);
+            SetName(ed, NameOf(ed));
+        }
+
+        // A rally's library folder is named as Create Races names a race: its start day, then its name.
+        private static void SetName(EventData ed, string name)
+        {
+            ed.SetContext(name.Length == 0 ? "" : ed.StartLocalTime.ToString("ddd%d") + " " + name);
+        }
+
+        private static string NameOf(EventData ed)
+        {
+            return ed.NameContext.Substring(ed.NameContext.IndexOf(' ') + 1);
         }
 
         private void HandleIntervalChanged(object sender, EventArgs e)

@@ -129,7 +129,7 @@ namespace SelnoRa.Tests
             TreeNode n = null;
             foreach (string p in path)
             {
-                n = nodes.Cast<TreeNode>().FirstOrDefault(x => x.Text == p);
+                n = nodes.Cast<TreeNode>().FirstOrDefault(x => x.Text.Replace("\x200E", "") == p);
                 if (n == null) return null;
                 n.Expand();
                 nodes = n.Nodes;
@@ -221,16 +221,16 @@ namespace SelnoRa.Tests
 
                 JobUi.Answer(f => { JobUi.Field<DateTimePicker>(f, "dtEventDate").Value = new DateTime(2024, 6, 8, 10, 0, 0); JobUi.Field<TextBox>(f, "tbEventName").Text = "Bay Race Copy"; JobUi.Ok(f); });
                 JobUi.Menu(JobUi.Node(form, month[0], month[1], "Bay Race"), "Copy to new Race");
-                Assert.Equal("Bay Race Copy", tdl.EventData.NameContext);
+                Assert.Equal("Sat8 Bay Race Copy", tdl.EventData.NameContext);
                 Assert.Equal(new[] { "M1", "M2" }, tdl.EventData.DefaultCourse);
 
                 // An empty name is refused and the dialog stays (seen once the dialog's own loop has run); the new name moves the folder.
                 bool stayed = false;
                 JobUi.Answer(f => { TextBox tb = JobUi.Field<TextBox>(f, "tbName"); tb.Text = ""; JobUi.Ok(f); f.BeginInvoke((Action)(() => { stayed = f.Visible; tb.Text = "Bay Race Two"; JobUi.Ok(f); })); });
-                JobUi.Menu(JobUi.Node(form, month[0], month[1], "Bay Race Copy"), "Rename");
+                JobUi.Menu(JobUi.Node(form, month[0], month[1], "Sat8 Bay Race Copy"), "Rename");
                 Assert.True(stayed);
                 Assert.True(Directory.Exists(TrackLibrary.GetEventPath(month[0], month[1], "Bay Race Two")));
-                Assert.False(Directory.Exists(TrackLibrary.GetEventPath(month[0], month[1], "Bay Race Copy")));
+                Assert.False(Directory.Exists(TrackLibrary.GetEventPath(month[0], month[1], "Sat8 Bay Race Copy")));
 
                 JobUi.Answer(JobUi.Yes);
                 JobUi.Menu(JobUi.Node(form, month[0], month[1], "Bay Race Two"), "Delete");

@@ -119,8 +119,32 @@ namespace SelnoRa.Tests
             }
         }
 
+        // A GPX track of a boat sailing the rally's course at the given speed from the start time.
+        static string CourseGpx(EventData ed, string boat, double knots)
+        {
+            CourseMark[] marks = new[] { ed.Start }.Concat(ed.DefaultCourse.Select(ed.GetMark)).Concat(new[] { ed.Finish }).ToArray();
+            double mps = knots * 1852 / 3600, t = 0;
+            var gpx = new System.Text.StringBuilder("<?xml version=\"1.0\"?><gpx version=\"1.1\" xmlns=\"http://www.topografix.com/GPX/1/1\"><trk><trkseg>");
+            for (int i = 0; i + 1 < marks.Length; i++)
+            {
+                double d = TtMathDistance(marks[i], marks[i + 1]), b = SelnoRa.Framework.TtMath.ComputeAngle(marks[i].Lat, marks[i].Lon, marks[i + 1].Lat, marks[i + 1].Lon);
+                for (double s = Math.Ceiling(t / 10) * 10 - t; s < d / mps + (i + 2 == marks.Length ? 60 : 0); s += 10)
+                {
+                    double lat, lon;
+                    SelnoRa.Framework.TtMath.ComputeLatLon(marks[i].Lat, marks[i].Lon, s * mps, b, out lat, out lon);
+                    gpx.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "<trkpt lat=\"{0:F7}\" lon=\"{1:F7}\"><time>{2:yyyy-MM-ddTHH:mm:ssZ}</time></trkpt>", lat, lon, ed.StartTime.AddSeconds(t + s));
+                }
+                t += d / mps;
+            }
+            string path = Path.Combine(JobUi.Dir, boat + "-rally.gpx");
+            File.WriteAllText(path, gpx.Append("</trkseg></trk></gpx>").ToString());
+            return path;
+        }
+
+        // Saved as its day and name, the rally takes the tracks of the day that the Track Loader
+        // auto-saves; opened from the library, it scores them, Tui over the gate's max speed.
         [Fact]
-        public void MaxSpeedRuleOnTheGateScoresAFasterBoatAsMissingIt()
+        public void SavedRallyTakesAutoSavedTracksAndScoresTheMaxSpeedRule()
         {
             Action<MainForm> rule = f0 =>
             {
@@ -130,13 +154,31 @@ namespace SelnoRa.Tests
             using (MainForm form = StartRally(rule))
             {
                 TrackDataList tdl = JobUi.Field<TrackDataList>(form, "_tdList");
-                Assert.Equal(7.0, SelnoRa.Framework.TtMath.SpeedKnots(tdl.EventData.GetMark("G2-G2").RallyRules.Single().MaxSpeedKmh), 3);
-                Schedule(form, "Slow,slow,A,6,0", "Fast,fast,B,8,60");
-                B(form, "btSimulate").PerformClick();
+                EventData ed = tdl.EventData;
+                JobUi.Field<DateTimePicker>(form, "dtRallyStart").Value = new DateTime(2025, 6, 14, 10, 0, 0);
+                Schedule(form, "Kea,kea,Ann,6,0", "Tui,tui,Tom,8,0");
+                JobUi.Answer(f => { JobUi.Field<TextBox>(f, "tbName").Text = "Gulf Rally"; JobUi.Ok(f); });
+                B(form, "btRallySaveEvent").PerformClick();
+                Assert.Equal("Sat14 Gulf Rally", ed.NameContext);
+
+                JobUi.Call(form, "btTrackLoader_Click", null, EventArgs.Empty);
+                TrackLoader loader = JobUi.Field<TrackLoader>(form, "_trackLoader");
+                loader.AutoSaveOnLoad = true;
+                foreach (string boat in new[] { "Kea:6", "Tui:8" })
+                {
+                    string gpx = CourseGpx(ed, boat.Split(':')[0], double.Parse(boat.Split(':')[1]));
+                    loader.HandleDragDrop(null, new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { gpx }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+                    Assert.Equal("Auto-saved 1 track(s) into 1 race(s)", JobUi.Field<Label>(JobUi.Field<object>(loader, "_tlPanel"), "lbStatus").Text);
+                }
+                loader.Close();
+
+                JobUi.ShowBehindLicence(form, "tabControlTop", "_browseTabPage");
+                JobUi.Menu(JobUi.Node(form, "2025", "Jun", "Sat14 Gulf Rally"), "Open");
                 JobUi.ShowBehindLicence(form, "tabControlBottom", "_logRallyResultsTabPage");
                 DataGridView grid = JobUi.Field<DataGridView>(form, "rallyResultsDataGrid");
-                Assert.Equal(new[] { "Slow", "Fast" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[1].Value));
-                Assert.True(double.Parse((string)grid.Rows[1].Cells[6].Value) >= tdl.EventData.RallyPenalties.GateMissPoints);
+                Assert.Equal(new[] { "Kea", "Tui" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[1].Value));
+                Assert.Equal("0", grid.Rows[0].Cells[6].Value);
+                Assert.Equal(tdl.EventData.RallyPenalties.GateMissPoints, double.Parse((string)grid.Rows[1].Cells[6].Value), 0);
             }
         }
     }
