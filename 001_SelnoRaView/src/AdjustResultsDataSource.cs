@@ -28,10 +28,10 @@ namespace SelnoRa.View
     public TimeSpan FinishTime {
       get { return base.FinishTime; }
       set {
-        // Zero, or a value equal to the recorded finish, clears the override; Finished then
-        // follows whether the raw finish exceeds one second.
+        // Zero, or a value equal to the recorded finish as the grid shows it (whole seconds),
+        // clears the override; Finished then follows whether the raw finish exceeds one second.
         if (value.TotalSeconds == 0 ||
-            value == base.RawFinishTime) {
+            (long)value.TotalSeconds == (long)base.RawFinishTime.TotalSeconds) {
           Result = Result.WithoutFinishTime();
           Finished = RawFinishTime.TotalSeconds > 1;
         } else {

@@ -180,11 +180,26 @@ namespace SelnoRa.View
 		private bool _sorting;
 		private void HandleValueChanged(object sender, DataGridViewCellEventArgs e)
 		{
-			// Every committed edit can change the ranking, so re-sort after each one. Mono's grid
-			// raises this again while it rebinds the re-sorted rows, which must not re-sort.
+			// Every committed edit can change the ranking, so re-sort after each one, once the grid
+			// has finished the edit and moved its current cell (else Mono's grid writes the value
+			// again to the row re-sorted into its place); before the dialog is shown, PopulateList
+			// sorts. Mono's grid raises this again while it rebinds the re-sorted rows, which must
+			// not re-sort.
 			if (_sorting) return;
+			if (IsHandleCreated) BeginInvoke((Action)Resort);
+		}
+
+		// Mono's grid rebinds the re-sorted rows from its current cell, which must not be one of
+		// the rows it drops; the current cell then goes back to its boat.
+		private void Resort()
+		{
 			_sorting = true;
+			Point cell = gridViewList.CurrentCellAddress;
+			AdjustResultsDataSource boat = cell.Y < 0 ? null : _arList[cell.Y];
+			gridViewList.CurrentCell = null;
 			_arList.SortPlaces();
+			if (boat != null)
+				gridViewList.CurrentCell = gridViewList[cell.X, _arList.IndexOf(boat)];
 			_sorting = false;
 		}
 

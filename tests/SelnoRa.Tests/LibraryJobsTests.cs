@@ -296,15 +296,36 @@ namespace SelnoRa.Tests
             }
         }
 
+        // Fast's finish time is edited in Adjust Results' grid (Enter commits it) to after Slow's.
+        // Saved, every results report lists Slow first.
         [Fact]
-        public void ReportsOfTheLoadedRaceInEachFormatAndAdjustResults()
+        public void AdjustedFinishTimeLandsOnItsBoatAndReordersTheReports()
         {
             using (MainForm form = JobUi.Start())
             {
-                JobUi.SaveRace(form, "Report Race");
                 TrackDataList tdl = JobUi.Field<TrackDataList>(form, "_tdList");
+                tdl.Clear(0, "");
+                ModelAnalysisTests.Race(tdl).EventData.SetContext("Sat1 Adjust Race");
+                tdl.GotoLast();
+                TimeSpan slow = TimeSpan.FromSeconds((int)tdl[1].FinishTime.TotalSeconds), late = slow.Add(TimeSpan.FromSeconds(100));
                 // The page's licence check empties and disables it; its lists are filled as Populate does past that check.
                 JobUi.ShowBehindLicence(form, "tabControlBottom", "_reportsTabPage");
+                string[] rows = null;
+                JobUi.Answer(f =>
+                {
+                    DataGridView grid = JobUi.Field<DataGridView>(f, "gridViewList");
+                    int finish = JobUi.Field<DataGridViewColumn>(f, "colFinish").Index;
+                    // Fast's finish cell, typed into and left with Enter.
+                    grid.CurrentCell = grid[finish, 0];
+                    grid.EditingControl.Text = late.ToString();
+                    typeof(DataGridView).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { Keys.Enter });
+                    JobUi.Pump(200);
+                    rows = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + " " + r.Cells[finish].FormattedValue + " " + ((PlaceRank)r.DataBoundItem).Result.Overridden).ToArray();
+                    JobUi.Ok(f);
+                });
+                JobUi.Field<Button>(form, "btAdjust").PerformClick();
+                Assert.Equal(new[] { "Slow " + slow + " False", "Fast " + late + " True" }, rows);
+
                 ListBox reports = JobUi.Field<ListBox>(form, "listBoxReports");
                 ComboBox format = JobUi.Field<ComboBox>(form, "cmbReportType");
                 reports.Items.Clear();
@@ -320,13 +341,9 @@ namespace SelnoRa.Tests
                     JobUi.Pump(500);
                     string file = Directory.GetFiles(Path.GetTempPath(), "Results_*." + format.Items[i].ToString().ToLower()).First(p => File.GetLastWriteTime(p) >= t0);
                     string text = File.ReadAllText(file);
-                    Assert.Contains("Kea", text);
-                    Assert.Contains("Tui", text);
+                    Assert.InRange(text.IndexOf("Slow"), 0, text.IndexOf("Fast"));
+                    Assert.Contains(late.ToString(), text);
                 }
-                bool shown = false;
-                JobUi.Answer(f => { shown = f is AdjustResultsDialog; JobUi.Ok(f); });
-                JobUi.Field<Button>(form, "btAdjust").PerformClick();
-                Assert.True(shown);
             }
         }
 

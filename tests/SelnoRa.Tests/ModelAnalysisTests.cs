@@ -60,13 +60,15 @@ namespace SelnoRa.Tests
         }
 
         // Start line y=0, A north, B to the east, finish line y=100 to the east; both boats sail it, Fast at 5 m/s, Slow at 4 m/s.
-        static TrackDataList Race()
+        // Into the given list (e.g. the main window's), else a new one.
+        internal static TrackDataList Race(TrackDataList tdl = null)
         {
             EventData ed = LoadEvent("<Type>YachtRace</Type><Course>A B</Course>" +
                 MarkXml("StartBoat", 100, 0, "StartBoat") + MarkXml("StartPin", -100, 0, "StartPin") +
                 MarkXml("FinishBoat", 450, 100, "FinishBoat") + MarkXml("FinishPin", 650, 100, "FinishPin") +
                 MarkXml("A", 0, 1000, "Rounding") + MarkXml("B", 500, 500, "Rounding"));
-            var tdl = new TrackDataList { EventData = ed };
+            tdl = tdl ?? new TrackDataList();
+            tdl.EventData = ed;
             double[] course = { 0, -400, 10, 1000, 510, 500, 550, 0 };
             tdl.Add(Boat("Fast", Path(Gun.AddSeconds(-60), 5, course)));
             tdl.Add(Boat("Slow-x-Red-0-0-0.7", Path(Gun.AddSeconds(-70), 4, course)));
