@@ -31,7 +31,9 @@ namespace SelnoRa.View
 
             TabControl tabs = new TabControl { Dock = DockStyle.Fill };
             TableLayoutPanel general = Page(tabs, "General"), analysis = Page(tabs, "Analysis"), rally = Page(tabs, "Rally");
-            _cmbLength = Combo(general, "Length units", Enum.GetNames(typeof(Settings.LengthUnits)).Take(2), Settings.DefaultLengthUnits.ToString());
+            // LengthUnits has alias names, so its names are listed by hand, one per value.
+            string[] lengths = { nameof(Settings.LengthUnits.Meter), nameof(Settings.LengthUnits.Feet) };
+            _cmbLength = Combo(general, "Length units", lengths, lengths[(int)Settings.DefaultLengthUnits]);
             _cmbSpeed = Combo(general, "Speed units", Enum.GetNames(typeof(Settings.SpeedUnits)), Settings.DefaultSpeedUnits.ToString());
             _cmbHandicap = Combo(general, "Handicap", Enumerable.Range(0, 5).Select(i => Settings.GetHandicapModeName((Settings.Handicap)i)), Settings.GetHandicapModeName(Settings.HandicapMode));
             _nuDefaultSpeed = Number(general, "Default speed (km/h)", Settings.DefaultSpeedKmh, 0, 100, 1);
