@@ -47,7 +47,13 @@ namespace SelnoRa.View
 
             _closeDisabled = disableClose;
             if (_closeDisabled)
+            {
                 _clientId.NewClientIdEvent += HandleNewClientId;
+                // A failed request gives no client id, only the error, which the status shows once
+                // the reply is in (also one that came before the box was shown).
+                WebCloudService.Instance().RequestCompleteEvent += HandleRequestComplete;
+                Load += (s, e) => UpdateCloseState();
+            }
             UpdateCloseState();
         }
 
@@ -85,6 +91,13 @@ namespace SelnoRa.View
                 UpdateCloseState();
         }
 
+        // Posted, so it runs after WebClientId has taken the reply.
+        private void HandleRequestComplete(WebCloudConnection wcc, object context)
+        {
+            if (IsHandleCreated)
+                BeginInvoke(new MethodInvoker(UpdateCloseState));
+        }
+
         protected override void OnClosing(CancelEventArgs e)
         {
             e.Cancel = _closeDisabled;
@@ -94,6 +107,7 @@ namespace SelnoRa.View
         protected override void Dispose(bool disposing)
         {
             _clientId.NewClientIdEvent -= HandleNewClientId;
+            WebCloudService.Instance().RequestCompleteEvent -= HandleRequestComplete;
             base.Dispose(disposing);
         }
     }
