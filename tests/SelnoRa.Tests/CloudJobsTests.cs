@@ -210,6 +210,7 @@ namespace SelnoRa.Tests
             Assert.Equal("Found matching race: Heat 1", Find(form.Panel, "lbTitle").Text);
             Click(form.Panel, "btYes");
             Pump(() => form.IsDisposed);
+            Assert.True(raw.Uploaded);      // the Track Loader lists it as uploaded
 
             var race = new TrackDataList();
             Send(() => Wcs.LoadRace(race, raceId, "Heat 1", null));

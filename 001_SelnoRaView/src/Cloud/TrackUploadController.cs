@@ -77,6 +77,8 @@ namespace SelnoRa.View.Cloud
       }
       else if (wcc.ServiceType == WebServer.ServiceType.UploadTrack)
       {
+        // The upload's context is its raw track, which the Track Loader then lists as uploaded.
+        ((RawTrack)context).Uploaded = true;
         Form.LogResult(wcc.Description + " - DONE");
         Form.AdvanceProgressBar();
 
