@@ -700,7 +700,8 @@ namespace SelnoRa.Model
             {
                 return false;
             }
-            this._listTrackData.RemoveAt(ix);
+            // Remove also drops the track's handlers and active count and tells the views.
+            Remove(_listTrackData[ix]);
             if (ix > 0)
             {
                 // The track before the removed one becomes current. When the first track is

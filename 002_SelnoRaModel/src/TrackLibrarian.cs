@@ -49,7 +49,9 @@ namespace SelnoRa.Model
             IGpsDataConverter converter = ConverterFactory.CreateConverter(file);
             if (converter == null)
                 throw new InvalidDataException("Unknown GPS file type: " + Path.GetFileName(file));
-            tdl.Add(converter.ConvertToTrackData(mode));
+            // The callers report unreadable data from an InvalidDataException, as for a file no converter reads.
+            if (!tdl.Add(converter.ConvertToTrackData(mode)))
+                throw new InvalidDataException("No usable GPS fixes in " + Path.GetFileName(file));
             return converter.SourceType;
         }
 

@@ -145,6 +145,25 @@ namespace SelnoRa.Tests
             Assert.Equal(-37.806, c[c.LastIndex].lat, 6);
             Assert.Equal(new DateTime(2024, 3, 9, 1, 4, 0), c[c.LastIndex].utc);
             Assert.Throws<InvalidDataException>(() => librarian.LoadFile(Write("x.abc", "?"), tdl, TrackSplitMode.NoSplit));
+            // A GT-31 file of a header and no fixes is refused the same way, and adds nothing.
+            Assert.Throws<InvalidDataException>(() => librarian.LoadFile(Write("empty.sbp", new string('\0', 64)), tdl, TrackSplitMode.NoSplit));
+            Assert.Equal(2, tdl.Count);
+        }
+
+        // Track tools' Delete Track: the boat leaves the list, the views are told, the active count follows.
+        [Fact]
+        public void DeletedTrackLeavesTheListAndTellsTheViews()
+        {
+            TrackDataList tdl = new TrackDataList();
+            TrackLibrarian librarian = new TrackLibrarian();
+            librarian.LoadFile(Csv("Tui", -37.81), tdl, TrackSplitMode.NoSplit);
+            librarian.LoadFile(Csv("Kea", -37.82), tdl, TrackSplitMode.NoSplit);
+            int told = 0;
+            tdl.TrackDataChangedEvent += () => told++;
+            Assert.True(tdl.Delete(0));
+            Assert.Equal(1, told);
+            Assert.Equal(1, tdl.ActiveCount);
+            Assert.Equal("Kea", tdl.Current.Trackee.Name);
         }
 
         [Fact]
