@@ -366,6 +366,7 @@ namespace SelnoRa.View
                 if (op.ShowDialog(this) == DialogResult.OK)
                 {
                     _tdList.LandMarks.ImportFromKmlFile(op.FileName);
+                    Populate();
                     // The field is static, so later import dialogs, in any instance of this panel,
                     // open in the folder used last.
                     _openFilePath = System.IO.Path.GetDirectoryName(op.FileName);
