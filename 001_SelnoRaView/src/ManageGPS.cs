@@ -532,16 +532,17 @@ namespace SelnoRa.View
         }
 
         /// <summary>
-        /// Toggles this button, forces the other to the opposite state and sends the result to the
-        /// driver. Ignored while Populate is filling the panel.
+        /// Chooses this button's setting, clears the other and sends the result to the driver (set,
+        /// not toggled: Mono's radio button checks itself on a click even without AutoCheck).
+        /// Ignored while Populate is filling the panel.
         /// </summary>
         private void rbStopOnFull_Click(object sender, EventArgs e)
         {
             if (!_inOperation)
             {
                 _inOperation = true;
-                rbStopOnFull.Checked = !rbStopOnFull.Checked;
-                rbOverwriteOnFull.Checked = !rbStopOnFull.Checked;
+                rbStopOnFull.Checked = true;
+                rbOverwriteOnFull.Checked = false;
                 _trackLoader.Driver.StopOnFull = rbStopOnFull.Checked;
                 _inOperation = false;
             }
@@ -553,8 +554,8 @@ namespace SelnoRa.View
             if (!_inOperation)
             {
                 _inOperation = true;
-                rbOverwriteOnFull.Checked = !rbOverwriteOnFull.Checked;
-                rbStopOnFull.Checked = !rbOverwriteOnFull.Checked;
+                rbOverwriteOnFull.Checked = true;
+                rbStopOnFull.Checked = false;
                 _trackLoader.Driver.StopOnFull = rbStopOnFull.Checked;
                 _inOperation = false;
             }
