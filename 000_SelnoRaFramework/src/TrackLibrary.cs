@@ -123,13 +123,19 @@ namespace SelnoRa.Framework
             return new string(chars);
         }
 
+        // The folder of an event starting at start (local time): its day, then its name, e.g. "Sat14 Gulf Rally".
+        public static string EventFolderName(DateTime start, string name)
+        {
+            return start.ToString("ddd%d") + " " + name;
+        }
+
         // The name to give a new event starting at start, or "" when it is empty or already taken.
         public static string ValidateCandidateEventName(DateTime start, string name)
         {
             name = ReplaceInvalidChars(name.Trim(), '_', true);
             if (name.Length == 0)
                 return "";
-            string folder = start.ToString("ddd%d") + " " + name;
+            string folder = EventFolderName(start, name);
             foreach (string existing in EventFolders(start.ToString("yyyy"), start.ToString("MMM")))
                 if (string.Equals(existing, folder, StringComparison.OrdinalIgnoreCase))
                     return "";

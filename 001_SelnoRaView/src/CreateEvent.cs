@@ -1,4 +1,5 @@
 using System;
+using SelnoRa.Framework;
 using SelnoRa.Model;
 
 namespace SelnoRa.View
@@ -23,7 +24,7 @@ namespace SelnoRa.View
             {
                 if (EventName.Length == 0) return null;
                 EventData copy = new EventData(_source, EventStart, _source.Span);
-                copy.SetContext(copy.StartLocalTime.ToString("ddd%d") + " " + EventName);
+                copy.SetContext(TrackLibrary.EventFolderName(copy.StartLocalTime, EventName));
                 return copy;
             }
         }

@@ -123,7 +123,7 @@ namespace SelnoRa.View
             {
                 DateTime start = timeSplitter.GetSegmentStartDateTime(i);
                 EventData ed = new EventData(_types[cmbEventType.SelectedIndex], start, timeSplitter.RefDate + ends[i] - start);
-                ed.SetContext(start.ToString("ddd%d") + " " + TrackLibrary.ValidateCandidateEventName(start, RaceName(i)));
+                ed.SetContext(TrackLibrary.EventFolderName(start, TrackLibrary.ValidateCandidateEventName(start, RaceName(i))));
                 ed.TrimMinutesPriorStart = 5; // EditRace's lead-in before the start (1 to 30 minutes)
                 tdList.Clear(0, "");
                 tdList.StopNotifications();

@@ -200,7 +200,7 @@ namespace SelnoRa.View
         // A rally's library folder is named as Create Races names a race: its start day, then its name.
         private static void SetName(EventData ed, string name)
         {
-            ed.SetContext(name.Length == 0 ? "" : ed.StartLocalTime.ToString("ddd%d") + " " + name);
+            ed.SetContext(name.Length == 0 ? "" : TrackLibrary.EventFolderName(ed.StartLocalTime, name));
         }
 
         private static string NameOf(EventData ed)
