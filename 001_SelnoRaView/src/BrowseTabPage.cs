@@ -552,8 +552,9 @@ namespace SelnoRa.View
                 catch (Exception ex)
                 {
                     MessageBox.Show(_mainForm, ex.Message, @"Unable to Load - this race may be corrupted", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                    // This return leaves notifications stopped, because ResumeNotifications at the
-                    // end is never reached.
+                    // Notifications are resumed here, because ResumeNotifications at the end is
+                    // never reached.
+                    _tdList.ResumeNotifications();
                     return;
                 }
 			}
@@ -997,9 +998,9 @@ namespace SelnoRa.View
 
 					foreach (TreeNode md in yearNode.Nodes)
 					{
-						// With month null, only the first month node matches. It is rebuilt and
-						// the method returns.
-						if (month == null || md.Text == month)
+						// With month null, no month node matches, so every month of the year is
+						// rebuilt below.
+						if (month != null && md.Text == month)
 						{
 							// md.Name is passed because it holds the folder name. Clearing the
 							// events also removes any track nodes under them.
@@ -1491,8 +1492,12 @@ namespace SelnoRa.View
 			string eventPath = TrackLibrary.GetEventPath(enTag.Year, enTag.Month, enTag.EventName);
             string eventDataPath = TrackLibrary.GetEventDataPath(eventPath);
 
-			// The event data file is read with no check that it exists, and no error here is
-			// caught.
+			// The event data file is read only when it exists, and no error here is caught.
+			if (!File.Exists(eventDataPath))
+			{
+				MessageBox.Show(_mainForm, @"This race has no event data to copy.", @"Unable to Copy Race", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
 			EventData eventData = new EventData(eventDataPath);
 			eventData.SetContext(enTag.EventName);
 
