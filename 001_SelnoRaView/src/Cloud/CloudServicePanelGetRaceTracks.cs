@@ -108,6 +108,9 @@ namespace SelnoRa.View.Cloud
                 {
                     MessageBox.Show(this, "CSV file needs at least two columns", "Invalid CSV file",
                                     MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                    this.cmbSource.Items.Clear();
+                    this.cmbTarget.Items.Clear();
+                    this.gbLoadCsv.Hide();
                     _csvReader = null;
                     return;
                 }
