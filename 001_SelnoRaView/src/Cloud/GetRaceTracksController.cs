@@ -112,7 +112,7 @@ namespace SelnoRa.View.Cloud
             if (tdList.Count == 0) Form.ShowMessage("No matching tracks were found");
             else if (_replaceExisting)
             {
-                int raceId = _eventData.UploadParms != null ? _eventData.UploadParms.RaceId : 0;
+                int raceId = _eventData != null && _eventData.UploadParms != null ? _eventData.UploadParms.RaceId : 0;
                 // Replace mode clears the local list and deletes the stored event before saving
                 // the downloaded tracks in its place.
                 _tdList.Clear(raceId, "");
@@ -145,10 +145,15 @@ namespace SelnoRa.View.Cloud
                 string s = count == 1 ? "" : "s";
                 Form.ShowMessage("Added " + count + " matching track" + s);
 
-                string event_path = TrackLibrarian.GetEventPath(_eventData, true);
-                SelnoRa.Framework.TrackLibrary.DeleteEvent(event_path);
                 _tdList.AnalyseFull();
-                _trackLibrarian.SaveEvent(_tdList);
+                // Without event data there is no library folder to replace, so the tracks are
+                // only listed.
+                if (_eventData != null)
+                {
+                    string event_path = TrackLibrarian.GetEventPath(_eventData, true);
+                    SelnoRa.Framework.TrackLibrary.DeleteEvent(event_path);
+                    _trackLibrarian.SaveEvent(_tdList);
+                }
             }
             else
             {
