@@ -245,7 +245,7 @@ namespace SelnoRa.View.Cloud
                     // example 4 when the races have 1, 2 and 3. With no regatta it stays at 1.
                     if (_uploadParms == null)
                     {
-                        if (panel4.Regatta != null)
+                        if (panel4.Regatta != null && panel4.Regatta.races != null)
                         {
                             foreach (A.WebRegattaData.RaceMeta race in panel4.Regatta.races)
                             {
