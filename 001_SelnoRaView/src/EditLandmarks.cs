@@ -147,7 +147,7 @@ namespace SelnoRa.View
             _inOperation = true;
             foreach (DataGridViewRow row in lmGridView.Rows)
             {
-                var name = row.Cells[0].Value as String;
+                var name = row.Cells[1].Value as String;
                 if (name == lm.Name)
                 {
                     row.Selected = true;
