@@ -360,9 +360,8 @@ namespace SelnoRa.View
                 row.Cells[3].Value = Settings.Rally.LengthFromMeter(raceTotals.Distance).ToString(frmt);
             else
                 row.Cells[3].Value = "0";
-            // The custom stats start at index 7 although this grid's fixed columns end at 3. With
-            // fewer than eight cells, PopulateCustomStatsRow writes nothing.
-            PopulateCustomStatsRow(row, 7, track.CurrentRecord);
+            // The custom stats start at index 4, right after this grid's fixed columns.
+            PopulateCustomStatsRow(row, 4, track.CurrentRecord);
         }
 
         public override void CompareRows()
