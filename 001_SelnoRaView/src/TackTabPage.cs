@@ -281,14 +281,14 @@ namespace SelnoRa.View
         }
 
         /// <summary>
-        /// Sorts cells as integers when both parse, for example "9" before "10"; anything else,
+        /// Sorts cells as numbers when both parse, for example "9.20" before "10.50"; anything else,
         /// such as "03 Port", sorts as text by the current culture.
         /// </summary>
         private void HandleSortCompare(object sender, DataGridViewSortCompareEventArgs e)
         {
-            int i1;
-            int i2;
-            if (Int32.TryParse(e.CellValue1.ToString(), out i1) && Int32.TryParse(e.CellValue2.ToString(), out i2))
+            double i1;
+            double i2;
+            if (Double.TryParse(e.CellValue1.ToString(), out i1) && Double.TryParse(e.CellValue2.ToString(), out i2))
             {
                 e.SortResult = i1.CompareTo(i2);
             }
