@@ -453,14 +453,14 @@ namespace SelnoRa.View
             } else if (mouseX + indent > ClientRectangle.Width) {
                 mouseX = ClientRectangle.Width - indent;
             }
-            int width = ClientRectangle.Width - 2 * indent;
+            int width = ClientRectangle.Width - StatusWidth - 2 * indent;
             int boatTrack = width - _boatLen;
             int trackLength = track.LastIndex - track.FirstIndex;
             // Returns early to avoid dividing by zero on a single-record track or on a strip too
             // narrow to hold the boat.
             if (trackLength == 0 || boatTrack <= 0) { return; }
-            // Inverse of the boat position formula in DrawTimeLineReplay. It uses the full client
-            // width, not width minus StatusWidth, and the index is not clamped, so positions
+            // Inverse of the boat position formula in DrawTimeLineReplay. It uses the client
+            // width minus StatusWidth, and the index is not clamped, so positions
             // before _boatOffset or past the end give indexes outside FirstIndex..LastIndex.
             int index = track.FirstIndex + ((mouseX - (indent + _boatOffset)) * trackLength / boatTrack);
 
