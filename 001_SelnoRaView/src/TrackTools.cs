@@ -46,7 +46,7 @@ namespace SelnoRa.View
         {
             _raceEditor.TrackDataList.Current.Smooth();
             // Smoothing can also thin points, so the count label is reread after the operation.
-            lbTrackPoints.Text = _raceEditor.TrackDataList.CurrentTrack.Count.ToString();
+            if (_raceEditor.TrackDataList.CurrentTrack != null) lbTrackPoints.Text = _raceEditor.TrackDataList.CurrentTrack.Count.ToString();
         }
 
         private void btSmoothAll_Click(object sender, EventArgs e)
@@ -54,20 +54,20 @@ namespace SelnoRa.View
             for (int i = 0; i < _raceEditor.TrackDataList.Count; i++)
                 _raceEditor.TrackDataList[i].Smooth();
             // Only the current track's count is shown, even though every track was smoothed.
-            lbTrackPoints.Text = _raceEditor.TrackDataList.CurrentTrack.Count.ToString();
+            if (_raceEditor.TrackDataList.CurrentTrack != null) lbTrackPoints.Text = _raceEditor.TrackDataList.CurrentTrack.Count.ToString();
         }
 
         private void btThinTrack_Click(object sender, EventArgs e)
         {
             _raceEditor.TrackDataList.Current.Thin();
-            lbTrackPoints.Text = _raceEditor.TrackDataList.CurrentTrack.Count.ToString();
+            if (_raceEditor.TrackDataList.CurrentTrack != null) lbTrackPoints.Text = _raceEditor.TrackDataList.CurrentTrack.Count.ToString();
         }
 
         private void btThinAll_Click(object sender, EventArgs e)
         {
             for (int i = 0; i < _raceEditor.TrackDataList.Count; i++)
                 _raceEditor.TrackDataList[i].Thin();
-            lbTrackPoints.Text = _raceEditor.TrackDataList.CurrentTrack.Count.ToString();
+            if (_raceEditor.TrackDataList.CurrentTrack != null) lbTrackPoints.Text = _raceEditor.TrackDataList.CurrentTrack.Count.ToString();
         }
 
         private void btCopyTl_Click(object sender, EventArgs e)
