@@ -136,10 +136,9 @@ public class ChartYAxis : ChartAxis {
     if ( Min >= 0 ) {
       this._zeroY = this.Height - base.YOffset;
       if ( _zeroY != 0 ) {
-        this._denomFactor = ( this.Max * this._numFactor ) / this._zeroY;
+        this._denomFactor = (int)Math.Ceiling( (double)( this.Max * this._numFactor ) / this._zeroY );
       }
-      // Integer division can give 0 when the range is smaller than the pixel span; 1 then stands
-      // in so GetY never divides by zero.
+      // A zero Max gives 0; 1 then stands in so GetY never divides by zero.
       if ( this._denomFactor == 0 ) {
         this._denomFactor = this._numFactor;
       }
@@ -148,7 +147,7 @@ public class ChartYAxis : ChartAxis {
       // Y Value -50... 0..50
       //    Y-Pos 150...100..50
       if ( this.Height != 0 ) {
-        this._denomFactor = ( this.Range * this._numFactor ) / this.Height;
+        this._denomFactor = (int)Math.Ceiling( (double)( this.Range * this._numFactor ) / this.Height );
       }
       if ( this._denomFactor == 0 ) {
         this._denomFactor = this._numFactor;
