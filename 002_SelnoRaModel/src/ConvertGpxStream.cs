@@ -463,6 +463,9 @@ namespace SelnoRa.Model
             switch (type)
             {
                 case GpxRecordType.Event:
+                    if (_inStatDef) {
+                        return false;
+                    }
                     // Only the first name seen is kept as the event name; later names, such as a
                     // track name, do not replace it.
                     if (string.IsNullOrEmpty(_metaData.Event))
@@ -565,7 +568,7 @@ namespace SelnoRa.Model
                     if (_filterCounter <= 0)
                     {
                         _record = new LogRecordBuilder(_index++, false);
-                        if (_filterInterval > 0 && _filterCounter == 0)
+                        if (_filterInterval > 0 && _filterCounter <= 0)
                         {
                             // E.g. with interval 3 the counter goes 0 (kept, reset to 3), 2, 1, 0
                             // (kept), so every third point after the first is kept.
