@@ -80,7 +80,7 @@ namespace SelnoRa.Model {
 			BinaryReader writer = null;
 			try {
 				// open exclusively to notify if file in use
-				writer = new BinaryReader( File.Open( _sbpFile, FileMode.Open ) );
+				writer = new BinaryReader( File.Open( _sbpFile, FileMode.Open, FileAccess.Read, FileShare.None ) );
 
 				// read header
 				byte[] buffer = writer.ReadBytes( SbpHeaderLength );
@@ -177,10 +177,10 @@ namespace SelnoRa.Model {
 			int day = (int)((dateTimeBits & 0x003E0000) >> 17);	// Days:      5 bits
 			// The top 10 bits hold months counted from January 2000; 30 gives year 2002, month 6.
 			int monthDays = (int)((dateTimeBits & 0xFFC00000) >> 22);
-			// A month count that is a multiple of 12 gives month 0, and DateTime then throws,
-			// which ReadGpsData catches and ends the read.
-			int month = (int)(monthDays % 12);						// Months:    4 bits
-			int year = 2000 + (int)(monthDays / 12);				//	Years:	  10 bits
+			// A month count that is a multiple of 12 is December of the year before; a count of 0
+			// gives month 0, and DateTime then throws, which ReadGpsData catches and ends the read.
+			int month = (int)((monthDays - 1) % 12) + 1;						// Months:    4 bits
+			int year = 2000 + (int)((monthDays - 1) / 12);				//	Years:	  10 bits
 
 			logRecordBuilder.utc = new DateTime( year, month, day, hour, minute, second, DateTimeKind.Utc );
 
