@@ -37,13 +37,13 @@ namespace SelnoRa.Model
             var buffer = new byte[48];
             // The first 48 bytes are only checked for the tag in their last 8 bytes; the export
             // writes 48 'T's, which passes.
-            inStrm.Read(buffer, 0, 48);
+            ReadBlock(inStrm, buffer);
             string tag = System.Text.Encoding.UTF8.GetString(buffer, 40, 8);
             if (tag != "TTTTTTTT")
             {
                 throw new InvalidDataException("Bad Tfr file - bad header: " + tag);
             }
-            inStrm.Read(buffer, 0, 48);
+            ReadBlock(inStrm, buffer);
             string recs = System.Text.Encoding.UTF8.GetString(buffer, 0, 48);
             int trackeeLen;
             // The first 4 chars hold the name length, space padded on export; a non-numeric length
@@ -54,22 +54,22 @@ namespace SelnoRa.Model
             }
             // Trackee names can exceed 44 characters
             int trackeeParts = NumTrackeeParts(trackeeLen);
-            // The first name block gives 44 chars of name after the 4-char length; later blocks
-            // add 48 chars each and the result is cut to the stated length.
-            string trackee = recs.Substring(4);
+            // The first name block gives 44 bytes of name after the 4-char length; later blocks
+            // add 48 bytes each and the UTF-8 bytes are cut to the stated length.
+            var nameBytes = new byte[48 * trackeeParts];
+            Array.Copy(buffer, 0, nameBytes, 0, 48);
             for (int i = 1; i < trackeeParts; i++ )
             {
-                inStrm.Read(buffer, 0, 48);
-                recs = System.Text.Encoding.UTF8.GetString(buffer, 0, 48);
-                trackee += recs;
+                ReadBlock(inStrm, buffer);
+                Array.Copy(buffer, 0, nameBytes, 48 * i, 48);
             }
-            trackee = trackee.Substring(0,trackeeLen);
+            string trackee = System.Text.Encoding.UTF8.GetString(nameBytes, 4, trackeeLen);
 
             var records = new List<LogRecord>();
             int index = 0;
             // A short final read ends the loop, so a trailing partial record is dropped without
             // error.
-            while (inStrm.Read(buffer, 0, 48) == 48)
+            while (ReadBlock(inStrm, buffer) == 48)
             {
                 recs = System.Text.Encoding.UTF8.GetString(buffer , 0 , 48);
                 // The second argument marks only the first record as the first of the track.
@@ -115,6 +115,22 @@ namespace SelnoRa.Model
             return trackeeParts;
         }
 
+        // Reads until the buffer is full or the stream ends; returns the bytes read.
+        private static int ReadBlock(Stream strm, byte[] buffer)
+        {
+            int total = 0;
+            while (total < buffer.Length)
+            {
+                int n = strm.Read(buffer, total, buffer.Length - total);
+                if (n <= 0)
+                {
+                    break;
+                }
+                total += n;
+            }
+            return total;
+        }
+
         public void ExportTfr(Stream outStrm, TrackData trkData, int maxRecordCount)
         {
             // Start with 48 T's
@@ -123,14 +139,16 @@ namespace SelnoRa.Model
             outStrm.Write(buffer, 0, 48);
             // Trackee. Name may be longer than 44 characters.
             string pn = trkData.Trackee.ToString();
-            int nameParts = NumTrackeeParts(pn.Length);
-            // The length prefix is padded to 4 chars, so a name longer than 9999 chars would shift
+            byte[] pnBytes = System.Text.Encoding.UTF8.GetBytes(pn);
+            int nameParts = NumTrackeeParts(pnBytes.Length);
+            // The length prefix is padded to 4 chars, so a name longer than 9999 bytes would shift
             // every later column.
-            pn = (pn.Length.ToString().PadRight(4) + pn).PadRight(48 * nameParts);
+            pn = pnBytes.Length.ToString().PadRight(4).PadRight(48 * nameParts);
+            buffer = System.Text.Encoding.UTF8.GetBytes(pn);
+            Array.Copy(pnBytes, 0, buffer, 4, pnBytes.Length);
             for (int nameIndex = 0; nameIndex < nameParts; nameIndex++)
             {
-                buffer = System.Text.Encoding.UTF8.GetBytes(pn.Substring(48 * nameIndex, 48));
-                outStrm.Write(buffer, 0, 48);
+                outStrm.Write(buffer, 48 * nameIndex, 48);
             }
 
             // Each record to be 48
