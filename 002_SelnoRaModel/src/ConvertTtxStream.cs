@@ -62,6 +62,8 @@ namespace SelnoRa.Model
         public void ImportTtx(TrackDataList trackDataList, string sourceFile, bool readOnly , StreamingXmlReader xr, TrackData.GpsSource gpsSource = TrackData.GpsSource.Import)
         {
             _tdList = trackDataList;
+            _sourceFile = sourceFile;
+            _source = gpsSource;
             // Notifications are paused for the whole parse and resumed before analysis, so
             // listeners see one change and not one per track.
             _tdList.StopNotifications();
