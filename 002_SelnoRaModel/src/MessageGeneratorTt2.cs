@@ -39,10 +39,10 @@ namespace SelnoRa.Model
 
             // Two integer digits and six decimals, padded to 10. For example, 5.5 gives
             // "05.500000".
-            string x = string.Format("{0:00.000000}", record.lat).PadRight(10);
+            string x = string.Format(TtMath.NumberFormat, "{0:00.000000}", record.lat).PadRight(10);
             sb.Append(x);
 
-            string y = string.Format("{0:000.000000}", record.lon).PadRight(10);
+            string y = string.Format(TtMath.NumberFormat, "{0:000.000000}", record.lon).PadRight(10);
             sb.Append(y);
 
             // The Z is literal, so utc is expected to already be UTC.
