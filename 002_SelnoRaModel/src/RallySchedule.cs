@@ -350,10 +350,12 @@ namespace SelnoRa.Model {
         /// </summary>
         public void Insert(int row) {
             _boats.Insert(row, new BoatData());
+            _changed = true;
         }
 
         public void RemoveAt(int row) {
             _boats.RemoveAt(row);
+            _changed = true;
         }
 
         /// <summary>
