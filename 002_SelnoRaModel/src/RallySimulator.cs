@@ -69,7 +69,7 @@ namespace SelnoRa.Model
             int rindex = 0;
             CourseMark m1 = _tdList.EventData.Start;
             // The first record sits on the start mark at the boat's own start offset.
-            LogRecord rec = CreateSimulatedRecord(rindex, TimeSpan.FromSeconds(boat.StartOffset), m1.Lat, m1.Lon);
+            LogRecord rec = CreateSimulatedRecord(rindex++, TimeSpan.FromSeconds(boat.StartOffset), m1.Lat, m1.Lon);
             records.Add(rec);
             foreach (String cname in _tdList.EventData.DefaultCourse)
             {
