@@ -235,7 +235,7 @@ namespace SelnoRa.Model
             for (int i = 0; i < tdList.Count; i++)
             {
                 TrackData td = tdList[i];
-                if (!_holdBatch)
+                if (!_holdBatch && td.Records.Count != 0)
                 {
                     _lastBatch--;
                 }
