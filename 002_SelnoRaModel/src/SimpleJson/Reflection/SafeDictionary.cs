@@ -19,9 +19,12 @@ namespace SimpleJson.Reflection
         /// <returns>true or false</returns>
         public bool TryGetValue(TKey key, out TValue value)
         {
-            // Reads take no lock, so a read can overlap an Add running on another thread; only
-            // writers are serialised against each other.
-            return this._dictionary.TryGetValue(key, out value);
+            // Reads take the same lock as Add, so a read cannot overlap an insert running on
+            // another thread.
+            lock (this._padlock)
+            {
+                return this._dictionary.TryGetValue(key, out value);
+            }
         }
 
         /// <summary>
@@ -33,7 +36,10 @@ namespace SimpleJson.Reflection
         {
             get
             {
-                return this._dictionary[key];
+                lock (this._padlock)
+                {
+                    return this._dictionary[key];
+                }
             }
         }
 
