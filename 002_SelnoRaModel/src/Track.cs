@@ -158,9 +158,8 @@ namespace SelnoRa.Model
                     }
                     else
                     {
-                        // Kept POIs are renumbered from 0, so the first kept POI becomes 0, which
-                        // later readers take to mean no POI.
-                        _records[i].Poi = index++;
+                        // Kept POIs are renumbered from 1, since 0 means no POI to later readers.
+                        _records[i].Poi = ++index;
                     }
 
                     lastPoi = i;
@@ -619,7 +618,7 @@ namespace SelnoRa.Model
             // The interval accumulates, so a negative interval steps backwards; GotoTime then
             // recomputes the index and remainder.
             _interval += interval;
-            DateTime posTime = DateUtils.AddTimeSpan(_records[_currentIndex].utc, _interval);
+            DateTime posTime = DateUtils.AddTimeSpan(_records[_currentIndex].utc, _interval - _syncOffset);
             GotoTime(posTime);
         }
 
@@ -627,7 +626,7 @@ namespace SelnoRa.Model
         public void NextInterval(TimeSpan interval)
         {
             _interval += interval;
-            DateTime posTime = DateUtils.AddTimeSpan(_records[_currentIndex].utc, _interval);
+            DateTime posTime = DateUtils.AddTimeSpan(_records[_currentIndex].utc, _interval - _syncOffset);
             GotoTime(posTime);
         }
         
