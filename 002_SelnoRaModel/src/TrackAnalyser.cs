@@ -151,7 +151,6 @@ namespace SelnoRa.Model
             int Ave = ((int)span.TotalMilliseconds)/(1+_track.LastIndex - _track.FirstIndex);
             if ( Ave < 1200 ) Interval = 10;
             else if ( Ave < 2200 ) Interval = 6;
-            LogTotals accum = new LogTotals(LogRecord.Total.Tack, _track[_track.FirstIndex]);
             bool starting = false;
             // The window holds 2*Interval+1 veer values, so the middle one is at index Interval.
             int[] cumVeerBuffer = new int[1+Interval+Interval];
@@ -165,6 +164,8 @@ namespace SelnoRa.Model
                 startIndex = _track.GetTackStart(startIndex);
                 starting = true;
             }
+
+            LogTotals accum = new LogTotals(LogRecord.Total.Tack, _track[startIndex]);
 
             // Ignore anything in the first or last few
             for (int Ix = startIndex; Ix <= _track.LastIndex; Ix++)
