@@ -625,8 +625,8 @@ namespace SelnoRa.Model
 					// remaining distance to the end of the requested leg.
 					double avgDistanceSecond = totalDistance / (afterRec.utc.Subtract(StartUtc)).TotalSeconds;
 					double distanceToFinishUntilLeg = afterRec.DistanceToFinish;
-					if (leg < nextLeg)
-					{   // We are at a previous leg
+					if (leg >= nextLeg)
+					{   // We are at the current or a future leg
 						distanceToFinishUntilLeg -= eventData.DistanceToFinishFromEndOfLeg(leg, track);
 					}
 					return DateUtils.AddTimeSpan(afterRec.utc, TimeSpan.FromSeconds(distanceToFinishUntilLeg / avgDistanceSecond)).Subtract(StartUtc);
@@ -640,9 +640,9 @@ namespace SelnoRa.Model
 		public void AnalyseEvent(EventData eventData, bool raceInProgress = false)
 		{
 			_raceInProgress = raceInProgress;
-			IList<string> course = eventData.GetCourse(_trackee.Fleet);
 			if (_currentTrackIndex != -1 && eventData != null)
 			{
+				IList<string> course = eventData.GetCourse(_trackee.Fleet);
 				Track track = _tracks[_currentTrackIndex];
 				LegData legs;
 
