@@ -545,9 +545,8 @@ namespace SelnoRa.Model
 			if (_handicapData[index] != null)
 				return _handicapData[index];
 
-			// For index 0 this gives 2 % 1 = 0 and for index 1 it gives 2 % 2 = 0, so the fallback
-			// is always the inshore slot, which may also be null.
-			int fallback = 2 % (index + 1);
+			// The fallback is the slot of the other course type, which may also be null.
+			int fallback = 1 - index;
 			return _handicapData[fallback];
 		}
 
