@@ -200,6 +200,11 @@ namespace SelnoRa.Model
                     StatusDescription = e.Message;
                 }
             }
+            catch (Exception e)
+            {
+                StatusCode = HttpStatusCode.InternalServerError;
+                StatusDescription = e.Message;
+            }
 
             if (_sync != null)
             {
@@ -213,9 +218,9 @@ namespace SelnoRa.Model
 
         private void TaskCompleted(object obj)
         {
-            // A 403 response clears the shared session cookie, whether or not the caller has
-            // cancelled.
-            if (StatusCode == HttpStatusCode.Forbidden)
+            // A 403 response to a session request clears the shared session cookie, whether or not
+            // the caller has cancelled.
+            if (StatusCode == HttpStatusCode.Forbidden && !_external)
             {
                 WebServer.ClearCookie();
             }
