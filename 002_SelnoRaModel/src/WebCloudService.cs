@@ -859,15 +859,13 @@ namespace SelnoRa.Model
       #region UploadRace
       public int UploadRace(TrackDataList tdList, UploadRaceParms parms)
       {
-         // This dereferences EventData before the null check below, so a null EventData throws
-         // here instead of returning 0.
-         tdList.EventData.UploadParms = parms;
-
          EventData ed = tdList.EventData;
          if (ed == null)
          {
             return 0;
          }
+         // The upload parameters are stored on the event data once it is known to exist.
+         ed.UploadParms = parms;
 
          // Compute bounds
          TrackBounds bounds = new TrackBounds ();
