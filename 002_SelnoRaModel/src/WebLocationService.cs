@@ -34,7 +34,7 @@ namespace SelnoRa.Model
             WebCloudConnection wcc = NewConnection(WebServer.ServiceType.LocationFind);
             // Escapes the place name so that spaces and other reserved characters can go in the
             // query.
-            string escaped = Uri.EscapeUriString(location);
+            string escaped = Uri.EscapeDataString(location);
             return wcc.Start(escaped, null, OnGetLocation);
         }
 
