@@ -47,8 +47,9 @@ namespace SelnoRa.Model
         private int _nominatedBearing = -1;
         private List<WindEntry> _data = new List<WindEntry>();
         // Running average of estimated wind in initial race leg(s) to identify natural lift to first mark
-        private int _estimateTotal = 0;
         private int _estimateCount = 0;
+        private double _estimateSinTotal = 0;
+        private double _estimateCosTotal = 0;
 
         private static WindEntry _emptyWindEntry;
 
@@ -100,16 +101,17 @@ namespace SelnoRa.Model
         public int EstimatedBearing
         {
             // The order of priority is the first recorded entry, then the running average, then
-            // the nominated bearing. The running average is a plain mean, so bearings either side
-            // of north, such as 350 and 10, average to 180.
-            get { return (_data.Count > 0) ? _data[0].Bearing : (_estimateCount == 0) ? _nominatedBearing : _estimateTotal/_estimateCount; }
+            // the nominated bearing. The running average is a circular mean, so bearings either side
+            // of north, such as 350 and 10, average to 0.
+            get { return (_data.Count > 0) ? _data[0].Bearing : (_estimateCount == 0) ? _nominatedBearing : CircularMeanBearing(); }
             set
             {
                 // Discount -1 since this comes from initializing the TrackData record for the first leg.
                 if (value != -1)
                 {
                     _estimateCount++;
-                    _estimateTotal += value;
+                    _estimateSinTotal += Math.Sin(value * Math.PI / 180.0);
+                    _estimateCosTotal += Math.Cos(value * Math.PI / 180.0);
                 }
             }
         }
@@ -200,6 +202,12 @@ namespace SelnoRa.Model
             return Math.Abs((offset1 - offset2).TotalSeconds) < toleranceSec;
         }
 
+        private int CircularMeanBearing()
+        {
+            double mean = Math.Atan2(_estimateSinTotal, _estimateCosTotal) * 180.0 / Math.PI;
+            return ((int)Math.Round(mean) + 360) % 360;
+        }
+
         public WindEntry GetWind(DateTime time)
         {
             if (_data.Count != 0)
@@ -213,9 +221,9 @@ namespace SelnoRa.Model
                     // 0 is used only if no estimated bearing exists.
                     if ((offset >= _data[count].TimeOffset) || ( count == 0 && EstimatedBearing == -1))
                     {
-                        // This is the stored entry, not a copy, so the speed filled in below is
-                        // written into the list.
-                        WindEntry rr = _data[count];
+                        // This is a copy of the stored entry, so the speed filled in below is
+                        // not written into the list.
+                        WindEntry rr = _data[count].Clone();
                         if (rr.SpeedKmh <= 0)
                         {
                             // Wind speed may be unknown for an entry, e.g. for the first leg of a course.
