@@ -108,9 +108,9 @@ namespace SelnoRa.Device
             get { return mAmodDriver.DeviceType; }
         }
 
-        public override void WriteNameData(string aNameData)
+        public override void WriteNameData(string[] aNameData)
         {
-            mAmodDriver.WriteNameData(aNameData);
+            mAmodDriver.WriteNameData(string.Join("/", aNameData));
             NotifySettingChanged();
         }
 
