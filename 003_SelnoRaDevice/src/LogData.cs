@@ -55,7 +55,8 @@ namespace SelnoRa.Device
     {
       _device = device;
       _timer.AutoReset = false;
-      _timer.Enabled = true;
+      _timer.Enabled = false;
+      _timer.Elapsed += new ElapsedEventHandler(OnTimedOut);
 
       _device.LogCountEvent += new MtkDevice.LogCount(HandleLogCount);
       _device.MemoryUsedEvent += new MtkDevice.MemoryUsed(HandleMemoryUsed);
@@ -90,6 +91,7 @@ namespace SelnoRa.Device
       // restarted only when the download finishes.
       _device.SendLogStop();
       _rawLogBlock = new List<string>();
+      _logRecords = new List<LogRecord>();
       _lastBlock = false;
       _bytesLoaded = 0;
       _index = 0;
@@ -149,6 +151,7 @@ namespace SelnoRa.Device
 
     void HandleLogBlockComplete(bool ok)
     {
+      _timer.Stop();
       // Requests never cross a 64 KiB boundary, so a block is decoded only when its whole 65536
       // bytes are in; after 32768 bytes, 32768 more are asked for.
       if ((_bytesLoaded == 0) || ((_bytesLoaded % 65536) != 0))
