@@ -97,6 +97,7 @@ namespace SelnoRa.Device
         }
         catch (Exception)
         {
+          _logRecords.Clear();
         }
       }
     }
