@@ -266,11 +266,12 @@ namespace SelnoRa.Device
                 }
             }
 
-            // The record still open at the end of a file is kept only if valid; since the same
-            // object carries on into the next file, it can be added twice.
+            // The record still open at the end of a file is kept only if valid; a fresh record
+            // then carries on into the next file.
             if (mCurrentRecord.IsValid)
             {
                 mRecords.Add(mCurrentRecord);
+                mCurrentRecord = new LogRecord(mIndex++, false);
             }
         }
 
