@@ -38,7 +38,7 @@ namespace SelnoRa.Model
 
          // Append the record blob; fixed length
 
-         data = string.Format("{1:F6}{0}{2:F6}{0}{3}{0}{4}",
+         data = string.Format(TtMath.NumberFormat, "{1:F6}{0}{2:F6}{0}{3}{0}{4}",
              _sep, record.lat, record.lon, record.utc.ToString("yyyy-MM-ddTHH:mm:ssZ", TtMath.DateTimeFormat), record.Poi);
          string trcd = string.Format("TRCD{0:D4}{1}", data.Length, data);
 
