@@ -168,6 +168,17 @@ namespace SelnoRa.Tests
             form.Close();
             Assert.Equal(new[] { "Tui", "Kea" }, tdl.Select(td => td.Trackee.Name));
             Assert.Equal(2, TrackLibrarian.GetTrackPaths(TrackLibrarian.GetEventPath(tdl.EventData, false)).Length);
+
+            // Replace on loaded tracks with no race: the downloaded tracks take their place.
+            var loose = new TrackDataList();
+            new TrackLibrarian().LoadFile(CloudServerTests.Csv("Moa", start), loose, TrackSplitMode.NoSplit);
+            new TrackLibrarian().LoadFile(CloudServerTests.Csv("Ruru", start.AddMinutes(2)), loose, TrackSplitMode.NoSplit);
+            form = Open(New("GetRaceTracksController", loose, new TrackLibrarian(), "Race"));
+            Pump(() => form.Panel is CloudServicePanelGetRaceTracks);
+            Click(form.Panel, "btNext");
+            Pump(() => Message(form) == "Added 2 matching tracks");
+            form.Close();
+            Assert.Equal(new[] { "Tui", "Kea" }, loose.Select(td => td.Trackee.Name));
         }
 
         [Fact]
