@@ -193,6 +193,39 @@ namespace SelnoRa.Tests
             Assert.Equal(131, records[1].value("TESTPULSE"));
             Assert.Equal(-37.9, meta.Bounds.MinLat);
             Assert.Equal(145.0, quick.Bounds.MaxLon);
+            // The statdef's name names the stat, not the event.
+            Assert.Equal("Boat", meta.Event);
+            StatDictionary.StatDef pulse = null;
+            Assert.True(StatDictionary.FindTag("pulse", 1, ref pulse));
+            Assert.Equal("Pulse", pulse.Name);
+        }
+
+        [Fact]
+        public void SbpFileReadsThroughConvertSbp()
+        {
+            // A 64-byte header, then 32-byte records: packed UTC at 4 (months counted as 12 a year
+            // plus the month, from 2000), latitude and longitude in 1e-7 degrees at 12 and 16.
+            byte[] sbp = new byte[64 + 2 * 32];
+            int[][] fixes = { new[] { 11, 30, 23, 59, 50 }, new[] { 12, 31, 23, 59, 59 } };
+            for (int i = 0; i < 2; i++)
+            {
+                int[] f = fixes[i];
+                uint utc = (uint)(((24 * 12 + f[0]) << 22) | (f[1] << 17) | (f[2] << 12) | (f[3] << 6) | f[4]);
+                BitConverter.GetBytes(utc).CopyTo(sbp, 64 + 32 * i + 4);
+                BitConverter.GetBytes(-378000000 - i).CopyTo(sbp, 64 + 32 * i + 12);
+                BitConverter.GetBytes(1449000000).CopyTo(sbp, 64 + 32 * i + 16);
+            }
+            string path = Path.Combine(Path.GetTempPath(), "kea_" + Guid.NewGuid().ToString("N") + ".sbp");
+            File.WriteAllBytes(path, sbp);
+            TrackMetaData meta = new TrackMetaData();
+            List<LogRecord> records = new List<LogRecord>();
+            new ConvertSbp(path).ReadGpsData(meta, records);
+            File.Delete(path);
+
+            Assert.Equal(new[] { new DateTime(2024, 11, 30, 23, 59, 50), new DateTime(2024, 12, 31, 23, 59, 59) }, records.ConvertAll(r => r.utc));
+            Assert.Equal(-37.8000001, records[1].lat, 7);
+            Assert.Equal(144.9, records[1].lon, 7);
+            Assert.Equal("kea", meta.Trackee);
         }
 
         [Fact]
