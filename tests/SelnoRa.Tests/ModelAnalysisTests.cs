@@ -131,6 +131,16 @@ namespace SelnoRa.Tests
             Assert.Equal(0, p.Rankings[0].Index);
             Assert.Equal(1, p.CorrectedRankings[0].Index);
             Assert.Equal(Math.Round(tdl[1].FinishTime.TotalSeconds * 0.7), p.CorrectedRankings[0].RawScore);
+
+            // A boat with an offshore TCC only is corrected by it on an inshore course as well.
+            Trackee offshoreOnly = new Trackee("Slow");
+            offshoreOnly.SetTcc(EventData.CourseType.Offshore, 0.7);
+            tdl[1].Trackee = offshoreOnly;
+            tdl.EventData.HandicapCourseType = EventData.CourseType.Inshore;
+            tdl.AnalyseFull();
+            tdl.GotoLast();
+            p = tdl.GetPlacings("");
+            Assert.Equal(Math.Round(tdl[1].FinishTime.TotalSeconds * 0.7), p.CorrectedRankings[0].RawScore);
         }
 
         [Fact]
