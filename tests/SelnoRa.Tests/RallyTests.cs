@@ -74,6 +74,9 @@ namespace SelnoRa.Tests
                 B(form, "btSimulate").PerformClick();
                 Assert.Contains("MessageBoxForm:Rally Simulation", JobUi.Dialogs);
                 Assert.Equal(3, tdl.Count);
+                // Each simulated track starts once, and its records are numbered in turn.
+                Assert.Equal(1, tdl[0].Records.Count(r => r.IsStart));
+                Assert.Equal(Enumerable.Range(0, tdl[0].Records.Count), tdl[0].Records.Select(r => r.index));
 
                 JobUi.ShowBehindLicence(form, "tabControlBottom", "_logRallyResultsTabPage");
                 DataGridView grid = JobUi.Field<DataGridView>(form, "rallyResultsDataGrid");
