@@ -76,8 +76,11 @@ namespace SelnoRa.Tests
             GpsLogger logger = new GpsLogger(new[] { Fix(0), Fix(1, false), Fix(2) });
             // Data behind an erased block is not part of the log.
             Array.Copy(logger.Flash, 0, logger.Flash, 0x20000, 0x10000);
-            List<LogRecord> log = Download(Connect(logger));
+            MtkDeviceManager dm = Connect(logger);
+            List<LogRecord> log = Download(dm);
             Assert.Equal(new[] { T0, T0.AddSeconds(2) }, log.Select(r => r.utc));
+            // A second download gives the log once again, not twice.
+            Assert.Equal(2, Download(dm).Count);
         }
 
         [Fact]
