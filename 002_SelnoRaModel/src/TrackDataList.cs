@@ -652,8 +652,8 @@ namespace SelnoRa.Model
                 // Update wind estimate
                 int windEstimate = 0;
                 int estimates = 0;
-                // -1 means no wind estimate. The result is the integer mean of the estimates held.
-                // Example: 180, 190 and 195 give 565 / 3 = 188.
+                // -1 means no wind estimate. The result is the running mean of the estimates held,
+                // taken round the compass. Example: 180, 190 and 195 give 188; 350 and 10 give 0.
                 if (trackData.CurrentTrack.WindEstimate != -1)
                 {
                     windEstimate = trackData.CurrentTrack.WindEstimate;
@@ -663,13 +663,12 @@ namespace SelnoRa.Model
                 {
                     if (td.CurrentTrack != null && td.CurrentTrack.WindEstimate != -1)
                     {
-                        windEstimate += td.CurrentTrack.WindEstimate;
                         estimates++;
+                        windEstimate = TtMath.AddAngles(windEstimate, TtMath.Veer(windEstimate, td.CurrentTrack.WindEstimate) / estimates);
                     }
                 }
                 if (estimates != 0)
                 {
-                    windEstimate = windEstimate / estimates;
                     _eventData.Wind.EstimatedBearing = windEstimate;
                 }
             }
