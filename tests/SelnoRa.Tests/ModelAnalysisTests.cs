@@ -119,6 +119,12 @@ namespace SelnoRa.Tests
             track.NextPoint();
             Assert.Equal(2, track.CurrentTack);
             Assert.InRange(track.CurrentRecord.GetTotals(LogRecord.Total.Tack).Distance, 1, 100);
+
+            // Wind estimates either side of north average to north.
+            WindData wind = new WindData(Gun);
+            wind.EstimatedBearing = 350;
+            wind.EstimatedBearing = 10;
+            Assert.Equal(0, wind.EstimatedBearing);
         }
 
         [Fact]
