@@ -119,6 +119,11 @@ namespace SelnoRa.Tests
             track.NextPoint();
             Assert.Equal(2, track.CurrentTack);
             Assert.InRange(track.CurrentRecord.GetTotals(LogRecord.Total.Tack).Distance, 1, 100);
+            // A boat synced by 30 s steps by the step alone.
+            track.SyncOffset = TimeSpan.FromSeconds(30);
+            track.GotoTime(Gun);
+            track.NextInterval(TimeSpan.FromSeconds(1));
+            Assert.Equal(Gun.AddSeconds(1), track.CurrentUtc);
 
             // Wind estimates either side of north average to north.
             WindData wind = new WindData(Gun);
