@@ -9,7 +9,7 @@ namespace SelnoRa.Framework
         public enum LengthUnits { Meter = 0, Feet = 1, LengthMeter = Meter, LengthFeet = Feet }
         public enum SpeedUnits { Knot = 0, Kmh = 1 }
         public enum DistCalculationMethod { Rhumb = 0, GreatCircle = 1 }
-        // Values follow the order of the handicap combo (EditRace.2); the view's names are aliases.
+        // Values follow the order of the handicap combo (EditRace.Tabs.cs); the view's names are aliases.
         public enum Handicap
         {
             None = 0, TCF = 1, PERFORMANCE = 2, ADJUSTED = 3, FACTOR3 = 4,
