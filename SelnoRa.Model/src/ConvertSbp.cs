@@ -77,19 +77,19 @@ namespace SelnoRa.Model {
 			metaData.Bounds.Initialize();
 			records.Clear();
 			int index = 0;
-			BinaryReader writer = null;
+			BinaryReader reader = null;
 			try {
 				// open exclusively to notify if file in use
-				writer = new BinaryReader( File.Open( _sbpFile, FileMode.Open, FileAccess.Read, FileShare.None ) );
+				reader = new BinaryReader( File.Open( _sbpFile, FileMode.Open, FileAccess.Read, FileShare.None ) );
 
 				// read header
-				byte[] buffer = writer.ReadBytes( SbpHeaderLength );
+				byte[] buffer = reader.ReadBytes( SbpHeaderLength );
 
 				// The header is read once and never inspected; the loop runs only if a full
 				// 64-byte header was present, so a shorter file yields no records.
 				while( buffer.Length == SbpHeaderLength ) {
 
-					byte[] record = writer.ReadBytes( SbpRecordLength );
+					byte[] record = reader.ReadBytes( SbpRecordLength );
 					// A trailing partial record ends the read; only whole 32-byte records are
 					// decoded.
 					if( record.Length != SbpRecordLength ) {
@@ -115,7 +115,7 @@ namespace SelnoRa.Model {
 				}
 				// Closed here and again in finally; a second Close on a BinaryReader has no
 				// effect.
-				writer.Close();
+				reader.Close();
 				metaData.Count = index;
 
 				// no session or sailor
@@ -126,8 +126,8 @@ namespace SelnoRa.Model {
 				// was gathered before the exception, and Count and Trackee stay unset.
 				Trace.WriteLine( ex.Message );
 			} finally {
-				if( writer != null ) {
-					writer.Close();
+				if( reader != null ) {
+					reader.Close();
 				}
 			}
 		}

@@ -157,21 +157,21 @@ namespace SelnoRa.Model
             }
             else if (elementName == "BoatInfo")
             {
-                string className = "";
                 string boatName = "";
+                string sailNumber = "";
 
                 if (attributes.ContainsKey("boatName"))
                 {
                     // boatName feeds the first part and sailNumber the second, e.g. "Laser" and
                     // "123" give "Laser 123". Either may be missing, and Trim drops the stray
                     // space.
-                    className = attributes["boatName"];
+                    boatName = attributes["boatName"];
                 }
                 if (attributes.ContainsKey("sailNumber"))
                 {
-                    boatName = attributes["sailNumber"];
+                    sailNumber = attributes["sailNumber"];
                 }
-                _details = (className + " " + boatName).Trim();
+                _details = (boatName + " " + sailNumber).Trim();
             }
             else if (elementName == "Trackpoints")
             {

@@ -248,8 +248,8 @@ namespace SelnoRa.Model
 
                     if (_hasHandicaps)
                     {
-                        PlaceRank promptPr = ComputeHandicapPlaceRank(scratchPr, ed, td, td.CurrentTrack.CurrentIndex);
-                        _correctedPlacings.Add(promptPr);
+                        PlaceRank correctedPr = ComputeHandicapPlaceRank(scratchPr, ed, td, td.CurrentTrack.CurrentIndex);
+                        _correctedPlacings.Add(correctedPr);
                     }
                 }
             }
@@ -377,8 +377,8 @@ namespace SelnoRa.Model
                 {
                     score = rr.ScoreAtPoint(trk.CurrentIndex);
                 }
-                PlaceRank promptPr = new PlaceRank(i, score, td.FinishTime, sampleStatus, new Result(td.ResultCode), 1);
-                _placings.Add(promptPr);
+                PlaceRank rallyPr = new PlaceRank(i, score, td.FinishTime, sampleStatus, new Result(td.ResultCode), 1);
+                _placings.Add(rallyPr);
 
                 // Sorts after every addition, so the list is ordered whenever the loop ends.
                 SortPlaceRanks(_placings);

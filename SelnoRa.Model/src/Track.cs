@@ -414,19 +414,19 @@ namespace SelnoRa.Model
 
         public void BackDateTrack(DateTime newStartUtc)
         {
-            // Back date the start of the track if epoxtime is earlier.
+            // Back date the start of the track if the new start time is earlier.
             // This allows the system to record zero second splits accurately
-            LogRecord last = _records[_firstIndex];
-            TimeSpan dif = last.utc.Subtract(newStartUtc);
+            LogRecord first = _records[_firstIndex];
+            TimeSpan dif = first.utc.Subtract(newStartUtc);
 
-            // Sanity check: Track epoxtime de-synchronised, watch needs attention, or might skip to next min
+            // Sanity check: Track time de-synchronised, watch needs attention, or might skip to next min
             if (dif > TimeSpan.FromMinutes(0) && dif < TimeSpan.FromHours(6))
             {
-                var nextRecord = last.ToBuilder();
-                nextRecord.utc = newStartUtc;
+                var builder = first.ToBuilder();
+                builder.utc = newStartUtc;
                 // Records are rebuilt through a builder, so the list slot is replaced rather than
                 // changed in place.
-                _records[_firstIndex] = nextRecord.Build();
+                _records[_firstIndex] = builder.Build();
             }
         }
 
@@ -589,11 +589,11 @@ namespace SelnoRa.Model
         public int GotoTime(DateTime utc)
         {
             // The requested display time is converted to record time by adding SyncOffset.
-            DateTime epoxdt = DateUtils.AddTimeSpan(utc, _syncOffset);
-            int index = FindPointAtTime(epoxdt);
+            DateTime recordUtc = DateUtils.AddTimeSpan(utc, _syncOffset);
+            int index = FindPointAtTime(recordUtc);
             // The remainder past the found record becomes the interpolation interval used by the
             // Current* properties.
-            _interval = epoxdt.Subtract(_records[index].utc);
+            _interval = recordUtc.Subtract(_records[index].utc);
             int oldIndex = _currentIndex;
             // The old leg and tack are read before the index changes, so the event can report both
             // states.

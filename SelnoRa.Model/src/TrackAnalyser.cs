@@ -242,11 +242,9 @@ namespace SelnoRa.Model
                     // Max in the middle meaning a minimum is in the middle
                     if (where == Interval && cumVeerBuffer[Interval] > NOMINAL_TACKING_ANGLE-5)
                     {
-                        LogRecord msg = recx;
-
                         // The current tack ends at recx and a new tack total starts there.
-                        accum.Complete(msg);
-                        accum = new LogTotals(LogRecord.Total.Tack, msg);
+                        accum.Complete(recx);
+                        accum = new LogTotals(LogRecord.Total.Tack, recx);
 
                         // Avoid just moving one over
                         cumVeerCount = 0;

@@ -1606,11 +1606,11 @@ namespace SelnoRa.Model
                         td.CurrentTrack.SyncOffset = TimeSpan.FromSeconds(0);
                     }
                 }
-                int legIx = track.CurrentIndex;
+                int index = track.CurrentIndex;
                 int tack = track.CurrentTack;
                 // Navigation is replayed for the current track so the other tracks move to the
                 // time using the new offsets.
-                this.HandleTrackNavigation(this.Current, legIx, leg, tack, leg, tack);
+                this.HandleTrackNavigation(this.Current, index, leg, tack, leg, tack);
             }
         }
 

@@ -388,11 +388,11 @@ namespace SelnoRa.Model
 
             try
             {
-                using (StreamingXmlWriter wseq = new StreamingXmlWriter(settings.SavePath))
+                using (StreamingXmlWriter xw = new StreamingXmlWriter(settings.SavePath))
                 {
-                    wseq.WriteStartElement("PlayerSettings");
-                    settings.Serialise(wseq);
-                    wseq.WriteEndElement();
+                    xw.WriteStartElement("PlayerSettings");
+                    settings.Serialise(xw);
+                    xw.WriteEndElement();
                 }
             }
             catch (Exception e)

@@ -96,9 +96,9 @@ namespace SelnoRa.View
 					// Each new start follows the last by TrimMinutesPriorStart. For example, a
 					// last start at 10 min with 5 trim minutes gives 15 min. The first start is at
 					// 0.
-					TimeSpan sendStart = fleets[fleets.Count - 1].StartOffset
+					TimeSpan newStart = fleets[fleets.Count - 1].StartOffset
 						+ TimeSpan.FromMinutes(_ed.TrimMinutesPriorStart);
-					fleets.Add(new Model.FleetData(Fleet, sendStart, null));
+					fleets.Add(new Model.FleetData(Fleet, newStart, null));
 				}
 				_ed.FleetData = fleets;
 				Changed = true;

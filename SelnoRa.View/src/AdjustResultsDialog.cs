@@ -272,8 +272,7 @@ namespace SelnoRa.View
 			// edits.
 			ApplyOverrides();
 
-			var dbl = new TrackLibrarian();
-			dbl.SaveEvent(_tdList);
+			new TrackLibrarian().SaveEvent(_tdList);
 		}
 
 		private void btApply_Click(object sender, EventArgs e)

@@ -182,9 +182,9 @@ namespace SelnoRa.View
             e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
 
             Color backColor = this.BackColor;
-            using (SolidBrush bushBack = new SolidBrush(backColor))
+            using (SolidBrush backBrush = new SolidBrush(backColor))
             {
-                e.Graphics.FillRectangle(bushBack, e.ClipRectangle);
+                e.Graphics.FillRectangle(backBrush, e.ClipRectangle);
             }
 
             if (this.SliderMode == Mode.SpeedGauge)

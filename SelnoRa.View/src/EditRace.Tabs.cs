@@ -792,10 +792,10 @@ namespace SelnoRa.View
         {
             // The flag follows typing only when the text names a known country; otherwise the last
             // flag stays until Leave.
-            Country Country = Countries.Get(Countries.Sanitise(cmbTrkCountry.Text));
-            if (Country != null)
+            Country country = Countries.Get(Countries.Sanitise(cmbTrkCountry.Text));
+            if (country != null)
             {
-                flagTrk.Country = Country;
+                flagTrk.Country = country;
             }
         }
 

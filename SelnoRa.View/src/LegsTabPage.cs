@@ -22,9 +22,9 @@ namespace SelnoRa.View
     private bool _inOperation;
 
     public LegsTabPage(TabControl tabControl, TabPage tabPage,
-                       TrackDataList _tdList, DataGridView dataGrid,
+                       TrackDataList tdList, DataGridView dataGrid,
                        CheckBox cbCurrentLeg) : base(tabControl, tabPage) {
-      _trackDataList = _tdList;
+      _trackDataList = tdList;
       _trackDataList.TrackDataChangedEvent
           += new TrackDataList.TrackDataChanged(Populate);
       _trackDataList.ActiveTrackDataChangedEvent

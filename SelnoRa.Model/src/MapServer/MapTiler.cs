@@ -204,11 +204,11 @@ namespace SelnoRa.Model.MapServer
             // Set the zoom level based on the horizontal distance between the left and right edges of our bounds.
             double lat = bounds.CenterLat;
             double distance = SelnoRa.Framework.TtMath.ComputeDistance(lat, bounds.MinLon, lat, bounds.MaxLon);
-            double halfCircumference = 40075000;
+            double earthCircumference = 40075000;
             double metersPerPixel = distance / width;
             // Cos(lat) scales for the narrowing of longitude lines away from the equator; a zero
             // width or distance gives an infinite or undefined log before the clamp.
-            int zoom = (int)Math.Round(Math.Log(halfCircumference * Math.Cos(lat * Math.PI / 180) / metersPerPixel, 2) - 8.2);
+            int zoom = (int)Math.Round(Math.Log(earthCircumference * Math.Cos(lat * Math.PI / 180) / metersPerPixel, 2) - 8.2);
             if (zoom < 1)
                 zoom = 1;
             else if (zoom > 18)

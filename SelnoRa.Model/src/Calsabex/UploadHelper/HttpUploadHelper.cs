@@ -42,14 +42,14 @@ namespace Calsabex.UploadHelper {
 		/// The form values and files to upload are passed in as a request header Mime part.
 		/// </remarks>
 		public static HttpWebResponse Upload(HttpWebRequest req, UploadFile[] files, NameValueCollection form) {
-			System.Collections.Generic.List<MimePart> articles = new System.Collections.Generic.List<MimePart>();
+			System.Collections.Generic.List<MimePart> mimeParts = new System.Collections.Generic.List<MimePart>();
 
 			try {
 				foreach(string key in form.AllKeys) {
                     StringMimePart part = new StringMimePart();
 					part.Headers["Content-Disposition"] = "form-data; name=\"" + key + "\"";
 					part.StringData = form[key];
-					articles.Add(part);
+					mimeParts.Add(part);
 				}
 
 				int j = 0;
@@ -64,7 +64,7 @@ namespace Calsabex.UploadHelper {
 					part.Headers["Content-Disposition"] = "form-data; name=\"" + file.FieldName + "\"; filename=\"" + file.FileName + "\"";
 					part.Headers["Content-Type"] = file.ContentType;
 					part.SetStream(file.Data);
-					articles.Add(part);
+					mimeParts.Add(part);
 				}
 
 
@@ -78,7 +78,7 @@ namespace Calsabex.UploadHelper {
 				long len = 0;
                 byte[] bpostfix = Encoding.UTF8.GetBytes("--" + boundary + "--\r\n");
                 
-                foreach(MimePart part in articles) {
+                foreach(MimePart part in mimeParts) {
 					len += part.GenerateHeaderFooterData(boundary);
                 }
                 req.ContentLength = len + bpostfix.Length;					// Data body
@@ -90,7 +90,7 @@ namespace Calsabex.UploadHelper {
 
 				using(Stream rs = req.GetRequestStream()) {
 					int read;
-					foreach(MimePart part in articles) {
+					foreach(MimePart part in mimeParts) {
 					    rs.Write(part.Header, 0, part.Header.Length);
 					    while((read = part.Data.Read(buffer, 0, buffer.Length)) > 0) {
 				            rs.Write(buffer, 0, read);
@@ -104,7 +104,7 @@ namespace Calsabex.UploadHelper {
 				}
 				return (HttpWebResponse)req.GetResponse();
 			} catch(Exception ex) {
-                foreach(MimePart part in articles) {
+                foreach(MimePart part in mimeParts) {
                     part.Dispose();
                 }
                 throw ex;
