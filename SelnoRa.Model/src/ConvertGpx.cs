@@ -24,12 +24,8 @@ namespace SelnoRa.Model
 
         public GpsSourceType SourceType { get { return GpsSourceType.GPX; } }
 
-        /// <summary>
-        /// The local trkMetaData is never returned; the result comes from the stream converter.
-        /// </summary>
         public TrackMetaData GetTrackMetaData()
         {
-            var trkMetaData = new TrackMetaData();
             // Each call opens the file again with its own reader, so the methods do not share any
             // parse state.
             using (StreamingXmlReader xr = new StreamingXmlReader(_gpxFile))

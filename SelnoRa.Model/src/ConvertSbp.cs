@@ -179,8 +179,8 @@ namespace SelnoRa.Model {
 			int monthDays = (int)((dateTimeBits & 0xFFC00000) >> 22);
 			// A month count that is a multiple of 12 is December of the year before; a count of 0
 			// gives month 0, and DateTime then throws, which ReadGpsData catches and ends the read.
-			int month = (int)((monthDays - 1) % 12) + 1;						// Months:    4 bits
-			int year = 2000 + (int)((monthDays - 1) / 12);				//	Years:	  10 bits
+			int month = (monthDays - 1) % 12 + 1;						// Months:    4 bits
+			int year = 2000 + (monthDays - 1) / 12;				//	Years:	  10 bits
 
 			logRecordBuilder.utc = new DateTime( year, month, day, hour, minute, second, DateTimeKind.Utc );
 

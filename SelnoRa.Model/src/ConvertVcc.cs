@@ -32,9 +32,6 @@ namespace SelnoRa.Model
 
         public TrackMetaData GetTrackMetaData()
         {
-            TrackMetaData metaData = new TrackMetaData();
-            metaData.Bounds.Initialize();
-
             using (StreamingXmlReader xr = new StreamingXmlReader(_vccFile))
             {
                 return ReadMetaData(xr);

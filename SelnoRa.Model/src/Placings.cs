@@ -312,7 +312,7 @@ namespace SelnoRa.Model
                 int trkLeg = trk.GetLeg(trkIx);
                 if (trkIx < trk.LastIndex && trkLeg < finishLeg)
                 {
-                    score = (double)(finishLeg - trkLeg) * LEG_FACTOR + trk[trkIx].DistanceToMark;
+                    score = (finishLeg - trkLeg) * LEG_FACTOR + trk[trkIx].DistanceToMark;
                     sampleStatus = false;
                 }
                 else
@@ -340,7 +340,7 @@ namespace SelnoRa.Model
                     {
                         TimeSpan elapsedTime = TimeSpan.FromSeconds(scratchPr.Score);
                         double lapLength = Trackee.HandicapUsesDistance(ed.HandicapMode)? ed.CalculateVariableLapsLapLength(td.Trackee.Fleet) : 0.0;
-                        elapsedTime = td.Trackee.CorrectedTime(ed, elapsedTime, lapLength * (double)scratchPr.LapCount);
+                        elapsedTime = td.Trackee.CorrectedTime(ed, elapsedTime, lapLength * scratchPr.LapCount);
                         correctedScore = elapsedTime.TotalSeconds;
                     }
 
@@ -399,7 +399,7 @@ namespace SelnoRa.Model
 
             foreach (T r in ranks)
             {
-                PlaceRank rank = (PlaceRank)r;
+                PlaceRank rank = r;
 
                 if (rank.Score == prevScore && rank.Finished == prevFinStatus)
                 {
@@ -428,7 +428,7 @@ namespace SelnoRa.Model
 
             foreach (T r in ranks)
             {
-                PlaceRank rank = (PlaceRank)r;
+                PlaceRank rank = r;
 
                 if (rank.LapScore == prevScore && rank.Finished == prevFinStatus)
                 {
@@ -458,7 +458,7 @@ namespace SelnoRa.Model
 
             foreach (T r in ranks)
             {
-                PlaceRank rank = (PlaceRank)r;
+                PlaceRank rank = r;
 
                 if (rank.Result.Code.Status() == ResultStatus.Finished)
                 {
@@ -511,7 +511,7 @@ namespace SelnoRa.Model
 
                 foreach (T r in ranks)
                 {
-                    PlaceRank rank = (PlaceRank)r;
+                    PlaceRank rank = r;
                     int placeAdjust = rank.Result.PlaceAdjustment;
                     if (rank.Result.Code == ResultCode.ZFP)
                     {

@@ -62,7 +62,6 @@ namespace SelnoRa.Model
         // track that starts from the rally's StartTime and ignores earlier gauntlet attempts.
         private void CreateSimulatedTrack(RallySchedule.BoatData boat)
         {
-            RallyResults sim = _tdList.EventData.RallyResults;
             List<LogRecord> records = new List<LogRecord>();
 
             // The simulated marks are close enough to real gates that they should qualify

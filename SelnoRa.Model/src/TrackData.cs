@@ -235,7 +235,7 @@ namespace SelnoRa.Model
 
 			// If time intervals are less than 2 seconds, thin out the GPS positions.
 			TimeSpan span = _records[_records.Count - 1].utc.Subtract(_records[0].utc);
-			if (((double)span.TotalSeconds / (double)_records.Count) < 2.0)
+			if ((span.TotalSeconds / _records.Count) < 2.0)
 				Thin();
 			return true;
 		}
@@ -268,7 +268,7 @@ namespace SelnoRa.Model
 			}
 			_tracks.Clear();
 			_tracks.Add(newTrack);
-			TrackAnalyser trackAnalyser = new TrackAnalyser(newTrack, _trackee.Fleet, true);
+			new TrackAnalyser(newTrack, _trackee.Fleet, true);
 			CurrentTrackIndex = 0;
 		}
 
@@ -361,7 +361,7 @@ namespace SelnoRa.Model
 		public bool SplitCurrentTrack()
 		{
 			Track trackToSplit = _tracks[_currentTrackIndex];
-			int currentIndex = (int)trackToSplit.CurrentIndex;
+			int currentIndex = trackToSplit.CurrentIndex;
 			// A split at the first or last record would leave an empty track, so it is refused.
 			if (currentIndex == trackToSplit.FirstIndex || currentIndex == trackToSplit.LastIndex)
 				return false;
@@ -504,7 +504,7 @@ namespace SelnoRa.Model
 			DateTime currentUtc = track.CurrentUtc;
 			int firstRecord = track.FirstIndex;
 			int lastRecord = track.LastIndex;
-			int lastIndex = (int)_records[lastRecord].index;
+			int lastIndex = _records[lastRecord].index;
 			int iUpdate = updateTrack.FirstIndex;
 			// Skips update records that are not newer than our last record; when none are newer,
 			// nothing is changed.
@@ -1370,7 +1370,7 @@ namespace SelnoRa.Model
 
 			foreach (TrackData trkData in boats)
 			{
-				if (trkData._currentTrackIndex == -1 || (int)trkData.ResultCode != (int)ResultCode.None)
+				if (trkData._currentTrackIndex == -1 || trkData.ResultCode != ResultCode.None)
 					continue;
 				string fleet = eventData.MatchFleet(trkData.Trackee.Fleet);
 				DateTime fleetFirstFinisherUtc;

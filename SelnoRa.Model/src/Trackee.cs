@@ -806,7 +806,7 @@ namespace SelnoRa.Model
 				return elapsed;
 
 			// Example for TCF: 3600 s elapsed with Tcc 0.95 gives 3420 s corrected.
-			double secs = (double) elapsed.TotalSeconds;
+			double secs = elapsed.TotalSeconds;
 			
 			switch (eventData.HandicapMode)
 			{
@@ -823,7 +823,7 @@ namespace SelnoRa.Model
 					break;
 				case Settings.Handicap.FACTOR3:
 					// Coefficient chosen by wind strength; plain Tcc when no wind is known
-					double windKnots = TtMath.SpeedKnots((double) eventData.Wind.SpeedKmh);
+					double windKnots = TtMath.SpeedKnots(eventData.Wind.SpeedKmh);
 					// A converted speed of -1 knots marks an unknown wind, and plain Tcc is used
 					// instead.
 					if (windKnots == -1.0)

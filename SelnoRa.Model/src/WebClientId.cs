@@ -127,9 +127,7 @@ namespace SelnoRa.Model
             {
                 var version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
                 var split = version.Split('.');
-                var release = split[1];
-                var re = split[0] + '.' + release + '.' + split[2];
-                return re;
+                return split[0] + '.' + split[1] + '.' + split[2];
             }
         }
 

@@ -32,7 +32,7 @@ namespace SelnoRa.Model
             }
             public double SpeedKmh
             {
-                get { return (double)_speedMtrph / 1000.0; }
+                get { return _speedMtrph / 1000.0; }
                 set { _speedMtrph = (int)Math.Min(1000.0 * value, 200000);  }
             }
         }
@@ -138,7 +138,7 @@ namespace SelnoRa.Model
 
         public double SpeedKmh
         {
-            get { return (_speedMtrph <= 0) ? 0 : ((double)_speedMtrph) / 1000.0; }
+            get { return (_speedMtrph <= 0) ? 0 : _speedMtrph / 1000.0; }
             set { _speedMtrph = (int)Math.Min(1000.0 * value, 200000);  }
         }
 

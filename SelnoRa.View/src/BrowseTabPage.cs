@@ -491,9 +491,7 @@ namespace SelnoRa.View
 
 			foreach (string trackPath in trackPaths)
 			{
-				var name = new StringBuilder(Path.GetFileName(trackPath));
-
-				var trackNode = new TreeNode(name.ToString());
+				var trackNode = new TreeNode(Path.GetFileName(trackPath));
 				trackNode.ImageIndex = trackNode.SelectedImageIndex = 5;
 
 				// Every track node gets its own copy of the tag with TrackName set. The export

@@ -180,7 +180,7 @@ namespace SelnoRa.View
 
 				for (double i = delta; i < unitSeconds; i += delta)
 				{
-					int x = (int)(i * (double)(xAxis.Divisor * 100) / xAxis.Factor) - xAxis.Start;
+					int x = (int)(i * (xAxis.Divisor * 100) / xAxis.Factor) - xAxis.Start;
 					graphics.DrawLine(pen, x, xAxis.YPosition - 1, x, xAxis.YPosition + 3);
 				}
 			}

@@ -468,7 +468,7 @@ namespace SelnoRa.View
 				// near zero. For example, with Max=50 and a 100 px rail, a point 25 px right of
 				// centre gives (25·7.07/50)² ≈ 12.5.
 				double width = this._width / 2;
-				double value = (double) (offset - (this._lMargin + width)) * System.Math.Sqrt(Max) / width;
+				double value = (offset - (this._lMargin + width)) * System.Math.Sqrt(Max) / width;
 				return value * Math.Abs(value);
 			}
             else if (SliderMode == Mode.Discrete)

@@ -222,8 +222,7 @@ namespace SelnoRa.View
 		{
 			// Post requires a state object; this one carries nothing and the dispatcher ignores
 			// it.
-			object useless = new object();
-			_sync.Post(DispatchSettingChanged, useless);
+			_sync.Post(DispatchSettingChanged, new object());
 		}
 
 		void DispatchSettingChanged(object obj)
@@ -255,8 +254,7 @@ namespace SelnoRa.View
 
 		void DeviceManager_EraseCompleteEvent()
 		{
-			object useless = new object();
-			_sync.Post(DispatchEraseComplete, useless);
+			_sync.Post(DispatchEraseComplete, new object());
 		}
 
 		void DispatchEraseComplete(object obj)

@@ -47,12 +47,12 @@ namespace SelnoRa.Model.MapServer
             float rightTileX = (float)TilePos.GetXFromLon(bounds.MaxLon, zoom);
             // Abs keeps the span positive whichever way the edges compare; bounds crossing the 180
             // line are not wrapped and give the long way round.
-            float normTileW = (float)Math.Abs(rightTileX - leftTileX);
+            float normTileW = Math.Abs(rightTileX - leftTileX);
 
             // Figure out the tile y for the top and bottom edges of the bounds.
             float topTileY = (float)TilePos.GetYFromLat(bounds.MinLat, zoom);
             float bottomTileY = (float)TilePos.GetYFromLat(bounds.MaxLat, zoom);
-            float normTileH = (float)Math.Abs(bottomTileY - topTileY);
+            float normTileH = Math.Abs(bottomTileY - topTileY);
 
             // Work out the normalised tile width and height (i.e. in units such that a standard tile is 1x1 units)
             float normW = TilePos.TileWidth * normTileW / width;
