@@ -30,9 +30,9 @@ namespace SelnoRa.Model
         public static ChartSelection[] SelectionData(TrackDataList trackDataList, Chart.ChartType excludeType)
         {
             List<ChartSelection> s = new List<ChartSelection>();
-            // The 8 here must match Chart.ChartNames.Length and the built-in ChartType values 0 to
-            // 7. "None" at index 0 is offered too, unless it is the excluded type.
-            for (int i = 0; i < 8; ++i)
+            // The built-in ChartType values follow Chart.ChartNames. "None" at index 0 is offered
+            // too, unless it is the excluded type.
+            for (int i = 0; i < Chart.ChartNames.Length; ++i)
             {
                 Chart.ChartType t = (Chart.ChartType)i;
                 if (t != excludeType)
@@ -43,7 +43,7 @@ namespace SelnoRa.Model
             for (int i = 0; i < 4 && i < trackDataList.CustomStats.Count; ++i)
             {
                 SelnoRa.Framework.StatDictionary.StatDef statdef = trackDataList.CustomStats[i];
-                Chart.ChartType t = (Chart.ChartType)(i + 8);       // This code allows up to 4 custom stats
+                Chart.ChartType t = Chart.ChartType.Custom1 + i;       // This code allows up to 4 custom stats
                 if (t != excludeType)
                     s.Add(new ChartSelection(statdef.LongName, t));
             }

@@ -317,13 +317,12 @@ namespace SelnoRa.Model
                 if (reader.CurrentAttributes.ContainsKey("Offset"))
                 {
                     double offset = TtMath.ParseDouble(reader.CurrentAttributes["Offset"]);
-                    // Offsets too large to be seconds are divided by 10000000, which is the number
-                    // of ticks per second.
-                    if (Math.Abs(offset) > 10000000)
+                    // Offsets too large to be seconds are taken as ticks.
+                    if (Math.Abs(offset) > TimeSpan.TicksPerSecond)
                     {
                         // Some over-writing has been corrupting offsets, which are now overflowing the
                         // TimeSpan constructor:  Adjust.
-                        offset /= 10000000;
+                        offset /= TimeSpan.TicksPerSecond;
                     }
                     timeOffset = TimeSpan.FromSeconds(offset);
                 }

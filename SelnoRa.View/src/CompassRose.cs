@@ -454,7 +454,7 @@ namespace SelnoRa.View
             }
 
             double radians = Math.Atan2(dx, dy);
-            int angle = (int)TtMath.RadiansToDegrees(3.141592653589793 + radians);
+            int angle = (int)TtMath.RadiansToDegrees(Math.PI + radians);
 
             if (_editMode == EditMode.Compass)
             {
