@@ -46,8 +46,7 @@ namespace SelnoRa.Model
         }
 
         /// <summary>
-        /// A new event with its start and finish line and no course (for the missing CreateRaces and
-        /// rally pages, which build events).
+        /// A new event with its start and finish line and no course.
         /// </summary>
         public EventData(EventType type, DateTime startLocalTime, TimeSpan span)
         {

@@ -218,8 +218,7 @@ namespace SelnoRa.Model
         }
 
         /// <summary>
-        /// Renames the event folder (for the EventRename dialog, which leaves the rename to the
-        /// librarian); an autoplay entry follows it.
+        /// Renames the event folder; an autoplay entry follows it.
         /// </summary>
         public bool RenameEvent(string year, string month, string eventName, string newEventName)
         {
