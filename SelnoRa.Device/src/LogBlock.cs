@@ -148,11 +148,11 @@ namespace SelnoRa.Device
             uint valUtc = (uint)GetInt32();
             if (valUtc < mid)
             {
-              valUtc = (uint)(valUtc + wrnoOffset);
+              valUtc = valUtc + wrnoOffset;
             }
             else if (valUtc > upper)
             {
-              valUtc = (uint)(valUtc - wrnoOffset);
+              valUtc = valUtc - wrnoOffset;
             }
             builder.utc = new DateTime(startTicks1970 + valUtc * TimeSpan.TicksPerSecond);
             needed++;

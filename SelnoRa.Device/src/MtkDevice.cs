@@ -244,8 +244,7 @@ namespace SelnoRa.Device
 			// as eight hex digits, e.g. UTC|LATITUDE|LONGITUDE = "0000000D".
 			foreach (LogValue value in selectedValues)
 			{
-				int avalue = (int)value;
-				format |= avalue;
+				format |= (int)value;
 			}
 			string[] data = new string[]
 			{

@@ -93,7 +93,7 @@ namespace SelnoRa.Device
               NotifyLogPercentLoaded((int)percent);
             }
           }
-          NotifyLogPercentLoaded((int)(100));
+          NotifyLogPercentLoaded(100);
         }
         catch (Exception)
         {

@@ -101,7 +101,7 @@ namespace SelnoRa.Framework
         public void SetTackDeviation(int referenceBearing, int windBearing)
         {
             _referenceBearing = referenceBearing;
-            double deviation = TtMath.Veer((double)referenceBearing, Bearing);
+            double deviation = TtMath.Veer(referenceBearing, Bearing);
             SetWind(windBearing, deviation < 0);
             PortDeviation = SailingTack == Tack.Port ? deviation : 0.0;
             StbdDeviation = SailingTack == Tack.Port ? 0.0 : deviation;

@@ -38,10 +38,9 @@ namespace SelnoRa.Framework
                 _heldType = null;
                 Apply(type, _heldFields, ref timeReference);
             }
-            string sentence = line;
             string sentenceType;
             string[] fields;
-            if (NmeaCoder.Decode(ref sentence, out sentenceType, out fields))
+            if (NmeaCoder.Decode(ref line, out sentenceType, out fields))
                 Apply(sentenceType, fields, ref timeReference);
         }
 

@@ -171,7 +171,7 @@ namespace SelnoRa.Framework
 
         public void Dispose()
         {
-            ((IDisposable)_reader).Dispose();
+            _reader.Dispose();
         }
     }
 }

@@ -162,7 +162,7 @@ namespace SelnoRa.Framework
 
         public static string BearingName(int bearing)
         {
-            return _bearingNames[(int)Math.Round(AddAngles(bearing, 0) / 22.5) % 16];
+            return _bearingNames[(int)Math.Round(AddAngles(bearing, 0) / 22.5) % _bearingNames.Length];
         }
 
         public static double Vmg(double speed, double veer)
