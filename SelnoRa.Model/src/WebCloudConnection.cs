@@ -5,7 +5,7 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Calsabex.UploadHelper;
+using Krystalware.UploadHelper;
 using SelnoRa.Framework;
 
 namespace SelnoRa.Model

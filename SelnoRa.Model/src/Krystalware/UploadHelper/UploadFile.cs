@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace Calsabex.UploadHelper
+namespace Krystalware.UploadHelper
 {
     /// <summary>
     /// Describes one file part for a multipart upload: the content stream plus the form field name,

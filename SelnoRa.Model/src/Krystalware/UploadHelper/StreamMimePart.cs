@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace Calsabex.UploadHelper
+namespace Krystalware.UploadHelper
 {
     public class StreamMimePart : MimePart
     {

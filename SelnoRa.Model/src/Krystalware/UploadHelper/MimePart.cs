@@ -1,4 +1,4 @@
-namespace Calsabex.UploadHelper
+namespace Krystalware.UploadHelper
 {
 	using System;
 	using System.IO;

@@ -5,7 +5,7 @@ using System.Net;
 using System.IO;
 using System.Text;
 
-namespace Calsabex.UploadHelper {
+namespace Krystalware.UploadHelper {
 	/// <summary>
 	/// Static helpers only, so the constructor is private.
 	/// </summary>

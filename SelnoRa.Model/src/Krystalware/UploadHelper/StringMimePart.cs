@@ -1,6 +1,6 @@
 using System.Text;
 
-namespace Calsabex.UploadHelper
+namespace Krystalware.UploadHelper
 {
     public class StringMimePart : MimePart
     {
