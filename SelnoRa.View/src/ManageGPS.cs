@@ -163,21 +163,21 @@ namespace SelnoRa.View
                 tbName.Text = nameData.Length > 0 ? nameData[0] : String.Empty;
                 tbDetails.Text = nameData.Length > 1 ? nameData[1] : String.Empty;
                 string sLength = nameData.Length > 2 ? nameData[2] : "";
-                double feet = 0;
+                double meters = 0;
                 try
                 {
                     if (!String.IsNullOrEmpty(sLength))
                     {
-                        feet = TtMath.ParseDouble(sLength);
+                        meters = TtMath.ParseDouble(sLength);
                     }
                 }
                 catch (Exception ex)
                 {
-                    feet = 0;
+                    meters = 0;
 
                 }
                 // An empty, zero or unparsable length shows an empty box rather than "0.0".
-                if (feet == 0)
+                if (meters == 0)
                 {
                     tbLength.Text = "";
                 }
@@ -185,11 +185,11 @@ namespace SelnoRa.View
                 {
                     if (cmbLengthUnits.SelectedIndex == 0)
                     {
-                        tbLength.Text = feet.ToString("F1");
+                        tbLength.Text = meters.ToString("F1");
                     }
                     else
                     {
-                        tbLength.Text = TtMath.LengthFeet(feet).ToString("F1");
+                        tbLength.Text = TtMath.LengthFeet(meters).ToString("F1");
                     }
                 }
 
@@ -435,22 +435,22 @@ namespace SelnoRa.View
             trackee.Details = nameData.Length > 1 ? nameData[1] : String.Empty;
             trackee.LineColor = "";
             string sLength = nameData.Length > 2 ? nameData[2] : "";
-            double feet = 0;
+            double meters = 0;
             try
             {
                 if (!String.IsNullOrEmpty(sLength))
                 {
                     // Turns a decimal comma into a point so that values such as "7,5" parse.
                     sLength = sLength.Replace(',', '.');
-                    feet = TtMath.ParseDouble(sLength);
+                    meters = TtMath.ParseDouble(sLength);
                 }
             }
             catch (Exception ex)
             {
-                feet = 0;
+                meters = 0;
 
             }
-            trackee.LengthMeter = feet;
+            trackee.LengthMeter = meters;
             string sCraft = nameData.Length > 3 ? nameData[3] : "0";
             int ic = 0;
             if (int.TryParse(sCraft, out ic))

@@ -82,10 +82,10 @@ namespace SelnoRa.View
             // is chosen only if it is a COM port.
             if (initialCount < aLocation.Length) // only when a new device is added
             {
-                string possiblesLocation = aLocation[aLocation.Length - 1];
-                if (GPSDriver.IsComLocation(possiblesLocation))
+                string newLocation = aLocation[aLocation.Length - 1];
+                if (GPSDriver.IsComLocation(newLocation))
                 {
-                    _trackLoader.Driver.Location = possiblesLocation;
+                    _trackLoader.Driver.Location = newLocation;
                 }
             } else // window open or resumed
             {

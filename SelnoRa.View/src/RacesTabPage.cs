@@ -4,8 +4,6 @@ using SelnoRa.Model;
 using SelnoRa.Framework;
 using SelnoRa.Framework.Modules;
 
-using A = SelnoRa.Model;
-
 namespace SelnoRa.View
 {
     /// <summary>
@@ -45,14 +43,14 @@ namespace SelnoRa.View
 
     public class RacesTabPage : TabPageBase
     {
-        A.TrackDataList _tdList;
+        TrackDataList _tdList;
         WebBrowser _raceBrowser;
-        A.WebClientId _clientId;
+        WebClientId _clientId;
         LinkLabel _lbRefresh;
         WebCallback _webCallback;
         bool _urlChanged = true;
 
-        public RacesTabPage(TabControl tabControl, TabPage tabPage, A.TrackDataList trackDataList, WebBrowser webBrowser, LinkLabel refreshLink)
+        public RacesTabPage(TabControl tabControl, TabPage tabPage, TrackDataList trackDataList, WebBrowser webBrowser, LinkLabel refreshLink)
             : base(tabControl, tabPage)
         {
             _tdList = trackDataList;
@@ -62,7 +60,7 @@ namespace SelnoRa.View
             _raceBrowser.WebBrowserShortcutsEnabled = true;
             _webCallback = new WebCallback(_raceBrowser, this);
 
-            _clientId = A.WebClientId.Instance();
+            _clientId = WebClientId.Instance();
             _lbRefresh = refreshLink;
             _lbRefresh.LinkClicked += new LinkLabelLinkClickedEventHandler(HandleRefresh);
 

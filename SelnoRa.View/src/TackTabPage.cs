@@ -101,17 +101,17 @@ namespace SelnoRa.View
                 Track track = trackData.CurrentTrack;
 
                 int tackIndex = 0;
-                int beg = track.LegEnd;
+                int legEnd = track.LegEnd;
                 int currentTack = track.TackEnd;
 
                 // Walks log records of the current leg; only complete tack totals get a row,
                 // except the final record, so the tack still in progress shows too.
-                for (int iLeg = track.LegStart + 1; iLeg <= beg; iLeg++)
+                for (int iLeg = track.LegStart + 1; iLeg <= legEnd; iLeg++)
                 {
                     LogTotals tackTotals = track[iLeg].GetTotals(LogRecord.Total.Tack);
                     if (tackTotals != null)
                     {
-                        if (tackTotals.IsComplete || iLeg == beg)
+                        if (tackTotals.IsComplete || iLeg == legEnd)
                         {
                             // Tack numbers count only the rows added, so the first listed tack is
                             // 1 whatever record it starts at.
@@ -137,7 +137,7 @@ namespace SelnoRa.View
             return features;
         }
 
-        #region Page Updatub
+        #region Page Update
 
         /// <summary>
         /// The values array holds ten fixed cells plus one per custom stat, matching the column

@@ -224,7 +224,7 @@ namespace SelnoRa.View
             // Pixels per unit of distance, so the whole course from start to finish spans boatMax
             // less an indent at each end. distLine is checked for zero just above, so this never
             // divides by zero.
-            double pixcelsPerDist = (boatMax - 2 * pixelIndent) / distLine;
+            double pixelsPerDist = (boatMax - 2 * pixelIndent) / distLine;
             string fleetName = eData.UseFleets ? currentData.Trackee.Fleet : "";
             string[] course = eData.GetCourse (fleetName);
             // Leg 0 and leg course.Length + 1 are the shaded start and end boxes, so the loop runs
@@ -246,12 +246,12 @@ namespace SelnoRa.View
                         // For the final recorded leg the track has no later record, so the leg end
                         // comes from the course distance. Earlier legs use the recorded distance
                         // at the index where that leg begins.
-                        pixelDist = pixelIndent + (int) (pixcelsPerDist * (distLine - eData.DistanceToFinishFromEndOfLeg (leg, currentTrack)));
+                        pixelDist = pixelIndent + (int) (pixelsPerDist * (distLine - eData.DistanceToFinishFromEndOfLeg (leg, currentTrack)));
                     } else {
-                        pixelDist = pixelIndent + (int) (pixcelsPerDist * (distLine - currentTrack [index].DistanceToFinish));
+                        pixelDist = pixelIndent + (int) (pixelsPerDist * (distLine - currentTrack [index].DistanceToFinish));
                     }
                 } else {
-                    pixelDist = pixelIndent + (int) (pixcelsPerDist * (distLine - eData.DistanceToFinishFromEndOfLeg (leg, null)));
+                    pixelDist = pixelIndent + (int) (pixelsPerDist * (distLine - eData.DistanceToFinishFromEndOfLeg (leg, null)));
                 }
                 using (Pen line = new Pen (Color.White, 1)) {
                     graphics.DrawLine (line, pixelDist, vMargin, pixelDist, vMargin + height);
@@ -273,7 +273,7 @@ namespace SelnoRa.View
                 if (currentTrack.CurrentRecord.DistanceToFinish == 0) {
                     boatX = boatMax;
                 } else if (currentTrack.CurrentRecord.DistanceToFinish < distLine) {
-                    boatX = pixelIndent + _boatOffset + (int) (pixcelsPerDist * (distLine - currentTrack.CurrentRecord.DistanceToFinish));
+                    boatX = pixelIndent + _boatOffset + (int) (pixelsPerDist * (distLine - currentTrack.CurrentRecord.DistanceToFinish));
                 }
                 int boatY = vMargin + height / 2 - 2;  // boat's default y position
                 DrawTrail (graphics, boatColor, currentTrackee, boatMax, boatX, boatY, font);

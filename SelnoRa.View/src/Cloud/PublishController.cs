@@ -125,15 +125,15 @@ namespace SelnoRa.View.Cloud
             int rid = 0;
             if (response != null)
             {
-                int leftParanIindex = response.IndexOf('(');
-                int rightParanIindex = response.IndexOf(')');
+                int leftParenIndex = response.IndexOf('(');
+                int rightParenIndex = response.IndexOf(')');
 
                 // A '(' at index 0 is not accepted, and a ')' before the '(' gives 0.
-                if (leftParanIindex > 0 && rightParanIindex > leftParanIindex)
+                if (leftParenIndex > 0 && rightParenIndex > leftParenIndex)
                 {
                     // Takes the digits between the first '(' and the first ')'; for "Saved (4521)"
                     // the result is 4521. A failed parse leaves rid at 0.
-                    Int32.TryParse(response.Substring(leftParanIindex + 1, rightParanIindex - (leftParanIindex + 1)), out rid);
+                    Int32.TryParse(response.Substring(leftParenIndex + 1, rightParenIndex - (leftParenIndex + 1)), out rid);
                 }
             }
 
@@ -174,29 +174,29 @@ namespace SelnoRa.View.Cloud
                     return;
                 }
 
-                A.WebRegattaData.RegattaInfo ereg = panel2.SelectedRegatta;
+                A.WebRegattaData.RegattaInfo regatta = panel2.SelectedRegatta;
 
                 // A regatta with no races can only take a new race, so race selection is skipped.
-                if (ereg.races == null || ereg.races.Length == 0)
+                if (regatta.races == null || regatta.races.Length == 0)
                 {
-                    Form.NextPanel(new CloudServicePanelPublish4(this, _raceName, ereg, null));
+                    Form.NextPanel(new CloudServicePanelPublish4(this, _raceName, regatta, null));
                     return;
                 }
 
                 int selectedRaceIndex = 0;
-                for (int i = 0; i < ereg.races.Length; i++)
+                for (int i = 0; i < regatta.races.Length; i++)
                 {
                     // A race matches when either name ends with the other. The first match is
                     // chosen, and index 0 is used when none match.
-                    if (_raceName.EndsWith(ereg.races[i].name) ||
-                        ereg.races[i].name.EndsWith(_raceName))
+                    if (_raceName.EndsWith(regatta.races[i].name) ||
+                        regatta.races[i].name.EndsWith(_raceName))
                     {
                         selectedRaceIndex = i;
                         break;
                     }
                 }
 
-                Form.NextPanel(new CloudServicePanelPublish3(this, ereg, _raceName, selectedRaceIndex));
+                Form.NextPanel(new CloudServicePanelPublish3(this, regatta, _raceName, selectedRaceIndex));
             }
             else if (Form.Panel is CloudServicePanelPublish3)
             {

@@ -32,7 +32,7 @@ namespace SelnoRa.View.Cloud
       _rawTracks = rawTracks;
       _tdList    = tdList;
 
-      foreach (RawTrack T in _rawTracks)
+      foreach (RawTrack track in _rawTracks)
       {
         _raceIds.Add(new Int32[0]);
       }
@@ -119,15 +119,15 @@ namespace SelnoRa.View.Cloud
         {
           // Race tracks are matched to raw tracks by name, so every raw track with that name gets
           // the race id.
-          foreach (String C in race.tracks)
+          foreach (String trackName in race.tracks)
           {
             for (int i = 0; i < _rawTracks.Count; i++)
             {
               String name = _rawTracks[i].Name;
               
-              if (name == C)
+              if (name == trackName)
               {
-                Form.LogResult("Will add track " + C + " to race " + race.name);
+                Form.LogResult("Will add track " + trackName + " to race " + race.name);
 
                 int[] ids = _raceIds[i];
                 if (ids == null)
