@@ -58,7 +58,7 @@ namespace SelnoRa.View
 
             // Reached only after SaveEvent returns; if it throws, no confirmation is shown.
             MessageBox.Show(this, string.Format("Race \"{0}\" has been saved to the Library", _tdList.EventData.FullNameContext), 
-                string.Format("Saved"), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                "Saved", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
     }
 }

@@ -461,7 +461,7 @@ namespace SelnoRa.View
 
             // An empty name or the literal "unknown" asks the user for a boat. Cancelling adds no
             // tracks.
-            if (trackee.Name.Length == 0 || trackee.Name == "unknown")
+            if (trackee.Name.Length == 0 || trackee.Name == Trackee.UnknownTrackee)
             {
                 using (NewTrackee nt = new NewTrackee())
                 {

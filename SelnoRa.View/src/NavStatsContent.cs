@@ -327,7 +327,6 @@ namespace SelnoRa.View
             Model.Track track = trackData.CurrentTrack;
             LogTotals raceTotals = track.CurrentRecord.GetTotals(LogRecord.Total.Race);
             LogTotals legTotals = track.CurrentRecord.GetTotals(LogRecord.Total.Leg);
-            int leg = track.CurrentLeg;
             string rowName;
             rowName = "Leg " + track.CurrentLeg.ToString();
 

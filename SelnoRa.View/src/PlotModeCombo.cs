@@ -22,7 +22,7 @@ namespace SelnoRa.View
         {
             Items.Clear();
             Items.AddRange(new string[] { "None", "Short", "Leader", "Long", "Full Path" });
-            SelectedIndex = 3;
+            SelectedIndex = (int)PlayerSettings.ePlotMode.LongTail;
             _tdList = trackDataList;
             _trackPlot = trackPlot;
 

@@ -30,7 +30,7 @@ namespace SelnoRa.View
 			_navigator.SpeedChangedEvent += this.HandleSpeedChanged;
             // Initialise overwrites this Max with 50 a few lines later, so the MaxSpeed-derived
             // value never takes effect.
-            Max = System.Math.Sqrt((double) _navigator.MaxSpeed);
+            Max = System.Math.Sqrt(_navigator.MaxSpeed);
 
             // The throttle starts in Throttle mode. Playback events and track-data events switch
             // it between Throttle (Max 50) and SpeedGauge (Max 100).

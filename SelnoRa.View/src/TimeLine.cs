@@ -408,7 +408,6 @@ namespace SelnoRa.View
                         LiveMode = false;
                         Invalidate ();
                     } else if (_status == TrackDataList.LiveStatus.En_Route) {
-                        var track = _tdList.CurrentTrack;
                         LiveMode = true;
                         Invalidate ();
                     }

@@ -350,7 +350,6 @@ namespace SelnoRa.View {
             // Moving a boundary grows the segment before it and shrinks the one after it, so the
             // boundaries on either side stay where they are.
             TimeSpan diff = newSegStart - GetSegmentStart(segment);
-            var d = SegSpan;
 
             // When the start marker moves, segment 0 shrinks so the first boundary stays put; when
             // the first segment is bound, segment 1 absorbs the change instead.

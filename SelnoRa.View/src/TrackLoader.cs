@@ -538,7 +538,7 @@ namespace SelnoRa.View
             {
                 SelnoRa.Model.TrackData td = _tdList[0];
                 Trackee trackee = td.Trackee;
-                if (trackee == null || trackee.Name == "unknown")
+                if (trackee == null || trackee.Name == Trackee.UnknownTrackee)
                 {
                     // The file name is accepted as the boat name when it has a dash at index 2 or
                     // later. For example "Kiwi-race1" has its dash at 4 and is used as is, while
