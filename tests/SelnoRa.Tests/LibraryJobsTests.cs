@@ -188,6 +188,23 @@ namespace SelnoRa.Tests
                 JobUi.Menu(JobUi.Node(form, ed.YearContext, ed.MonthContext, "Harbour Race"), "Open");
                 Assert.Equal(new[] { "Kea", "Tui" }, tdl.Select(td => td.Trackee.Name).OrderBy(n => n));
                 Assert.Equal(new[] { "M1", "M2" }, tdl.EventData.DefaultCourse);
+
+                // Refresh on the year lists a race filed meanwhile under another month (the library is shared: it goes again).
+                string later = TrackLibrary.GetEventPath(ed.YearContext, "Dec", "Later Race");
+                Directory.CreateDirectory(later);
+                JobUi.Menu(JobUi.Node(form, ed.YearContext), "Refresh");
+                bool listed = JobUi.Node(form, ed.YearContext, "Dec", "Later Race") != null;
+                Directory.Delete(Path.GetDirectoryName(later), true);
+                Assert.True(listed);
+
+                // A race whose event file is corrupt is refused, and the list still tells the views of changes.
+                string eventFile = TrackLibrary.GetEventDataPath(TrackLibrarian.GetEventPath(ed, false));
+                string kept = File.ReadAllText(eventFile);
+                File.WriteAllText(eventFile, "<EventData>");
+                JobUi.Menu(JobUi.Node(form, ed.YearContext, ed.MonthContext, "Harbour Race"), "Open");
+                File.WriteAllText(eventFile, kept);
+                Assert.Contains("MessageBoxForm:Unable to Load - this race may be corrupted", JobUi.Dialogs);
+                Assert.True(JobUi.Field<bool>(tdl, "_notify"));
             }
         }
 
