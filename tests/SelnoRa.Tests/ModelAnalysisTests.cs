@@ -236,6 +236,17 @@ namespace SelnoRa.Tests
             Assert.Equal(720, ed.RallyResults.GetExpectedTime(ed.Finish, 18.52).TotalSeconds, 0);
         }
 
+        // A chart's top value is drawn inside the chart, also when the scale is not a whole number.
+        [Fact]
+        public void ChartAxis_ValuesStayInsideTheChart()
+        {
+            var positive = new ChartYAxis("Speed", 400, 100, 0, 150, 1);
+            Assert.InRange(positive.GetY(150), 0, 100);
+            var signed = new ChartYAxis("Deviation", 400, 100, -75, 75, 1);
+            Assert.InRange(signed.GetY(75), 0, 100);
+            Assert.InRange(signed.GetY(-75), 0, 100);
+        }
+
         [Fact]
         public void TilePos_KnownPointAndNeighbours()
         {
