@@ -187,8 +187,8 @@ namespace SelnoRa.View
             else
             {
                 string s = raceZoneEvent.TimeZone;
-                string resort = s.Substring(s.LastIndexOf('/') + 1).Replace('_', ' ');
-                zone = resort + " time";
+                string place = s.Substring(s.LastIndexOf('/') + 1).Replace('_', ' ');
+                zone = place + " time";
             }
 
             string tip = "Time of day (" + zone + ")";

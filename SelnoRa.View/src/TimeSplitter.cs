@@ -472,9 +472,9 @@ namespace SelnoRa.View {
 
             //block to indicate duration of segment timespan
             int lineY = 2;
-            int gl = GetX(_segStart);
-            int sl = GetX(_segStart + SegSpan);
-            e.Graphics.FillRectangle(Brushes.DimGray, gl, y + lineY, sl - gl, trackHeight - lineY - lineY);
+            int startX = GetX(_segStart);
+            int endX = GetX(_segStart + SegSpan);
+            e.Graphics.FillRectangle(Brushes.DimGray, startX, y + lineY, endX - startX, trackHeight - lineY - lineY);
 
             using (var p = new Pen(Brushes.Gray, 1)) {
                 DrawTickScale(e.Graphics, p, y + trackHeight);
@@ -488,16 +488,16 @@ namespace SelnoRa.View {
                 p.Width = 2;
                 // Holds the x of the last drawn time label; a later label is skipped unless it is
                 // at least 46 px to the right, so neighbouring labels do not overlap.
-                int deletedLeftTag = -50;
+                int lastLabelX = -50;
 
                 e.Graphics.DrawLine(p,
-                    gl, y + trackHeight,
-                    gl, _ballY + _ballRadius);
-                DrawEndMarker(e.Graphics, gl, true, _hoverBall == 0);
+                    startX, y + trackHeight,
+                    startX, _ballY + _ballRadius);
+                DrawEndMarker(e.Graphics, startX, true, _hoverBall == 0);
                 // While dragging, only the time label of the dragged marker is drawn.
                 if (!_leftMouseDown || (_hoverBall == 0)) {
-                    e.Graphics.DrawString(FormatHHMM(_segStart), Font, Brushes.Black, gl - 16, _ballY - 22);
-                    deletedLeftTag = gl - 16;
+                    e.Graphics.DrawString(FormatHHMM(_segStart), Font, Brushes.Black, startX - 16, _ballY - 22);
+                    lastLabelX = startX - 16;
                 }
                 var ts = _segStart;
                 for (int i = 0; i < _segments.Count; i++) {
@@ -517,10 +517,10 @@ namespace SelnoRa.View {
                         Brush textBrush = InnerSegmentsFixed ? Brushes.Black : Brushes.White;
                         e.Graphics.DrawString((i + 1).ToString(), Font, textBrush, xs - 5, _ballY - _ballRadius + 1);
                     }
-                    if (deletedLeftTag + 46 < xs) {
+                    if (lastLabelX + 46 < xs) {
                         if (!_leftMouseDown || isSelected) {
                             e.Graphics.DrawString(FormatHHMM(ts), Font, Brushes.Black, xs - 16, _ballY - 24);
-                            deletedLeftTag = xs - 16;
+                            lastLabelX = xs - 16;
                         }
                     }
                 }
@@ -559,7 +559,7 @@ namespace SelnoRa.View {
             var dt = TimeSpan.FromMinutes(
                 (tickInterval) + Math.Floor(ViewStart.TotalMinutes / tickInterval) * tickInterval
                 );
-            int lasths = 0;
+            int lastMinuteX = 0;
             int lastHourX = -30;//don't start at 0-x or you won't have room to draw the 1-st hour date string
             while (dt < ViewStart + ViewSpan) {
                 int ix = GetX(dt);
@@ -592,10 +592,10 @@ namespace SelnoRa.View {
                     // Minute labels are drawn only at 10-minute spacing and must be at least 20 px
                     // apart.
                     if (tickInterval < (30)) {
-                        if (ix - lasths > 20) {
+                        if (ix - lastMinuteX > 20) {
                             string min = string.Format("{0:D2}", dt.Minutes);
                             graphics.DrawString(min, Font, Brushes.Gray, ix - 8, yTop + 5);
-                            lasths = ix;
+                            lastMinuteX = ix;
                         }
                     }
                 }
