@@ -1,7 +1,6 @@
 using System;
 using SelnoRa.Device;
 using Microsoft.Win32.SafeHandles;
-using T = SelnoRa.Model;
 using System.IO.Ports;
 using System.Drawing;
 using System.Threading;

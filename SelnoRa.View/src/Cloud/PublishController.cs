@@ -1,5 +1,5 @@
 using System;
-using A = SelnoRa.Model;
+using SelnoRa.Model;
 
 namespace SelnoRa.View.Cloud
 {
@@ -11,13 +11,13 @@ namespace SelnoRa.View.Cloud
     {
         String _message = "";
         bool _canPublishRegatta;
-        A.TrackDataList _tdList;
+        TrackDataList _tdList;
         String _raceName;
-        A.WebRegattaData _regattaData;
-        A.UploadRaceParms _uploadParms;
-        A.PublishState _state;
+        WebRegattaData _regattaData;
+        UploadRaceParms _uploadParms;
+        PublishState _state;
 
-        public PublishController(A.TrackDataList trackDataList, String raceName)
+        public PublishController(TrackDataList trackDataList, String raceName)
             : base(6, "Publish Race")
         {
             _tdList = trackDataList;
@@ -27,7 +27,7 @@ namespace SelnoRa.View.Cloud
                 _state = _uploadParms.State;
             }
             else
-                _state = A.PublishState.Public;
+                _state = PublishState.Public;
 
             _raceName = raceName;
             // Either of the two app code bits allows publishing into a regatta.
@@ -64,7 +64,7 @@ namespace SelnoRa.View.Cloud
             // id and sequence.
             _uploadParms = null;
 
-            A.WebProfile userProfile = A.WebServer.Profile;
+            WebProfile userProfile = WebServer.Profile;
             // An empty user name means the profile has not been loaded yet; the QueryProfile
             // completion then opens the first panel.
             if (userProfile.UserName == String.Empty)
@@ -86,7 +86,7 @@ namespace SelnoRa.View.Cloud
                     Form.NextPanel(new CloudServicePanelPublish1(this));
                     break;
                 case SelnoRa.Model.WebServer.ServiceType.GetRegattaData:
-                    _regattaData = context as A.WebRegattaData;
+                    _regattaData = context as WebRegattaData;
 
                     // A null result, a null list or an empty list all end the wizard with an error
                     // instead of showing the regatta panel.
@@ -108,7 +108,7 @@ namespace SelnoRa.View.Cloud
                     if (raceId > 0 && raceId != _tdList.EventData.UploadParms.RaceId)
                     {
                         _tdList.EventData.UploadParms.RaceId = raceId;
-                        A.TrackLibrarian.SaveEventData(_tdList.EventData);
+                        TrackLibrarian.SaveEventData(_tdList.EventData);
                         // The race id and state show in the success message only when a new id was
                         // saved; otherwise the sub-message stays null.
                         subMessage = String.Format(" (Race ID {0}) {1}", raceId, _tdList.EventData.UploadParms.StateName);
@@ -174,7 +174,7 @@ namespace SelnoRa.View.Cloud
                     return;
                 }
 
-                A.WebRegattaData.RegattaInfo regatta = panel2.SelectedRegatta;
+                WebRegattaData.RegattaInfo regatta = panel2.SelectedRegatta;
 
                 // A regatta with no races can only take a new race, so race selection is skipped.
                 if (regatta.races == null || regatta.races.Length == 0)
@@ -213,7 +213,7 @@ namespace SelnoRa.View.Cloud
                     return;
                 }
 
-                _uploadParms = new A.UploadRaceParms(A.WebClientId.Instance().ClientId, 
+                _uploadParms = new UploadRaceParms(WebClientId.Instance().ClientId, 
                                                      panel3.SelectedRace.name, "", false, false,
                                                      panel3.SelectedRace.raceid, panel3.Regatta.rgmeta.rgid,
                                                      panel3.SelectedRace.seq, false, _state, _message);
@@ -247,7 +247,7 @@ namespace SelnoRa.View.Cloud
                     {
                         if (panel4.Regatta != null && panel4.Regatta.races != null)
                         {
-                            foreach (A.WebRegattaData.RaceMeta race in panel4.Regatta.races)
+                            foreach (WebRegattaData.RaceMeta race in panel4.Regatta.races)
                             {
                                 if (race.seq >= seq)
                                 {
@@ -263,15 +263,15 @@ namespace SelnoRa.View.Cloud
                         raceId = _uploadParms.RaceId;
                     }
 
-                    A.UploadRaceParms uploadParms = new A.UploadRaceParms(A.WebClientId.Instance().ClientId, panel4.RaceName, panel4.Comment.Trim(), panel4.Locked, panel4.Private,
+                    UploadRaceParms uploadParms = new UploadRaceParms(WebClientId.Instance().ClientId, panel4.RaceName, panel4.Comment.Trim(), panel4.Locked, panel4.Private,
                                                                    raceId, panel4.Rgid, seq, panel4.Replace, panel4.State, _message);
 
                     Reqs.Add(Wcs.UploadRace(_tdList, uploadParms));
 
                     // Event data is saved only when the librarian reports there is some to save.
-                    if (A.TrackLibrarian.HasEventData(_tdList.EventData))
+                    if (TrackLibrarian.HasEventData(_tdList.EventData))
                     {
-                        A.TrackLibrarian.SaveEventData(_tdList.EventData);
+                        TrackLibrarian.SaveEventData(_tdList.EventData);
                     }
 
                     LogRaceTime();
