@@ -183,11 +183,12 @@ namespace SelnoRa.Model
                 StatusCode = Response.StatusCode;
                 StatusDescription = Response.StatusDescription;
             }
-            catch (WebException e)
+            catch (Exception e)
             {
                 // HTTP error responses keep the server's status. A failure with no response, such
-                // as a network error, is reported as 500 with the exception message.
-                Response = e.Response as HttpWebResponse;
+                // as a network error or an unreadable upload file, is reported as 500 with the
+                // exception message.
+                Response = (e as WebException)?.Response as HttpWebResponse;
 
                 if (Response != null)
                 {
@@ -199,11 +200,6 @@ namespace SelnoRa.Model
                     StatusCode = HttpStatusCode.InternalServerError;
                     StatusDescription = e.Message;
                 }
-            }
-            catch (Exception e)
-            {
-                StatusCode = HttpStatusCode.InternalServerError;
-                StatusDescription = e.Message;
             }
 
             if (_sync != null)
