@@ -110,8 +110,8 @@ namespace SelnoRa.Model
                 if (value != -1)
                 {
                     _estimateCount++;
-                    _estimateSinTotal += Math.Sin(value * Math.PI / 180.0);
-                    _estimateCosTotal += Math.Cos(value * Math.PI / 180.0);
+                    _estimateSinTotal += Math.Sin(TtMath.DegreesToRadians(value));
+                    _estimateCosTotal += Math.Cos(TtMath.DegreesToRadians(value));
                 }
             }
         }
@@ -204,8 +204,7 @@ namespace SelnoRa.Model
 
         private int CircularMeanBearing()
         {
-            double mean = Math.Atan2(_estimateSinTotal, _estimateCosTotal) * 180.0 / Math.PI;
-            return ((int)Math.Round(mean) + 360) % 360;
+            return TtMath.AddAngles((int)Math.Round(TtMath.RadiansToDegrees(Math.Atan2(_estimateSinTotal, _estimateCosTotal))), 0);
         }
 
         public WindEntry GetWind(DateTime time)
