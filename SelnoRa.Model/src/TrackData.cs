@@ -624,11 +624,8 @@ namespace SelnoRa.Model
 					// Average metres per second made good since StartUtc, used to project the
 					// remaining distance to the end of the requested leg.
 					double avgDistanceSecond = totalDistance / (afterRec.utc.Subtract(StartUtc)).TotalSeconds;
-					double distanceToFinishUntilLeg = afterRec.DistanceToFinish;
-					if (leg >= nextLeg)
-					{   // We are at the current or a future leg
-						distanceToFinishUntilLeg -= eventData.DistanceToFinishFromEndOfLeg(leg, track);
-					}
+					// Legs already reached returned above, so this is the current or a future leg.
+					double distanceToFinishUntilLeg = afterRec.DistanceToFinish - eventData.DistanceToFinishFromEndOfLeg(leg, track);
 					return DateUtils.AddTimeSpan(afterRec.utc, TimeSpan.FromSeconds(distanceToFinishUntilLeg / avgDistanceSecond)).Subtract(StartUtc);
 				}
 			}
