@@ -33,20 +33,24 @@ namespace SelnoRa.View
             if (td == null) { Close(); return; }
 
             gbTools.Text = "Track: " + td.Trackee.Moniker;
-            Model.Track track = td.CurrentTrack;
-            // The point count keeps its designer placeholder text when the current entry has no
-            // track.
-            if (track != null) lbTrackPoints.Text = track.Count.ToString();
+            ShowPointCount(td.CurrentTrack);
         }
 
         public Boolean Deleted { get; set; }
         #endregion
 
+        // The point count keeps its last (at first the designer's placeholder) text when the
+        // current entry has no track.
+        private void ShowPointCount(Model.Track track)
+        {
+            if (track != null) lbTrackPoints.Text = track.Count.ToString();
+        }
+
         private void btSmoothTrack_Click(object sender, EventArgs e)
         {
             _raceEditor.TrackDataList.Current.Smooth();
             // Smoothing can also thin points, so the count label is reread after the operation.
-            if (_raceEditor.TrackDataList.CurrentTrack != null) lbTrackPoints.Text = _raceEditor.TrackDataList.CurrentTrack.Count.ToString();
+            ShowPointCount(_raceEditor.TrackDataList.CurrentTrack);
         }
 
         private void btSmoothAll_Click(object sender, EventArgs e)
@@ -54,20 +58,20 @@ namespace SelnoRa.View
             for (int i = 0; i < _raceEditor.TrackDataList.Count; i++)
                 _raceEditor.TrackDataList[i].Smooth();
             // Only the current track's count is shown, even though every track was smoothed.
-            if (_raceEditor.TrackDataList.CurrentTrack != null) lbTrackPoints.Text = _raceEditor.TrackDataList.CurrentTrack.Count.ToString();
+            ShowPointCount(_raceEditor.TrackDataList.CurrentTrack);
         }
 
         private void btThinTrack_Click(object sender, EventArgs e)
         {
             _raceEditor.TrackDataList.Current.Thin();
-            if (_raceEditor.TrackDataList.CurrentTrack != null) lbTrackPoints.Text = _raceEditor.TrackDataList.CurrentTrack.Count.ToString();
+            ShowPointCount(_raceEditor.TrackDataList.CurrentTrack);
         }
 
         private void btThinAll_Click(object sender, EventArgs e)
         {
             for (int i = 0; i < _raceEditor.TrackDataList.Count; i++)
                 _raceEditor.TrackDataList[i].Thin();
-            if (_raceEditor.TrackDataList.CurrentTrack != null) lbTrackPoints.Text = _raceEditor.TrackDataList.CurrentTrack.Count.ToString();
+            ShowPointCount(_raceEditor.TrackDataList.CurrentTrack);
         }
 
         private void btCopyTl_Click(object sender, EventArgs e)
