@@ -68,9 +68,9 @@ namespace SelnoRa.Model
                     return 1;
             }
             double d = 1;
-            // A failed parse sets d to 0, not the default of 1 above. The default only applies to
-            // course types other than inshore and offshore.
-            Double.TryParse(s, NumberStyles.Float, TtMath.NumberFormat, out d);
+            // A missing or unparsable value gives the default of 1, as other course types do.
+            if (!Double.TryParse(s, NumberStyles.Float, TtMath.NumberFormat, out d))
+                d = 1;
             return d;
         }
         public double GetTod(EventData.CourseType courseType)
@@ -109,7 +109,8 @@ namespace SelnoRa.Model
                     return 1;
             }
             double d = 1;
-            Double.TryParse(s, NumberStyles.Float, TtMath.NumberFormat, out d);
+            if (!Double.TryParse(s, NumberStyles.Float, TtMath.NumberFormat, out d))
+                d = 1;
             return d;
         }
 
@@ -148,7 +149,8 @@ namespace SelnoRa.Model
                     return 1;
             }
             double d = 1;
-            Double.TryParse(s, NumberStyles.Float, TtMath.NumberFormat, out d);
+            if (!Double.TryParse(s, NumberStyles.Float, TtMath.NumberFormat, out d))
+                d = 1;
             return d;
         }
         public double GetTccMed(EventData.CourseType courseType)
@@ -166,7 +168,8 @@ namespace SelnoRa.Model
                     return 1;
             }
             double d = 1;
-            Double.TryParse(s, NumberStyles.Float, TtMath.NumberFormat, out d);
+            if (!Double.TryParse(s, NumberStyles.Float, TtMath.NumberFormat, out d))
+                d = 1;
             return d;
         }
         public double GetTccHigh(EventData.CourseType courseType)
@@ -184,7 +187,8 @@ namespace SelnoRa.Model
                     return 1;
             }
             double d = 1;
-            Double.TryParse(s, NumberStyles.Float, TtMath.NumberFormat, out d);
+            if (!Double.TryParse(s, NumberStyles.Float, TtMath.NumberFormat, out d))
+                d = 1;
             return d;
         }
         #endregion

@@ -152,6 +152,11 @@ namespace SelnoRa.Tests
             tdl.GotoLast();
             p = tdl.GetPlacings("");
             Assert.Equal(Math.Round(tdl[1].FinishTime.TotalSeconds * 0.7), p.CorrectedRankings[0].RawScore);
+
+            // An ORC row without the inshore TMF corrects by 1, not 0.
+            Trackee orc = new Trackee("Orc");
+            orc.ApplyOrcRecord(new TrackeeOrcData("ReferenceNo TMF-OF\nGBR1 0.9\n").FirstRecord);
+            Assert.Equal(TimeSpan.FromSeconds(600), orc.CorrectedTime(tdl.EventData, TimeSpan.FromSeconds(600), 0));
         }
 
         [Fact]
