@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 
 namespace SelnoRa.Framework
 {
@@ -47,11 +48,28 @@ namespace SelnoRa.Framework
             }
         }
 
+        // A field that starts with a double quote may hold commas up to its closing quote; ""
+        // inside it stands for one quote. A quote elsewhere is plain text.
         private static List<string> Split(string line)
         {
             List<string> fields = new List<string>();
-            foreach (string field in line.Split(','))
-                fields.Add(field.Trim());
+            StringBuilder field = new StringBuilder();
+            bool quoted = false;
+            for (int i = 0; i < line.Length; i++)
+            {
+                if (line[i] == '"' && quoted && i + 1 < line.Length && line[i + 1] == '"')
+                    field.Append(line[++i]);
+                else if (line[i] == '"' && (quoted || field.ToString().Trim().Length == 0))
+                    quoted = !quoted;
+                else if (line[i] == ',' && !quoted)
+                {
+                    fields.Add(field.ToString().Trim());
+                    field.Clear();
+                }
+                else
+                    field.Append(line[i]);
+            }
+            fields.Add(field.ToString().Trim());
             return fields;
         }
 

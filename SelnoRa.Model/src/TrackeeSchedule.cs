@@ -148,13 +148,13 @@ namespace SelnoRa.Model
             }
             var sb = new StringBuilder();
 
-            sb.Append(td.NickName);
+            sb.Append(CsvField(td.NickName));
             sb.Append(",");
-            sb.Append(td.Trackee.Fleet);
+            sb.Append(CsvField(td.Trackee.Fleet));
             sb.Append(",");
-            sb.Append(td.Trackee.Name);
+            sb.Append(CsvField(td.Trackee.Name));
             sb.Append(", ");
-            sb.Append(td.Trackee.Details);
+            sb.Append(CsvField(td.Trackee.Details));
             sb.Append(", ");
             sb.Append(td.Trackee.CraftType);
             sb.Append(", ");
@@ -230,6 +230,12 @@ namespace SelnoRa.Model
                 sb.Append(td.Trackee.OrcReference);
             }
             return sb.ToString();
+        }
+
+        // A text with a comma or quote is quoted, so it stays one field when read back.
+        private static string CsvField(string text)
+        {
+            return text == null || text.IndexOfAny(new[] { ',', '"' }) < 0 ? text : "\"" + text.Replace("\"", "\"\"") + "\"";
         }
 
         /// <summary>

@@ -257,6 +257,16 @@ namespace SelnoRa.Tests
             var rows = JArray.Parse((string)schedules[raceId.ToString()]);
             Assert.Equal("kea-1", (string)rows.Single()["nickname"]);
             Assert.Equal("Kea", (string)rows.Single()["trkname"]);
+
+            // A schedule saved with a comma in a boat's details reads back with the details and handicap in place.
+            Trackee kea = new Trackee("Kea") { Details = "J/24, blue" };
+            kea.SetTcc(EventData.CourseType.Inshore, 0.9);
+            var schedule = new TrackeeSchedule("CompetitorSchedule_Commas.csv");
+            schedule.SetTrackee(kea, "kea-1");
+            schedule.Save();
+            Trackee back = new TrackeeSchedule("CompetitorSchedule_Commas.csv").FindTrackee("Kea");
+            Assert.Equal("J/24, blue", back.Details);
+            Assert.Equal(0.9, back.GetTcc(EventData.CourseType.Inshore));
         }
 
         [Fact]
