@@ -189,7 +189,11 @@ namespace SelnoRa.Model
                             gotExtension = true;
                         }
 
-                        xw.WriteElementString(customStat.TagName, record.value(customStat.Key).ToString("F8", TtMath.NumberFormat));
+                        // The reader matches a value to its stat by tag name and tagIndex.
+                        xw.WriteStartElement(customStat.TagName);
+                        xw.WriteAttributeString("tagIndex", customStat.TagIndex.ToString());
+                        xw.WriteString(record.value(customStat.Key).ToString("F8", TtMath.NumberFormat));
+                        xw.WriteEndElement();
                     }
 
                     if (gotExtension) {

@@ -185,7 +185,12 @@ namespace SelnoRa.Tests
             List<LogRecord> records = new List<LogRecord>();
             new ConvertGpx(path).ReadGpsData(meta, records);
             TrackMetaData quick = new ConvertGpx(path).GetTrackMetaData();
+            // Exported as GPX, the stat value reads back.
+            new ConvertGpx(path).ConvertFromTrackData(new TrackData(TrackData.GpsSource.File, path, records, TrackSplitMode.NoSplit));
+            List<LogRecord> exported = new List<LogRecord>();
+            new ConvertGpx(path).ReadGpsData(new TrackMetaData(), exported);
             File.Delete(path);
+            Assert.Equal(131, exported[1].value("TESTPULSE"));
 
             Assert.Equal(2, records.Count);
             Assert.Equal(new DateTime(2024, 5, 1, 12, 0, 1, 500), records[1].utc);
