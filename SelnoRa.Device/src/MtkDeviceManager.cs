@@ -212,6 +212,9 @@ namespace SelnoRa.Device
                 _mtk.SwitchOffBuzzer();
                 _mtk.SwitchOffVibrationSensor();
             }
+
+            // Start logging again
+            _mtk.SendLogStart();
         }
 
         public override void GetLog()

@@ -94,6 +94,8 @@ namespace SelnoRa.Tests
             Assert.Equal(0, dm.LogCount);
             Assert.Equal(0, dm.BytesUsed);
             Assert.True(dm.StopOnFull);
+            // Logging starts again after the erase.
+            Assert.True(dm.LogState);
         }
 
         [Fact]
