@@ -371,7 +371,7 @@ namespace SelnoRa.Model
 
             if (newEvent)
             {
-                _eventData = updatedTracks.EventData;
+                EventData = updatedTracks.EventData;
                 EventDataVersion = updatedTracks.EventDataVersion;
             }
             else if (updatedTracks.EventData != null && _eventData != null)

@@ -663,6 +663,8 @@ namespace SelnoRa.Model
             try
             {
                newListData = new TrackDataList ();
+               // The list's race id fills an event's unset one as it is read, for ApplyUpdate to take.
+               newListData.Clear (tdList.RaceId, tdList.DeviceId);
                using (var responseStream = wcc.Response.GetResponseStream ())
                {
                   using (var inflateStream = GzipStreamFactory.CreateInflator(responseStream))

@@ -195,6 +195,15 @@ namespace SelnoRa.Tests
             Assert.Equal(HttpStatusCode.OK, Cloud.Await(wcc => wcc.ServiceType == WebServer.ServiceType.GetRaceUpdate && wcc.Context == live).Item2);
             Assert.Equal(new[] { "Tui", "Kea" }, live.Select(td => td.Trackee.Name));
             Assert.Equal(5, live[1].CurrentTrack.Count);
+
+            // New event data in an update is taken up: its mark moves reach the list's views, and the race stays.
+            EventData update = Race(start).EventData;
+            CourseMark moved = null;
+            live.CourseMarkMovedEvent += (mark, lat, lon) => moved = mark;
+            Assert.True(live.ApplyUpdate(new TrackDataList { EventData = update }));
+            update.Start.Lay(-37.9, 144.9);
+            Assert.Same(update.Start, moved);
+            Assert.Equal(raceId, live.RaceId);
         }
 
         [Fact]
