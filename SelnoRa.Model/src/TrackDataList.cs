@@ -1392,6 +1392,8 @@ namespace SelnoRa.Model
                     // fleet's placings are used.
                     t.Navigate(t.LastIndex);
                 }
+                // With notifications off the moves keep the cached placings, so they are dropped here.
+                InvalidatePlacings();
                 Placings p = null;
                 if (_eventData.UseFleets)
                 {
@@ -1428,6 +1430,7 @@ namespace SelnoRa.Model
                     }
                 }
             }
+            InvalidatePlacings();
             _notify = savedNotify;
         }
 

@@ -93,6 +93,11 @@ namespace SelnoRa.Tests
             IList<PlaceRank> ranks = tdl.GetPlacings("").Rankings;
             Assert.Equal(new[] { 0, 1 }, ranks.Select(r => r.Index));
             Assert.Equal(new[] { 1, 2 }, ranks.Select(r => r.Place));
+
+            // Selecting the leader goes back to the first record, where nobody has finished yet.
+            tdl.SelectFirst();
+            Assert.Equal(0, tdl.CurrentIndex);
+            Assert.False(tdl.GetPlacings("").Rankings[0].Finished);
         }
 
         // Kea beats to A in three tacks of 550, 500 and 400 m at 5 m/s: a tack row each, counted as the replay moves.
