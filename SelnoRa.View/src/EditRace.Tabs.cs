@@ -215,9 +215,9 @@ namespace SelnoRa.View
                 if (!double.IsNaN(lat) && !double.IsNaN(lon))
                 {
                     CourseMark mark = _currentMark;
-                    // Only a Gate type is redirected to an end here, while PopulateMarkEditor
-                    // redirects any GateMark; the centre choice lays the gate mark itself.
-                    if (mark.Type == CourseMark.MarkType.GateMarkCenter)
+                    // Any GateMark is redirected to the chosen end, as PopulateMarkEditor shows it;
+                    // the centre choice lays the gate mark itself.
+                    if (mark is GateMark)
                     {
                         if (rbGateA.Checked)
                         {

@@ -192,6 +192,22 @@ namespace SelnoRa.Tests
             Assert.True(reopened.EventData.GetMark("W").IsLaid);
             Assert.Equal(Day.AddHours(10).AddMinutes(1), reopened.EventData.StartLocalTime);
             Assert.Equal(3, reopened[0].CurrentTrack.Legs.Count);
+
+            // As a general race the start is a gate: the end chosen alone goes where the editor puts it.
+            loader = LoaderFor(_tdList);
+            loader.RaceEditor.ShowPanel(TrackLoader.PanelType.EditRace);
+            edit = (EditRace)Get(loader, "_rePanel");
+            ((ComboBox)Get(edit, "cmbEventType")).SelectedIndex = 2;
+            GateMark start = (GateMark)_tdList.EventData.GetMark("Start");
+            double gateBLat = start.GateB.Lat;
+            marks = (ListView)Get(edit, "lvMarks");
+            marks.Items.Cast<ListViewItem>().Single(i => i.Text == "Start").Selected = true;
+            ((RadioButton)Get(edit, "rbGateA")).PerformClick();
+            ((TextBox)Get(edit, "tbMarkLat")).Text = "50.8001";
+            Call(edit, "HandleApplyLatLon");
+            Assert.Equal(50.8001, start.GateA.Lat, 6);
+            Assert.Equal(gateBLat, start.GateB.Lat, 6);
+            loader.Close();
         }
 
         [Fact]
