@@ -149,6 +149,18 @@ namespace SelnoRa.Tests
             var regatta = ((WebRegattaData)Send(() => Wcs.GetRegattaData(12))).regattas.Single();
             Assert.Equal(new[] { "Heat 1", "Sat9 Heat 1" }, regatta.races.Select(r => r.name));
             Assert.Equal(2, regatta.races.Single(r => r.raceid == raceId).seq);
+
+            // Signed out, a sign-in page left without signing in ends the wizard.
+            Send(() => Wcs.Logout());
+            using (var closer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                closer.Tick += (s, e) => { foreach (CloudWebForm f in Application.OpenForms.OfType<CloudWebForm>().ToList()) f.Close(); };
+                closer.Start();
+                form = Open(New("PublishController", tdl, "Sat9 Heat 1"));
+                Pump(() => form.IsDisposed);
+            }
+            Wcs.ExchangeAppLoginCode("kim", null);
+            Pump(() => WebServer.LoggedIn);
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace SelnoRa.View.Cloud
         {
             base.Start(form);
 
-            LoginIfNeeded();
+            if (!LoginIfNeeded()) { Form.Close(); return; }
 
             // Saved upload parameters from an earlier publish skip regatta and race selection and
             // go straight to the final panel.
