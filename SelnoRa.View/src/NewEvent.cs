@@ -177,6 +177,8 @@ namespace SelnoRa.View
             {
                 MessageBox.Show("Please try another race name.", "Invalid or Duplicate Race",
                                 MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                // The button's OK result would close the dialog; it stays open for another name.
+                DialogResult = DialogResult.None;
             }
             else Close();
         }

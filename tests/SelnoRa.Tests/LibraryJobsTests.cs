@@ -240,6 +240,12 @@ namespace SelnoRa.Tests
                 JobUi.Menu(JobUi.Node(form, month[0], month[1], "Bay Race"), "Copy to new Race");
                 Assert.Equal("Sat8 Bay Race Copy", tdl.EventData.NameContext);
                 Assert.Equal(new[] { "M1", "M2" }, tdl.EventData.DefaultCourse);
+                // A name already taken that day is refused and the dialog stays for another.
+                bool copyStayed = false;
+                JobUi.Answer(f => { JobUi.Field<DateTimePicker>(f, "dtEventDate").Value = new DateTime(2024, 6, 8, 10, 0, 0); TextBox tb = JobUi.Field<TextBox>(f, "tbEventName"); tb.Text = "Bay Race Copy"; JobUi.Ok(f); copyStayed = f.DialogResult == DialogResult.None; tb.Text = "Bay Race Spare"; JobUi.Ok(f); });
+                JobUi.Menu(JobUi.Node(form, month[0], month[1], "Bay Race"), "Copy to new Race");
+                Assert.True(copyStayed);
+                Assert.Equal("Sat8 Bay Race Spare", tdl.EventData.NameContext);
 
                 // An empty name is refused and the dialog stays (seen once the dialog's own loop has run); the new name moves the folder.
                 bool stayed = false;
