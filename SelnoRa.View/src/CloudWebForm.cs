@@ -88,11 +88,12 @@ namespace SelnoRa.View
                 Size = new Size(900, 700);
             }
 
+            // The session cookie is stored before the first navigation, so that request carries it.
+            SetSessionCookie();
             wbCloud.Url = loginUrl;
             wbCloud.AllowWebBrowserDrop = false;
             wbCloud.IsWebBrowserContextMenuEnabled = false;
             wbCloud.WebBrowserShortcutsEnabled = false;
-            SetSessionCookie();
         }
 
         private void wbLogin_Navigated(object sender, WebBrowserNavigatedEventArgs e)
