@@ -42,7 +42,9 @@ namespace SelnoRa.Model
             string x = string.Format(TtMath.NumberFormat, "{0:00.000000}", record.lat).PadRight(10);
             sb.Append(x);
 
-            string y = string.Format(TtMath.NumberFormat, "{0:000.000000}", record.lon).PadRight(10);
+            // Three integer digits and five decimals, so a western (negative) longitude still
+            // fits the 10 characters.
+            string y = string.Format(TtMath.NumberFormat, "{0:000.00000}", record.lon).PadRight(10);
             sb.Append(y);
 
             // The Z is literal, so utc is expected to already be UTC.
