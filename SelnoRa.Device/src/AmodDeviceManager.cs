@@ -70,7 +70,7 @@ namespace SelnoRa.Device
         /// The interval and stop-on-full arguments are ignored; erase completion is notified even
         /// if some files could not be deleted.
         /// </summary>
-        public override void ClearLog(int aTimeInterval, bool aStopOnFull)
+        public override void ClearLog(GpsDevice.LogInterval aTimeInterval, bool aStopOnFull)
         {
             mLogRecords.Clear();
             mLogCount = 0;
